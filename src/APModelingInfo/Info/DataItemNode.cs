@@ -1,0 +1,226 @@
+using Bentley.Interop.MicroStationDGN;
+using Bentley.Properties;
+using Bentley.Ustn.Element;
+using Bentley.Ustn.Helpers;
+using Bentley.Ustn.Relationship;
+using System.Runtime.InteropServices;
+
+namespace Bentley.APModeling.Info
+{
+    public partial class DataItemNode : BaseDataNode, IPropertyData
+    {
+        private int m_currentId;
+
+        private int m_dimensionId;
+
+        private IDataOption m_dataOption;
+
+        private int indexOf3d;
+
+        private MonikerType m_monikerType;
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool GetHistoryNode(HistoryNode* history)
+        {
+            bool historyNode;
+            if (FeatureNode != null)
+            {
+                historyNode = FeatureNode.GetHistoryNode(history);
+            }
+            else
+            {
+                historyNode = false;
+            }
+            return historyNode;
+        }
+
+        public virtual object Clone()
+        {
+            int dimensionId = m_dimensionId;
+            DataItemNode dataItemNode = new DataItemNode(FeatureNode, dimensionId);
+            return dataItemNode;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool SynchrToElement()
+        {
+            bool flag;
+            if (FeatureNode != null)
+            {
+                flag = FeatureNode.SynchrToElement();
+            }
+            else
+            {
+                flag = false;
+            }
+            return flag;
+        }
+
+        public FeatureNode FeatureNode
+        {
+            get
+            {
+                return Parent as FeatureNode;
+            }
+        }
+
+        public int FeatureId
+        {
+            get
+            {
+                int currentId;
+                if (FeatureNode != null)
+                {
+                    currentId = FeatureNode.CurrentId;
+                }
+                else
+                {
+                    currentId = -1;
+                }
+                return currentId;
+            }
+        }
+
+        public ApmElemNode ElementNode
+        {
+            get
+            {
+                ApmElemNode apmElemNode;
+                if (Parent == null)
+                {
+                    apmElemNode = null;
+                }
+                else
+                {
+                    apmElemNode = (Parent.Parent as ApmElemNode);
+                }
+                return apmElemNode;
+            }
+        }
+
+        public int CurrentId
+        {
+            get
+            {
+                return m_currentId;
+            }
+        }
+
+        public int DimensionId
+        {
+            get
+            {
+                return m_dimensionId;
+            }
+        }
+
+        public unsafe bool IsVisible
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return Module1.Dimensions_GetVisible(Dimension);
+            }
+        }
+
+        public unsafe bool IsReadOnly
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                int result;
+                if (!Module1.Dimensions_IsReadOnly(Dimension) && !IsLocked)
+                {
+                    result = 0;
+                }
+                else
+                {
+                    result = 1;
+                }
+                return result != 0;
+            }
+        }
+
+        public bool IsMoniker
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                int result;
+                if (Info.MonikerType.Unknown == m_monikerType)
+                {
+                    result = 0;
+                }
+                else
+                {
+                    result = 1;
+                }
+                return result != 0;
+            }
+        }
+
+        public MonikerType MonikerType
+        {
+            get
+            {
+                return m_monikerType;
+            }
+        }
+
+        public override ElementEx Element
+        {
+            get
+            {
+                ElementEx element;
+                if (FeatureNode != null)
+                {
+                    element = FeatureNode.Element;
+                }
+                else
+                {
+                    element = new ElementEx();
+                }
+                return element;
+            }
+        }
+
+        public override bool IsLocked
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                bool isLocked;
+                if (FeatureNode != null)
+                {
+                    isLocked = FeatureNode.IsLocked;
+                }
+                else
+                {
+                    isLocked = true;
+                }
+                return isLocked;
+            }
+        }
+
+        public override unsafe bool IsModified
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return Module1.Dimensions_IsModified(Dimension);
+            }
+        }
+
+        public virtual int IndexOf3d
+        {
+            get
+            {
+                return indexOf3d;
+            }
+            set
+            {
+                indexOf3d = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using Bentley.Ustn.Element;
+using Bentley.Ustn.Relationship;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Bentley.APModeling.Info
+{
+	internal sealed class ElementUtil
+	{
+		private ElementUtil()
+		{
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static unsafe bool IsCircle(msElementUnion* elmP)
+		{
+			bool flag;
+			if (elmP == null || *(ushort*)elmP != 15)
+			{
+				flag = false;
+			}
+			else
+			{
+				double primary;
+				double secondary;
+				bool is3d = ((*(ushort*)((byte*)elmP + 40) & 2048) >> 11) != 0;
+				if (is3d)
+				{
+					primary = *(double*)((byte*)elmP + 104);
+				}
+				else
+				{
+					primary = *(double*)((byte*)elmP + 104);
+				}
+				if (is3d)
+				{
+					secondary = *(double*)((byte*)elmP + 112);
+				}
+				else
+				{
+					secondary = *(double*)((byte*)elmP + 112);
+				}
+				if (Math.Abs(primary) > *Module1.fc_epsilonP && Math.Abs(1 - secondary / primary) < *Module1.fc_epsilonP)
+				{
+					flag = true;
+				}
+				else
+				{
+					flag = false;
+				}
+			}
+			return flag;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static unsafe bool IsSameElement(ElemHandle* eh1, ElemHandle* eh2)
+		{
+			bool flag;
+			if (!Module1.ElemHandle_IsValid(eh1) || !Module1.ElemHandle_IsValid(eh2))
+			{
+				flag = false;
+			}
+			else if (Module1.ElemHandle_GetElementRef(eh1) == null || Module1.ElemHandle_GetElementRef(eh2) == null)
+			{
+				flag = false;
+			}
+			else
+			{
+				if (Module1.elementRef_getElemID(Module1.ElemHandle_GetElementRef(eh1)) != Module1.elementRef_getElemID(Module1.ElemHandle_GetElementRef(eh2)))
+				{
+					flag = false;
+				}
+				else if (Module1.ElemHandle_GetModelRef(eh1) == null || Module1.ElemHandle_GetModelRef(eh2) == null)
+				{
+					flag = true;
+				}
+				else
+				{
+					flag = Module1.ElemHandle_GetModelRef(eh1) == Module1.ElemHandle_GetModelRef(eh2);
+				}
+			}
+			return flag;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static unsafe bool IsSubElement(IElementRef* host, IElementRef* sub)
+		{
+			bool flag;
+			if (host == null)
+			{
+				flag = false;
+			}
+			else
+			{
+				if (sub != null)
+				{
+					while (host != sub)
+					{
+						sub = Module1.elementRef_getParent(sub);
+						if (sub != null)
+						{
+							continue;
+						}
+						break;
+					}
+					if (host != sub)
+					{
+						flag = false;
+						return flag;
+					}
+					else
+					{
+						flag = true;
+						return flag;
+					}
+				}
+				flag = false;
+			}
+			return flag;
+		}
+
+		public static unsafe void HideElement(ElemHandle* eh, [MarshalAs(UnmanagedType.U1)] bool hide)
+		{
+			if (Module1.ElemHandle_GetElementRef(eh) != null && Module1.ElemHandle_GetModelRef(eh) != null)
+			{
+				int num = (hide ? 0 : 1);
+				Module1.mdlLocate_hideElement(Module1.ElemHandle_GetElementRef(eh), Module1.ElemHandle_GetModelRef(eh), 0, num);
+			}
+		}
+
+		public static string GetWcsName()
+		{
+			return APModelingInfoApp.Instance.GetLocalizedString("PROP_Locator_Wcs");
+		}
+	}
+}

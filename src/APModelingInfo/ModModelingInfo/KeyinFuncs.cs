@@ -1,0 +1,80 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Bentley.Ustn;
+using Bentley.MicroStation;
+using Bentley.MicroStation.WinForms;
+using BA = Bentley.MicroStation.Admin;
+
+namespace Bentley.APModeling.Info
+{
+	public sealed partial class Keyins
+	{
+		[DllImport("ustation.dll")]
+		private static extern void mdlState_startDefaultCommand();
+
+		private Keyins()
+		{
+		}
+
+		public static void DialogOpen(string keyin)
+		{
+			mdlState_startDefaultCommand();
+			InfoDialog.Instance.BuildAndShowDlg(false);
+		}
+		public static void DialogClose(string keyin)
+		{
+			if (InfoDialog.HasInstance && null != InfoDialog.Instance.Adapter)
+				InfoDialog.Instance.Adapter.Close();
+		}
+		public static void DialogToggle(string keyin)
+		{
+			mdlState_startDefaultCommand();
+			InfoDialog.Instance.BuildAndShowDlg(true);
+		}
+		public static void DialogInit(string keyin)
+		{
+			InfoDialog.Instance.BuildAndShowDlg(false);
+		}
+		public static void SettingOpen(string keyin)
+		{
+			SettingDlg.BuildAndShowDlg(true);
+		}
+		public static void NonGraphicOpen(string keyin)
+		{
+			NonGraphicsDlg.BuildAndShowDlg(true);
+		}
+
+        public unsafe static void ApmLock(string keyin)
+        {
+            LockApmTool p = new LockApmTool(true);
+            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
+            mdlTool_start(activeTool);
+        }
+        public unsafe static void ApmUnlock(string keyin)
+        {
+            LockApmTool p = new LockApmTool(false);
+            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
+            mdlTool_start(activeTool);
+        }
+        public unsafe static void ApmClear(string keyin)
+        {
+            ClearApmTool p = new ClearApmTool();
+            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
+            mdlTool_start(activeTool);
+        }
+        public unsafe static void ApmFixMoniker(string keyin)
+        {
+            FixMonikerTool p = new FixMonikerTool();
+            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
+            mdlTool_start(activeTool);
+        }
+		
+		// include all keyins here
+		public static void Refresh(string keyin)
+		{
+			keyin.ToLower();
+			APModelingInfoHandler.Refresh(keyin);
+		}
+	}
+}

@@ -1,0 +1,81 @@
+using System;
+
+namespace Bentley.APModeling.Info
+{
+    public class AutoHandle<T> : IDisposable
+    {
+        private T m_val;
+
+        public bool IsNull
+        {
+            get { return (null == m_val); }
+        }
+
+        public T Value
+        {
+            get { return m_val; }
+        }
+
+        public AutoHandle()
+        {
+        }
+
+        public AutoHandle(T val)
+        {
+            m_val = val;
+        }
+
+        public T op_Assign(T val)
+        {
+            if (null != m_val && m_val is IDisposable)
+            {
+                IDisposable disp = m_val as IDisposable;
+                if (null != disp)
+                    disp.Dispose();
+            }
+            m_val = val;
+            return val;
+        }
+
+        public T op_MemberSelection()
+        {
+            return m_val;
+        }
+
+        public T op_Implicit()
+        {
+            return m_val;
+        }
+
+        #region Dispose
+        protected virtual void Dispose(bool b)
+        {
+            if (b)
+            {
+                if (null != m_val)
+                {
+                    IDisposable d = m_val as IDisposable;
+                    if (null != d)
+                        d.Dispose();
+                }
+            }
+            else
+            {
+                if (null != m_val)
+                {
+                    IDisposable d = m_val as IDisposable;
+                    if (null != d)
+                        d.Dispose();
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+
+}

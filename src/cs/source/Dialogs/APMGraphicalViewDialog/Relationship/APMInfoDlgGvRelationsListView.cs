@@ -1,0 +1,170 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Collections.Generic;
+
+using Bentley.MicroStation;
+
+namespace Bentley.APModeling.Info
+{
+    /// <summary>
+    /// List View of relationships used to create relationships
+    /// </summary>
+    internal partial class GvRelationsListView : ListView
+    {
+        #region Private
+        private ColumnHeader m_colName; // Name of a member in a relationship;
+        private ColumnHeader m_colDescription; // Description of a member or relationship;
+        private ColumnHeader m_colMembers; // Counting of members in a relationship
+        private ColumnHeader m_colDetail; // Detail information
+
+        private unsafe ToolElemRefData* m_toolElemRefData;                
+        #endregion Private
+       
+        #region Constructor and Dispose
+        public GvRelationsListView()
+        {
+            bool success = false;
+            try
+            {
+                Initialize();
+                UpdateRelations();
+                success = true;
+            }
+            finally
+            {
+                if (!success)
+                    base.Dispose(true);
+            }
+        }
+
+        /// <summary>
+        /// Draw the column header
+        /// </summary>
+        private void OnDrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
+        {
+            e.DrawDefault = true;     
+        }
+        #endregion Constructor and Dispose
+
+        #region Methods
+        /// <summary>
+        /// Select all relationship items when invoked
+        /// </summary>
+        public void SelectAllRelations()
+        {
+        }
+
+        /// <summary>
+        /// Unselect all relationship items when invoked
+        /// </summary>
+        public void UnselectAllRelations()
+        {
+            SelectedItems.Clear();
+        }
+
+        /// <summary>
+        /// Open modeling info of the selected tool (relationship)
+        /// </summary>
+        public void OpenAPMInfoDialog()
+        {
+            // Create and show the dialog
+            InfoDialog.Instance.BuildAndShowDlg(false);
+            
+            // Select the corresponding element if any
+            if (0 < SelectedItems.Count && null != SelectedItems[0].Tag)
+            {
+                ElementEx selectedElem = (ElementEx)SelectedItems[0].Tag;
+                if (null != selectedElem)
+                    InfoDialog.Instance.TreeView.ChangeSelectedElement(selectedElem);
+            }
+        }
+
+        #endregion Methods
+             
+        #region Initialize
+        private void Initialize()
+        {         
+            // Initialize 4 columns
+            m_colName = new ColumnHeader();   
+            m_colName.Width = 150;                         
+            m_colDescription = new ColumnHeader();  
+            m_colDescription.Width = 120;
+            m_colMembers = new ColumnHeader();
+
+            m_colDetail = new ColumnHeader();
+            m_colDetail.Width = 300;
+
+            m_colName.Text = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_Name");
+            m_colDescription.Text = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_ToolDesc");
+            m_colMembers.Text = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_Members");
+            m_colDetail.Text = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_Detail");
+           
+            // Add header
+            this.Columns.AddRange(new ColumnHeader[] { m_colName, m_colDescription, m_colMembers, m_colDetail});
+
+            // listView
+            this.Location = new System.Drawing.Point(12, 12);
+            this.Name = "listView";
+            this.Size = new System.Drawing.Size(260, 238);
+            this.FullRowSelect = true;
+            this.TabIndex = 0;
+            this.UseCompatibleStateImageBehavior = false;
+            this.View = System.Windows.Forms.View.Details;
+            this.Dock = DockStyle.Fill;
+            this.OwnerDraw = true;        
+            
+            ApmImageList imageList = APModelingInfoApp.Instance.ImageList;
+            SmallImageList = imageList.ImageList;
+            imageList = APModelingInfoApp.Instance.ImageList;
+            LargeImageList = imageList.ImageList;
+
+            // Add events
+            this.SelectedIndexChanged += new System.EventHandler(OnSelectedChanged);
+            this.DrawColumnHeader += new DrawListViewColumnHeaderEventHandler(OnDrawColumnHeader);
+            this.DrawSubItem += new DrawListViewSubItemEventHandler(OnDrawSubItem);
+        }      
+        #endregion Initialize
+
+        #region Dispose
+        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    DisposeLocalData();
+
+                    // Events
+                    this.SelectedIndexChanged -= new System.EventHandler(OnSelectedChanged);
+                    this.DrawColumnHeader -= new DrawListViewColumnHeaderEventHandler(OnDrawColumnHeader);
+                    this.DrawSubItem -= new DrawListViewSubItemEventHandler(OnDrawSubItem);
+                }
+                finally
+                {
+                    base.Dispose(disposing);
+                }
+            }
+            else
+            {
+                base.Dispose(disposing);
+            }
+        }
+
+        /// <summary>
+        /// "dispose" method to release local memory
+        /// </summary>
+        private unsafe void DisposeLocalData()
+        {
+            ToolElemRefData* tempPtr = m_toolElemRefData;
+            if (null != tempPtr)
+            {
+                ToolElemRefFunc.toolClear(tempPtr);
+                tempPtr = m_toolElemRefData;
+                if (null != tempPtr)
+                    DgnUtil.ung_free(tempPtr);
+            }
+        }
+        #endregion Dispose
+    }
+}
