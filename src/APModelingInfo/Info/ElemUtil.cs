@@ -52,6 +52,41 @@ namespace Bentley.APModeling.Info
 			return flag;
 		}
 
+		// a line whose end points coincide
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static unsafe bool IsPoint(msElementUnion* elmP)
+		{
+			if (elmP == null || *(ushort*)elmP != 3)
+			{
+				return false;
+			}
+			bool is3d = ((*(ushort*)((byte*)elmP + 40) & 2048) >> 11) != 0;
+			int coordinates = is3d ? 3 : 2;
+			double* start = (double*)((byte*)elmP + 104);
+			double* end = start + coordinates;
+			for (int i = 0; i < coordinates; i++)
+			{
+				if (Math.Abs(end[i] - start[i]) > *Module1.fc_epsilonP)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		// an arc whose axes are equal
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static unsafe bool IsCircularArc(msElementUnion* elmP)
+		{
+			if (elmP == null || *(ushort*)elmP != 16)
+			{
+				return false;
+			}
+			double primary = *(double*)((byte*)elmP + 120);
+			double secondary = *(double*)((byte*)elmP + 128);
+			return Math.Abs(primary) > *Module1.fc_epsilonP && Math.Abs(1 - secondary / primary) < *Module1.fc_epsilonP;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsSameElement(ElemHandle* eh1, ElemHandle* eh2)
 		{

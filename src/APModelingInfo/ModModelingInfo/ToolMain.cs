@@ -14,6 +14,29 @@ namespace Bentley.APModeling.Info
 	[AddInAttribute(MdlTaskID = "APModelingInfo", KeyinTree = "APModelingInfo.xml.Deflate", Password = "")]
 	internal partial class APModelingInfoApp : AddIn, Bentley.DesignExplorer.IStringLocalizer, IDisposable
 	{
+        #region AddIn
+
+		private APModelingInfoApp(IntPtr mdlDesc) : base(mdlDesc)
+		{
+			s_instance = this;
+		}
+
+		protected override int Run(string[] commandLine)
+		{
+			NewDesignFileEvent += new NewDesignFileEventHandler(OnNewDesignFile);
+			// the design file is already open
+			InitEnvironment();
+			return 0;
+		}
+
+		public string GetLocalizedString(string key)
+		{
+			string text = ResourceManager.GetString(key);
+			return null == text ? key : text;
+		}
+
+        #endregion AddIn
+
         #region static event 
 
         protected override void OnUnloaded(UnloadedEventArgs e)
@@ -124,9 +147,25 @@ namespace Bentley.APModeling.Info
             InitEnvironment();
         }
 
+		private void InitEnvironment()
+		{
+			// the user preferences, read once a session
+			if (null == m_pUserPref)
+				m_pUserPref = ApmUserPref.LoadFromFile();
+		}
+
 		#endregion implement event
 
         #region Dispose
+		private void ReleaseManagedResources()
+		{
+			NewDesignFileEvent -= new NewDesignFileEventHandler(OnNewDesignFile);
+			if (null != m_resManager)
+			{
+				m_resManager.ReleaseAllResources();
+				m_resManager = null;
+			}
+		}
         virtual protected void Dispose(bool disposeManagedResources)
 		{
 			if (disposeManagedResources)

@@ -41,6 +41,8 @@ namespace Bentley.APModeling.Info
             lSetting.relPageVSplitScale = 0.2;
             lSetting.relPageHSplitScale = 0.5;
             lSetting.toolPageSplitScale = 0.3;
+            lSetting.ngDlgWidth = 820;
+            lSetting.ngDlgHeight = 410;
 
             LockApm lockApmLocal = this.lockApm;
             lockApmLocal.isSelectedChecked = false;
@@ -78,6 +80,10 @@ namespace Bentley.APModeling.Info
                 lSetting.relPageHSplitScale = 0.5;
             if (lSetting.toolPageSplitScale <= 0.1 || lSetting.toolPageSplitScale >= 0.9)
                 lSetting.toolPageSplitScale = 0.3;
+            if (lSetting.ngDlgWidth <= 0 || lSetting.ngDlgWidth > 2048)
+                lSetting.ngDlgWidth = 820;
+            if (lSetting.ngDlgHeight <= 0 || lSetting.ngDlgHeight > 2048)
+                lSetting.ngDlgHeight = 410;
 
             Dimension dimensionLocal = this.dimension;
             if (dimensionLocal.displayAngle <= 0.0 || dimensionLocal.displayAngle >= Math.PI)
@@ -89,7 +95,26 @@ namespace Bentley.APModeling.Info
             string apmUserPref = Bentley.Internal.MicroStation.Environment.ExpandVariable("MS_USERPREF");
             if (string.IsNullOrEmpty(apmUserPref))
                 return string.Empty;
-            return Path.GetDirectoryName(apmUserPref) + @"\ApmUserPref.xml";
+            return Path.Combine(Path.GetDirectoryName(apmUserPref), "ApmUserPref.xml");
+        }
+
+        public static ApmUserPref LoadFromFile()
+        {
+            ApmUserPref userPref = null;
+            try
+            {
+                string path = ApmUserPref.GetSavePath();
+                if (File.Exists(path))
+                    userPref = Controls.ObjectXMLSerializer<ApmUserPref>.Load(path);
+            }
+            catch (Exception)
+            {
+                // an unreadable file gives the defaults
+            }
+            if (null == userPref)
+                userPref = new ApmUserPref();
+            userPref.Validate();
+            return userPref;
         }
 
         public void SaveToFile()

@@ -1,0 +1,103 @@
+// Stand-in for MicroStation's Bentley.MicroStation.AddIn: the base of a managed add-in, its attribute
+// and the host events it raises. The host (Ustation.Session) loads add-ins and raises the events.
+using System;
+
+namespace Bentley.MicroStation
+{
+    // an object whose lifetime a top-level form follows
+    public interface IMatchLifetime
+    {
+    }
+
+    public enum UnloadKind
+    {
+        UnloadedMDLFromKeyin,
+        UnloadedByExit,
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddInAttribute : Attribute
+    {
+        public string MdlTaskID { get; set; }
+        public string KeyinTree { get; set; }
+        public string Password { get; set; }
+    }
+
+    public abstract class AddIn : IMatchLifetime
+    {
+        public sealed class UnloadedEventArgs : EventArgs
+        {
+        }
+
+        public sealed class UnloadingEventArgs : EventArgs
+        {
+        }
+
+        public sealed class UnloadAnyAppEventArgs : EventArgs
+        {
+            internal UnloadAnyAppEventArgs(string name, UnloadKind kind) { Name = name; UnloadKind = kind; }
+            public string Name { get; private set; }
+            public UnloadKind UnloadKind { get; private set; }
+        }
+
+        public sealed class NewDesignFileEventArgs : EventArgs
+        {
+            public enum When
+            {
+                BeforeDesignFileClose,
+                AfterDesignFileOpen,
+            }
+
+            internal NewDesignFileEventArgs(string name, When when) { Name = name; WhenCode = when; }
+            public string Name { get; private set; }
+            public When WhenCode { get; private set; }
+        }
+
+        public delegate void NewDesignFileEventHandler(AddIn sender, NewDesignFileEventArgs eventArgs);
+        public delegate void UnloadingEventHandler(AddIn sender, UnloadingEventArgs eventArgs);
+        public delegate void UnloadAnyAppEventHandler(AddIn sender, UnloadAnyAppEventArgs eventArgs);
+
+        public event NewDesignFileEventHandler NewDesignFileEvent;
+        public event UnloadingEventHandler UnloadingEvent;
+        public event UnloadAnyAppEventHandler UnloadAnyAppEvent;
+
+        protected AddIn(IntPtr mdlDesc)
+        {
+            MdlDesc = mdlDesc;
+        }
+
+        public IntPtr MdlDesc { get; private set; }
+
+        protected abstract int Run(string[] commandLine);
+
+        protected virtual void OnUnloaded(UnloadedEventArgs eventArgs)
+        {
+        }
+
+        public virtual void Dispose()
+        {
+        }
+
+        // loads the add-in of that library, unless it is loaded; the loaded add-in is returned
+        public static AddIn LoadLibraryAddIn(string libraryName, string mdlTaskId, object commandLine)
+        {
+            Ustation.Session session = Ustation.Session.Current;
+            return null == session ? null : session.LoadAddIn(libraryName, new string[0], true);
+        }
+
+        internal int InvokeRun(string[] commandLine) { return Run(commandLine); }
+        internal void InvokeOnUnloaded() { OnUnloaded(new UnloadedEventArgs()); }
+        internal void RaiseNewDesignFile(string name, NewDesignFileEventArgs.When when) { NewDesignFileEvent?.Invoke(this, new NewDesignFileEventArgs(name, when)); }
+        internal void RaiseUnloading() { UnloadingEvent?.Invoke(this, new UnloadingEventArgs()); }
+        internal void RaiseUnloadAnyApp(string name, UnloadKind kind) { UnloadAnyAppEvent?.Invoke(this, new UnloadAnyAppEventArgs(name, kind)); }
+    }
+}
+
+namespace Bentley
+{
+    // the host creates an instance of each class so marked when it loads the add-in
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class InstanceOnLoadAttribute : Attribute
+    {
+    }
+}

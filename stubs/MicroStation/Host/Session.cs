@@ -1,0 +1,259 @@
+// Part of the MicroStation stand-in: the running host. It opens one design file, loads add-ins as
+// MicroStation does (AddInAttribute, key-in table, Run, [InstanceOnLoad] classes), dispatches key-ins
+// and keeps the message list. ustation.exe shows it in a window; tests drive it in-process.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Bentley.MicroStation;
+
+namespace Ustation
+{
+    public sealed class Session
+    {
+        public sealed class LoadedAddIn
+        {
+            public string Name;
+            public string TaskId;
+            public Assembly Assembly;
+            public AddIn AddIn;
+            public KeyinTable Keyins;
+            public readonly List<object> Instances = new List<object>();
+        }
+
+        readonly Dictionary<string, Action<string>> m_commands = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
+        readonly List<LoadedAddIn> m_addIns = new List<LoadedAddIn>();
+        public readonly List<string> Messages = new List<string>();
+
+        public static Session Current { get; private set; }
+        public DgnFile File { get; private set; }
+        public IList<LoadedAddIn> AddIns { get { return m_addIns.AsReadOnly(); } }
+        public Exception LastError { get; private set; }
+        public bool HasExited { get; private set; }
+
+        public event Action<string> MessageAdded;
+        public event Action Exited;
+
+        public Session(string designFile)
+        {
+            Current = this;
+            m_commands["mdl"] = MdlKeyin;
+            m_commands["save"] = args => { File.Save(args.Length > 0 ? args : File.FileName); Message("Saved " + (args.Length > 0 ? args : File.FileName)); };
+            m_commands["print"] = PrintKeyin;
+            m_commands["exit"] = args => Exit();
+            if (!string.IsNullOrEmpty(designFile))
+                Open(designFile);
+        }
+
+        public void Message(string text)
+        {
+            Messages.Add(text);
+            Console.WriteLine(text);
+            MessageAdded?.Invoke(text);
+        }
+
+        public void Open(string fileName)
+        {
+            if (null != File)
+                foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                    addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose);
+            File = DgnFile.Load(fileName);
+            Message("Opened " + File.FileName);
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
+        }
+
+        // runs one key-in; false when it is unknown or failed (the message list says why)
+        public bool Keyin(string text)
+        {
+            text = (text ?? string.Empty).Trim();
+            if (text.Length == 0)
+                return true;
+            Message("> " + text);
+            string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                LastError = null;
+                Action<string> command;
+                if (m_commands.TryGetValue(words[0], out command))
+                {
+                    command(string.Join(" ", words, 1, words.Length - 1));
+                    return true;
+                }
+                foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                {
+                    string unparsed = null;
+                    KeyinTable.Handler handler = null == addIn.Keyins ? null : addIn.Keyins.Match(words, out unparsed);
+                    if (null != handler)
+                        return RunHandler(addIn, handler, unparsed);
+                }
+                Message("Unknown key-in: " + text);
+                return false;
+            }
+            catch (Exception e)
+            {
+                return Fail(e);
+            }
+        }
+
+        bool Fail(Exception e)
+        {
+            while (e is TargetInvocationException && null != e.InnerException)
+                e = e.InnerException;
+            LastError = e;
+            Message("Error: " + e);
+            return false;
+        }
+
+        bool RunHandler(LoadedAddIn addIn, KeyinTable.Handler handler, string unparsed)
+        {
+            int dot = handler.Function.LastIndexOf('.');
+            Type type = addIn.Assembly.GetType(handler.Function.Substring(0, dot));
+            MethodInfo method = null == type ? null : type.GetMethod(handler.Function.Substring(dot + 1),
+                BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+            if (null == method)
+            {
+                Message("Key-in function " + handler.Function + " is not in " + addIn.Name);
+                return false;
+            }
+            method.Invoke(null, new object[] { unparsed });
+            return true;
+        }
+
+        void MdlKeyin(string args)
+        {
+            string[] words = args.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length < 2)
+            {
+                Message("mdl load|silentload|unload NAME");
+                return;
+            }
+            switch (words[0].ToLowerInvariant())
+            {
+                case "load":
+                case "silentload":
+                    LoadAddIn(words[1], words.Skip(2).ToArray(), words[0].Equals("silentload", StringComparison.OrdinalIgnoreCase));
+                    break;
+                case "unload":
+                    LoadedAddIn addIn = FindAddIn(words[1]);
+                    if (null == addIn)
+                        Message(words[1] + " is not loaded");
+                    else
+                        UnloadAddIn(addIn, UnloadKind.UnloadedMDLFromKeyin);
+                    break;
+                default:
+                    Message("mdl load|silentload|unload NAME");
+                    break;
+            }
+        }
+
+        void PrintKeyin(string args)
+        {
+            long id;
+            DgnElement element = long.TryParse(args.Trim(), out id) ? File.FindElement(id) : null;
+            if (null == element)
+            {
+                Message("No element " + args);
+                return;
+            }
+            StringWriter writer = new StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(DgnElement), new System.Xml.Serialization.XmlRootAttribute("Element")).Serialize(writer, element);
+            foreach (string line in writer.ToString().Split('\n').Skip(1))
+                Message(line.TrimEnd('\r'));
+        }
+
+        public LoadedAddIn FindAddIn(string name)
+        {
+            return m_addIns.Find(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase)
+                                   || string.Equals(a.TaskId, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // the add-in assembly: already in this process, or NAME.dll beside the host or in MS_MDLAPPS
+        static Assembly FindAssembly(string name)
+        {
+            foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+                if (string.Equals(loaded.GetName().Name, name, StringComparison.OrdinalIgnoreCase))
+                    return loaded;
+            List<string> folders = new List<string> { Path.GetDirectoryName(typeof(Session).Assembly.Location) };
+            string path = System.Environment.GetEnvironmentVariable("MS_MDLAPPS");
+            if (!string.IsNullOrEmpty(path))
+                folders.AddRange(path.Split(new[] { ';', Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries));
+            foreach (string folder in folders)
+            {
+                string file = Path.Combine(folder, name + ".dll");
+                if (System.IO.File.Exists(file))
+                    return Assembly.LoadFrom(file);
+            }
+            return null;
+        }
+
+        public AddIn LoadAddIn(string name, string[] commandLine, bool silent)
+        {
+            LoadedAddIn addIn = FindAddIn(name);
+            if (null != addIn)
+            {
+                if (!silent)
+                    Message(addIn.Name + " is already loaded");
+                return addIn.AddIn;
+            }
+            Assembly assembly = FindAssembly(name);
+            Type type = null == assembly ? null : assembly.GetTypes().FirstOrDefault(t => typeof(AddIn).IsAssignableFrom(t) && t.IsDefined(typeof(AddInAttribute), false));
+            if (null == type)
+            {
+                Message("Cannot load " + name + ": no add-in found");
+                return null;
+            }
+            AddInAttribute attribute = (AddInAttribute)type.GetCustomAttributes(typeof(AddInAttribute), false)[0];
+            addIn = new LoadedAddIn
+            {
+                Name = assembly.GetName().Name,
+                TaskId = string.IsNullOrEmpty(attribute.MdlTaskID) ? name : attribute.MdlTaskID,
+                Assembly = assembly,
+                Keyins = string.IsNullOrEmpty(attribute.KeyinTree) ? null : KeyinTable.Load(assembly, attribute.KeyinTree),
+            };
+            m_addIns.Add(addIn);
+            ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr) }, null);
+            addIn.AddIn = (AddIn)constructor.Invoke(new object[] { new IntPtr(Handles.Of(addIn)) });
+            addIn.AddIn.InvokeRun(commandLine);
+            foreach (Type marked in assembly.GetTypes().Where(t => t.IsDefined(typeof(Bentley.InstanceOnLoadAttribute), false)))
+                addIn.Instances.Add(Activator.CreateInstance(marked, true));
+            if (!silent)
+            {
+                Message("Loaded " + addIn.Name + " (" + addIn.TaskId + ")");
+                if (null != addIn.Keyins)
+                    foreach (KeyinTable.Handler handler in addIn.Keyins.Handlers)
+                        Message("  " + handler.Text);
+            }
+            return addIn.AddIn;
+        }
+
+        public void UnloadAddIn(LoadedAddIn addIn, UnloadKind kind)
+        {
+            addIn.AddIn.RaiseUnloading();
+            m_addIns.Remove(addIn);
+            foreach (LoadedAddIn other in m_addIns.ToArray())
+                other.AddIn.RaiseUnloadAnyApp(addIn.Name, kind);
+            addIn.AddIn.InvokeOnUnloaded();
+            foreach (IDisposable instance in addIn.Instances.OfType<IDisposable>())
+                instance.Dispose();
+            addIn.AddIn.Dispose();
+            Message("Unloaded " + addIn.Name);
+        }
+
+        public void Exit()
+        {
+            if (HasExited)
+                return;
+            HasExited = true;
+            foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
+            {
+                try { UnloadAddIn(addIn, UnloadKind.UnloadedByExit); }
+                catch (Exception e) { Fail(e); }
+            }
+            if (ReferenceEquals(this, Current))
+                Current = null;
+            Exited?.Invoke();
+        }
+    }
+}
