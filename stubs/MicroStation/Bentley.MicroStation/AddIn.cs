@@ -4,11 +4,6 @@ using System;
 
 namespace Bentley.MicroStation
 {
-    // an object whose lifetime a top-level form follows
-    public interface IMatchLifetime
-    {
-    }
-
     public enum UnloadKind
     {
         UnloadedMDLFromKeyin,
@@ -23,7 +18,7 @@ namespace Bentley.MicroStation
         public string Password { get; set; }
     }
 
-    public abstract class AddIn : IMatchLifetime
+    public abstract class AddIn : Bentley.Windowing.IMatchLifetime
     {
         public sealed class UnloadedEventArgs : EventArgs
         {
