@@ -136,7 +136,7 @@ namespace Bentley.APModeling.Info
           {
             for(uint j = (uint)(end - first); j > 0; --j)
             {
-              if (IDataOption.IsValidValue(pi, this))
+              if (DataOptionUtil.IsValidValue(pi, this))
                 m_modulusList.Add(pi);
 
               pi = modulus + pi;
@@ -170,7 +170,7 @@ namespace Bentley.APModeling.Info
           while(i < end)
           {
             double d = i * modulus;
-            if(IDataOption.IsValidValue(d, this))
+            if(DataOptionUtil.IsValidValue(d, this))
               m_modulusList.Add(d);
             ++i;
           }

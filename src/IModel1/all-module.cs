@@ -1,3 +1,4 @@
+using Bentley.APModeling.Info;
 internal partial class Module1 {
     internal static unsafe nint ScopedStringGetAnsiHandle(Bentley.Interop.ScopedString* self) {
         if (*(byte*)((nint)self + 4) != 0) {
@@ -159,6 +160,17 @@ internal partial class Module1 {
         up(self);
         return loaded;
     }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool uo(Bentley.APModeling.Info.DimensionsEx* self, Bentley.Ustn.Relationship.HistoryNode* history) {
+        return Bentley.Ustn.Relationship.HistoryNode.GetDimensions(history, (Bentley.Ustn.Relationship.DimensionVector*)self);
+    }
+    internal static unsafe void up(Bentley.APModeling.Info.DimensionsEx* self) {
+        Bentley.Ustn.Relationship.DimensionVector* dimensions = (Bentley.Ustn.Relationship.DimensionVector*)self;
+        int count = Bentley.Ustn.Relationship.DimensionVector.GetCount(dimensions);
+        for (int index = 0; index < count; index++) {
+            Bentley.Ustn.Relationship.DisplayDimension.SetModified(Bentley.Ustn.Relationship.DimensionVector.GetAt(dimensions, index), false);
+        }
+    }
     internal static unsafe void LocatorExDestruct(Bentley.APModeling.Info.LocatorEx* self) {
         bdi((Bentley.Ustn.Relationship.Locator*)self);
     }
@@ -194,7 +206,7 @@ internal partial class Module1 {
         return null;
     }
     internal static unsafe Bentley.Internal.MicroStation.ModelReference MSVariantExGetModelRef(Bentley.APModeling.Info.MSVariantEx* self) {
-        Bentley.APModeling.Info.ElementEx element = aib((bz*)((nint)self + 40)).Element;
+        Bentley.APModeling.Info.ElementEx element = aia((bz*)((nint)self + 40)) != null ? aib((bz*)((nint)self + 40)).Element : null;
         if (null != element) {
             return element.ModelRef;
         }
@@ -340,6 +352,141 @@ internal partial class Module1 {
         }
         return we(self);
     }
+    // a copy of the value of the property data, which it keeps a root of
+    internal static unsafe Bentley.APModeling.Info.MSVariantEx* MSVariantExConstruct(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.IPropertyData data) {
+        *self = default(Bentley.APModeling.Info.MSVariantEx);
+        GCRootSet((int*)((nint)self + 40), data);
+        if (data != null) {
+            data.GetVariant((Bentley.Ustn.Relationship.MSVariant*)self);
+        }
+        return self;
+    }
+    internal static unsafe void MSVariantExDestruct(Bentley.APModeling.Info.MSVariantEx* self) {
+        GCRootSet((int*)((nint)self + 40), null);
+        Bentley.Ustn.Relationship.MSVariant.Clear((Bentley.Ustn.Relationship.MSVariant*)self);
+    }
+    internal static unsafe int vs(Bentley.APModeling.Info.MSVariantEx* self) {
+        bz* data = (bz*)((nint)self + 40);
+        Bentley.APModeling.Info.ElementEx element = aia(data) != null ? aib(data).Element : null;
+        return Bentley.Ustn.Relationship.MSVariant.Evaluate((Bentley.Ustn.Relationship.MSVariant*)self, null != element ? element.Element : null);
+    }
+    internal static unsafe void vq(Bentley.APModeling.Info.MSVariantEx* self, string expression, int status, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        if (!outputErrorMsg) {
+            return;
+        }
+        string message = Bentley.APModeling.Info.APModelingInfoApp.Instance.GetLocalizedString("TXT_InvalidString");
+        mdlOutput_error(message + ": " + MSVariantExGetName(self) + " = " + expression + " (" + status + ")");
+    }
+    internal static unsafe string we(Bentley.APModeling.Info.MSVariantEx* self) {
+        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
+        Bentley.Internal.MicroStation.ModelReference modelRef = MSVariantExGetModelRef(self);
+        switch (aze(var)) {
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_BOOLEAN:
+                return Bentley.APModeling.Info.StringFormatter.BooleanToString(azh(var) != 0);
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_INTEGER:
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.ArraySize:
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.Element:
+                return Bentley.APModeling.Info.StringFormatter.Int32ToString(azh(var));
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_DOUBLE:
+                return Bentley.APModeling.Info.StringFormatter.DoubleToString(azi(var));
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_DISTANCE:
+                return Bentley.APModeling.Info.StringFormatter.DistanceToString(azi(var), modelRef);
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_ANGLE:
+                return Bentley.APModeling.Info.StringFormatter.AngleToString(azi(var), modelRef);
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_POINT:
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_VECTOR:
+            case Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_DPOINT3D: {
+                Bentley.APModeling.Info.Double3d point = new Bentley.APModeling.Info.Double3d();
+                vu(self, point);
+                Bentley.APModeling.Info.StringFormatter.FormatDouble3d(point, aze(var), modelRef);
+                return point.ToString();
+            }
+            default:
+                return var->GetString();
+        }
+    }
+    internal static unsafe void vu(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.Double3d value) {
+        for (int index = 0; index < 3; index++) {
+            value.NativeValue[index] = ((Bentley.Ustn.Relationship.MSVariant*)self)->GetComponent(index);
+        }
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool vx(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.DoubleEx value, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        if (value is null) {
+            return false;
+        }
+        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
+        if (MSVariantExIsExpression(self, value.StringValue)) {
+            return MSVariantExSetExpression(self, value.StringValue, outputErrorMsg);
+        }
+        if (!Bentley.APModeling.Info.DataOptionUtil.IsValidValue(value.NativeValue, MSVariantExGetDataOption(self))) {
+            vq(self, value.StringValue, MSVariantExOutOfRange, outputErrorMsg);
+            return false;
+        }
+        var->SetDouble(value.NativeValue);
+        return true;
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool vz(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.Int32Ex value, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        if (value is null) {
+            return false;
+        }
+        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
+        if (MSVariantExIsExpression(self, value.StringValue)) {
+            return MSVariantExSetExpression(self, value.StringValue, outputErrorMsg);
+        }
+        if (!Bentley.APModeling.Info.DataOptionUtil.IsValidValue(value.NativeValue, MSVariantExGetDataOption(self))) {
+            vq(self, value.StringValue, MSVariantExOutOfRange, outputErrorMsg);
+            return false;
+        }
+        var->SetInt(value.NativeValue);
+        return true;
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool wb(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.Double3d value, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        if (value is null) {
+            return false;
+        }
+        if (!string.IsNullOrEmpty(value.StringFor3d)) {
+            return MSVariantExSetExpression(self, value.StringFor3d, outputErrorMsg);
+        }
+        bool isExpression = false;
+        string[] parts = new string[3];
+        for (int index = 0; index < 3; index++) {
+            isExpression = MSVariantExIsExpression(self, value.StringValue[index]) || isExpression;
+            parts[index] = MSVariantExIsExpression(self, value.StringValue[index]) ? value.StringValue[index] : value.NativeValue[index].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        }
+        if (isExpression) {
+            return MSVariantExSetExpression(self, string.Join(",", parts), outputErrorMsg);
+        }
+        ((Bentley.Ustn.Relationship.MSVariant*)self)->SetPoint(value.NativeValue[0], value.NativeValue[1], value.NativeValue[2]);
+        return true;
+    }
+    // the status of a value outside the data option's range
+    internal const int MSVariantExOutOfRange = 0x100;
+    // a text that is not a value of the variant's type
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool MSVariantExIsExpression(Bentley.APModeling.Info.MSVariantEx* self, string text) {
+        return !string.IsNullOrEmpty(text) && !Bentley.APModeling.Info.StringFormatter.IsDoubleString(text, aze((Bentley.Ustn.Relationship.MSVariant*)self), MSVariantExGetModelRef(self));
+    }
+    // the expression replaces the value if it evaluates within the option's range; otherwise the variant stays as it was
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool MSVariantExSetExpression(Bentley.APModeling.Info.MSVariantEx* self, string expression, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
+        Bentley.Ustn.Relationship.MSVariant* previous = Bentley.Ustn.Relationship.MSVariant.Duplicate(var);
+        var->SetExpression(expression);
+        int status = vs(self);
+        if (status == 0 && aze(var) != Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_POINT && aze(var) != Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_VECTOR && aze(var) != Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_DPOINT3D
+            && !Bentley.APModeling.Info.DataOptionUtil.IsValidValue(azi(var), MSVariantExGetDataOption(self))) {
+            status = MSVariantExOutOfRange;
+        }
+        if (status != 0) {
+            vq(self, expression, status, outputErrorMsg);
+            Bentley.Ustn.Relationship.MSVariant.Copy(var, previous);
+        }
+        Bentley.Ustn.Relationship.MSVariant.Free(previous);
+        return status == 0;
+    }
     internal static unsafe void* LocatorExDeletingDestructor(Bentley.APModeling.Info.LocatorEx* self, uint flags) {
         bdi((Bentley.Ustn.Relationship.Locator*)self);
         if ((flags & 1u) != 0u) {
@@ -364,6 +511,18 @@ internal partial class Module1 {
     internal static unsafe void ToolEventManagerOnToolUnloaded(Bentley.APModeling.Info.ToolEventManager* self, sbyte* toolName, Bentley.Ustn.Relationship.IAPModeling* pTool) {
         Bentley.APModeling.Info.ToolEventArgs args = new Bentley.APModeling.Info.ToolEventArgs(pTool, new string(toolName), Bentley.APModeling.Info.ToolAction.Unloaded);
         Bentley.APModeling.Info.APModelingInfoApp.Instance.OnToolChanged(args);
+    }
+    internal static unsafe Bentley.APModeling.Info.ToolEventManager* ToolEventManagerConstruct(Bentley.APModeling.Info.ToolEventManager* self) {
+        nint manager = (nint)self;
+        Bentley.Ustn.Relationship.IAPModeling.ToolEventHandler loaded = (toolName, pTool) => ToolEventManagerOnToolLoaded((Bentley.APModeling.Info.ToolEventManager*)manager, toolName, pTool);
+        Bentley.Ustn.Relationship.IAPModeling.AddToolListener(loaded, (toolName, pTool) => ToolEventManagerOnToolUnloaded((Bentley.APModeling.Info.ToolEventManager*)manager, toolName, pTool));
+        *(int*)self = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(loaded)).ToInt32();
+        return self;
+    }
+    internal static unsafe void ToolEventManagerDestruct(Bentley.APModeling.Info.ToolEventManager* self) {
+        System.Runtime.InteropServices.GCHandle listener = System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*(int*)self));
+        Bentley.Ustn.Relationship.IAPModeling.RemoveToolListener((Bentley.Ustn.Relationship.IAPModeling.ToolEventHandler)listener.Target);
+        listener.Free();
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool ModifyApmToolNeedAcceptPoint(ModifyApmTool* self) {
@@ -475,7 +634,105 @@ internal partial class Module1 {
         }
         return false;
     }
+    internal static unsafe LockApmTool* xk(LockApmTool* self, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool isLock) {
+        nint tool = (nint)self;
+        Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
+        callbacks.IsElementValid = (eh, cantAcceptReason) => LockApmToolIsElementValid((LockApmTool*)tool, eh, cantAcceptReason);
+        callbacks.OnElementModify = eeh => LockApmToolOnElementModify((LockApmTool*)(tool + 108), eeh);
+        callbacks.OnCleanup = () => LockApmToolOnCleanup((LockApmTool*)tool);
+        callbacks.OnRestartTool = () => LockApmToolOnRestartTool((LockApmTool*)tool);
+        Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
+        *(byte*)((nint)self + 256) = (byte)(isLock ? 1 : 0);
+        LockApmForm form = new LockApmForm();
+        form.Show();
+        *(int*)((nint)self + 260) = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(form)).ToInt32();
+        return self;
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool xx(LockApmTool* self, Bentley.Ustn.Element.EditElemHandle* eeh) {
+        Bentley.APModeling.Info.ApmWrapper wrapper;
+        ApmWrapperConstruct(&wrapper, eeh, false);
+        bool done = Bentley.Ustn.Relationship.APModelingWrapper.SetEnabled((Bentley.Ustn.Relationship.APModelingWrapper*)&wrapper, *(byte*)((nint)self + 256) == 0) == 0;
+        ApmWrapperDestruct(&wrapper);
+        return done;
+    }
+    internal static unsafe void xr(LockApmTool* self, Bentley.Ustn.Element.EditElemHandle* eeh) {
+        foreach (Bentley.Internal.MicroStation.Elements.Element child in Bentley.Ustn.Relationship.APModelingWrapper.GetChildren((Bentley.Ustn.Element.ElemHandle*)eeh)) {
+            LockApmToolProcessElement(self, child);
+        }
+    }
+    internal static unsafe void xs(LockApmTool* self, Bentley.Ustn.Element.EditElemHandle* eeh) {
+        foreach (Bentley.Internal.MicroStation.Elements.Element parent in Bentley.Ustn.Relationship.APModelingWrapper.GetParents((Bentley.Ustn.Element.ElemHandle*)eeh)) {
+            LockApmToolProcessElement(self, parent);
+        }
+    }
+    // locks or unlocks another element than the picked one, and writes it
+    internal static unsafe void LockApmToolProcessElement(LockApmTool* self, Bentley.Internal.MicroStation.Elements.Element element) {
+        Bentley.Ustn.Element.ElemHandle eh;
+        Bentley.Ustn.Element.ElemHandle.Construct(&eh, element.ElementRef, element.ModelRef.DgnModelRefPtr);
+        Bentley.Ustn.Element.EditElemHandle eeh;
+        Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, &eh);
+        if (xx(self, &eeh)) {
+            Bentley.Ustn.Element.EditElemHandle.ReplaceInModel(&eeh);
+        }
+        Bentley.Ustn.Element.EditElemHandle.Destruct(&eeh);
+    }
+    // an APM element that is not yet as the tool makes it
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool xw(LockApmTool* self, Bentley.Ustn.Element.ElemHandle* eh) {
+        Bentley.APModeling.Info.ApmWrapper wrapper;
+        ApmWrapperConstruct(&wrapper, eh);
+        bool valid = Bentley.Ustn.Relationship.APModelingWrapper.IsEnabled((Bentley.Ustn.Relationship.APModelingWrapper*)&wrapper) == (*(byte*)((nint)self + 256) != 0);
+        ApmWrapperDestruct(&wrapper);
+        return valid;
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool xu(LockApmTool* self, Bentley.Ustn.Element.ElemHandle* eh) {
+        return LockApmToolAnyValid(self, Bentley.Ustn.Relationship.APModelingWrapper.GetChildren(eh));
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool xv(LockApmTool* self, Bentley.Ustn.Element.ElemHandle* eh) {
+        return LockApmToolAnyValid(self, Bentley.Ustn.Relationship.APModelingWrapper.GetParents(eh));
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool LockApmToolAnyValid(LockApmTool* self, System.Collections.Generic.List<Bentley.Internal.MicroStation.Elements.Element> elements) {
+        foreach (Bentley.Internal.MicroStation.Elements.Element element in elements) {
+            Bentley.Ustn.Element.ElemHandle eh;
+            Bentley.Ustn.Element.ElemHandle.Construct(&eh, element.ElementRef, element.ModelRef.DgnModelRefPtr);
+            if (xw(self, &eh)) {
+                return true;
+            }
+        }
+        return false;
+    }
     internal static unsafe void ModifyApmToolDestruct(ModifyApmTool* self) {
         axw((Bentley.Ustn.MstnElementSetTool*)self);
+    }
+    // whether the last button of the modify tool was a reset
+    internal static bool s_modifyApmReset;
+    internal static void bej([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool isReset) {
+        s_modifyApmReset = isReset;
+    }
+    internal static unsafe object GCRootGet(int* slot) {
+        return *slot == 0 ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*slot)).Target;
+    }
+    internal static unsafe void GCRootSet(int* slot, object value) {
+        if (*slot != 0) {
+            System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*slot)).Free();
+        }
+        *slot = value == null ? 0 : System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(value)).ToInt32();
+    }
+    internal static unsafe string ahx(bv* slot) {
+        return (string)GCRootGet((int*)slot);
+    }
+    internal static unsafe object aia(bz* slot) {
+        return GCRootGet((int*)slot);
+    }
+    internal static unsafe Bentley.APModeling.Info.IPropertyData aib(bz* slot) {
+        return (Bentley.APModeling.Info.IPropertyData)GCRootGet((int*)slot);
+    }
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool apf(std.bo* vector) {
+        return vector->_Myfirst == vector->_Mylast;
     }
 }

@@ -1,17 +1,81 @@
-// Module1's imports from MicroStation: the msdefs constants and the host functions, each one call into
-// the host (the MicroStation stand-in here).
+// Module1's imports from MicroStation: the msdefs constants, the C runtime's new and delete, and the host
+// functions, each one call into the host (the MicroStation stand-in here).
+using Bentley.Ustn;
+using Bentley.Ustn.Element;
+using Bentley.Ustn.Relationship;
+
 internal partial class Module1 {
     internal static readonly unsafe double* fc_epsilonP = MsdefsConstant(0.00001);
+    internal static readonly unsafe double* fc_zeroP = MsdefsConstant(0.0);
+    internal static readonly unsafe double* fc_p0001P = MsdefsConstant(0.0001);
     private static unsafe double* MsdefsConstant(double value) {
-        double* constant = (double*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(double));
+        double* constant = (double*)@new((uint)sizeof(double));
         *constant = value;
         return constant;
     }
+    internal static unsafe void* @new(uint size) {
+        byte* memory = (byte*)System.Runtime.InteropServices.Marshal.AllocHGlobal((int)size);
+        for (uint i = 0; i < size; i++) {
+            memory[i] = 0;
+        }
+        return memory;
+    }
+    internal static unsafe void delete(void* memory) => System.Runtime.InteropServices.Marshal.FreeHGlobal((System.IntPtr)memory);
+
+    // elements
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool ElemHandle_IsValid(Bentley.Ustn.Element.ElemHandle* eh) => Bentley.Ustn.Element.ElemHandle.IsValid(eh);
-    internal static unsafe IElementRef* ElemHandle_GetElementRef(Bentley.Ustn.Element.ElemHandle* eh) => Bentley.Ustn.Element.ElemHandle.GetElementRef(eh);
-    internal static unsafe Bentley.Ustn.DgnModelRef* ElemHandle_GetModelRef(Bentley.Ustn.Element.ElemHandle* eh) => Bentley.Ustn.Element.ElemHandle.GetModelRef(eh);
+    internal static unsafe bool ElemHandle_IsValid(ElemHandle* eh) => ElemHandle.IsValid(eh);
+    internal static unsafe IElementRef* ElemHandle_GetElementRef(ElemHandle* eh) => ElemHandle.GetElementRef(eh);
+    internal static unsafe DgnModelRef* ElemHandle_GetModelRef(ElemHandle* eh) => ElemHandle.GetModelRef(eh);
     internal static unsafe long elementRef_getElemID(IElementRef* elemRef) => Ustation.Mdl.elementRef_getElemID(elemRef);
     internal static unsafe IElementRef* elementRef_getParent(IElementRef* elemRef) => Ustation.Mdl.elementRef_getParent(elemRef);
-    internal static unsafe void mdlLocate_hideElement(IElementRef* elemRef, Bentley.Ustn.DgnModelRef* modelRef, int reserved, int restore) => Ustation.Mdl.mdlLocate_hideElement(elemRef, modelRef, reserved, restore);
+    internal static unsafe void mdlLocate_hideElement(IElementRef* elemRef, DgnModelRef* modelRef, int reserved, int restore) => Ustation.Mdl.mdlLocate_hideElement(elemRef, modelRef, reserved, restore);
+    internal static unsafe bool akn(ElemHandle* eh) => ElemHandle.IsValid(eh);
+    internal static unsafe bool bcn(ElemHandle* eh) => ElemHandle.IsApm(eh);
+    internal static unsafe void DeleteEditElemHandle(EditElemHandle* eeh, uint flags) {
+        EditElemHandle.Destruct(eeh);
+        if ((flags & 1u) != 0u) {
+            delete(eeh);
+        }
+    }
+
+    // APM data
+    internal static unsafe void bce(APModelingWrapper* self, ElemHandle* eh) => APModelingWrapper.Construct(self, eh);
+    internal static unsafe void bce(APModelingWrapper* self, EditElemHandle* eeh, bool readOnly) => APModelingWrapper.Construct(self, eeh, readOnly);
+    internal static unsafe void bcf(APModelingWrapper* self) => APModelingWrapper.Destruct(self);
+    internal static unsafe int bda(APModelingWrapper* self, Locator* locator) => APModelingWrapper.GetLocator(self, locator);
+    internal static unsafe NodeParameter* biu(HistoryNode* history) => HistoryNode.GetParameters(history);
+    internal static unsafe IAPModeling* amh(HistoryNode* history) => HistoryNode.GetTool(history);
+    internal static unsafe IAPModeling* HistoryNode_GetFeature(HistoryNode* history) => HistoryNode.GetTool(history);
+    internal static unsafe HICON__* GetFeatureBitmap(IAPModeling* tool) => (HICON__*)IAPModeling.GetBitmap(tool);
+    internal static unsafe int bdu(NodeParameter* parameters) => NodeParameter.GetCount(parameters);
+    internal static unsafe bool bee(IAPModeling* tool, NodeParameter* parameters, Locator* locator, DimensionVector* dimensions) => IAPModeling.ComputeDimensions(tool, parameters, locator, dimensions);
+    internal static unsafe void ams(DimensionVector* dimensions) => DimensionVector.Destruct(dimensions);
+    internal static unsafe bool Dimensions_GetVisible(DisplayDimension* dimension) => DisplayDimension.GetVisible(dimension);
+    internal static unsafe bool Dimensions_IsReadOnly(DisplayDimension* dimension) => DisplayDimension.IsReadOnly(dimension);
+    internal static unsafe bool Dimensions_IsModified(DisplayDimension* dimension) => DisplayDimension.IsModified(dimension);
+    internal static unsafe void bdi(Locator* locator) => Locator.Destruct(locator);
+    internal static unsafe void bdk(Locator* locator, PersistentElementPath* path) => Locator.SetBaseCS(locator, path);
+    internal static unsafe void bdn(Locator* locator, transform* trans) => Locator.SetTransform(locator, trans);
+    internal static unsafe void bdn(Locator* locator, MSVariant* origin, MSVariant* angle, MSVariant* scale) => Locator.SetData(locator, origin, angle, scale);
+    internal static unsafe void Locator_QuickGetAndStoreData(Locator* locator, MSVariant* origin, MSVariant* angle, MSVariant* scale) => Locator.GetData(locator, origin, angle, scale);
+    internal static unsafe void DestroyVariableVector(VariableVector* variables) => VariableVector.Destroy(variables);
+    internal static unsafe bool HasValueChanged(VariableVector* variables) => VariableVector.HasValueChanged(variables);
+
+    // variants
+    internal static unsafe MSVariant.VARTYPE aze(MSVariant* var) => MSVariant.GetType(var);
+    internal static unsafe bool azq(MSVariant* var) => var->IsExpression();
+    internal static unsafe char* azr(MSVariant* var) => var->GetExpression();
+    internal static unsafe int azh(MSVariant* var) => var->GetInt();
+    internal static unsafe double azi(MSVariant* var) => var->GetDouble();
+    internal static unsafe void azn(MSVariant* var, bool value) => var->SetBoolean(value);
+
+    // tools
+    internal static unsafe void alq(MstnTool* tool) => MstnTool.Cleanup(tool);
+    internal static unsafe void alr(MstnTool* tool) => MstnTool.Install(tool);
+    internal static unsafe bool alt(MstnElementSetTool* tool, MstnButtonEvent* ev, bool isDynamics) => MstnElementSetTool.OnDataButton(tool, ev, isDynamics);
+    internal static unsafe bool axu(MstnElementSetTool* tool, MstnButtonEvent* ev) => MstnElementSetTool.OnResetButton(tool, ev);
+    internal static unsafe bool axk(MstnElementSetTool* tool) => MstnElementSetTool.OnPostInstall(tool);
+    internal static unsafe void axw(MstnElementSetTool* tool) => MstnElementSetTool.Destruct(tool);
+    internal static void mdlOutput_error(string message) => Ustation.Mdl.mdlOutput_error(message);
 }

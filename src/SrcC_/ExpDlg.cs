@@ -92,7 +92,7 @@ internal partial class ExpDlg : Adapter
             this.InitializeVariables();
 
             this.m_isVectorEditor = true;
-            this.m_var = NativeMethods.CreateMSVariant();
+            this.m_var = MSVariant.Create();
             IPropertyData propData = PropertyUtil.GetPropertyData(propValue);
             this.m_propData = propData;
             this.m_propValue = propValue;
@@ -130,7 +130,7 @@ internal partial class ExpDlg : Adapter
 			this.InitializeVariables();
 
             this.m_isVectorEditor = true;
-            this.m_var = NativeMethods.CreateMSVariant();
+            this.m_var = MSVariant.Create();
             this.m_propData = null;
             this.m_propValue = null;
             this.m_converter = null;
@@ -164,7 +164,7 @@ internal partial class ExpDlg : Adapter
         MSVariant* var = this.m_var;
         if (null != var)
         {
-            NativeMethods.DestroyMSVariant(var, (UInt32)1);
+            MSVariant.Free(var);
             this.m_var = null;
         }
 
@@ -183,7 +183,7 @@ internal partial class ExpDlg : Adapter
         MSVariant* var = this.m_var;
         if (null != var)
         {
-            NativeMethods.DestroyMSVariant(var, 1);
+            MSVariant.Free(var);
             this.m_var = null;
         }
 
@@ -509,6 +509,62 @@ internal partial class ExpDlg : Adapter
         this.CancelButton = this.m_buttonCancel;
         this.ResumeLayout(false);
         this.PerformLayout();
+    }
+
+    // the variables an expression of the property can use: the element's local ones, then the global ones
+    private unsafe bool GetVariables (ref List<MSVariantWrapper> values, ref List<string> names)
+    {
+        values = new List<MSVariantWrapper>();
+        names = new List<string>();
+        ApmElemNode node = null;
+        if (this.m_propData is DataItemNode)
+            node = ((DataItemNode)this.m_propData).ElementNode;
+        else if (this.m_propData is LocatorComponent)
+            node = ((LocatorComponent)this.m_propData).ElementNode;
+        if (null != node)
+            AddVariables (node.Variables, values, names);
+
+        VariableVector globals = new VariableVector();
+        VariableVector.LoadGlobals (&globals);
+        AddVariables (&globals, values, names);
+        VariableVector.Destroy (&globals);
+        return true;
+    }
+
+    private static unsafe void AddVariables (VariableVector* variables, List<MSVariantWrapper> values, List<string> names)
+    {
+        MSVariant* var = MSVariant.Create();
+        for (int index = 0; index < VariableVector.GetCount (variables); index++)
+        {
+            VariableVector.GetValue (variables, index, var);
+            values.Add (new MSVariantWrapper (var));
+            names.Add (VariableVector.GetName (variables, index));
+        }
+        MSVariant.Free (var);
+    }
+
+    // a value of the converter's type, or an expression that evaluates with the element's variables
+    private unsafe bool VerifyTextBox (TextBox tb)
+    {
+        string text = tb.Text.Trim();
+        bool component = tb == this.m_tbX || tb == this.m_tbY || tb == this.m_tbZ;
+        MSVariant.VARTYPE type = component ? MSVariant.VARTYPE.Double : this.m_converterType;
+        bool valid = StringFormatter.IsDoubleString (text, type, Bentley.Internal.MicroStation.ModelReference.Active);
+        if (!valid && String.Empty != text)
+        {
+            MSVariant* var = MSVariant.Create();
+            var->SetType (type);
+            var->SetExpression (text);
+            ElementEx element = (null == this.m_propData) ? null : this.m_propData.Element;
+            valid = 0 == MSVariant.Evaluate (var, null == element ? null : element.Element);
+            MSVariant.Free (var);
+        }
+        if (!valid)
+        {
+            this.m_toolTipErr.Show (APModelingInfoApp.Instance.GetLocalizedString("TXT_InvalidString"), tb, tb.Width + 5, 0, 5000);
+            this.HiliteErrorTextBox (tb);
+        }
+        return valid;
     }
 
     private void InitializeVariables()
@@ -985,13 +1041,13 @@ internal partial class ExpDlg : Adapter
             {
                 if (null != var)
                 {
-					NativeMethods.DestroyMSVariant(var, 1);
+					MSVariant.Free(var);
                 }
 
-                MSVariant * mv = NativeMethods.CreateMSVariant();
+                MSVariant * mv = MSVariant.Create();
                 {
                     this.m_var = mv;
-                    NativeMethods.CopyMSVariant (mv, value);
+                    MSVariant.Copy (mv, value);
                 }
             }
 

@@ -542,6 +542,17 @@ namespace Bentley.APModeling.Info
             return (null != lightProp ? lightProp.PropertyData as IPropertyData : null);
 		}
 
+        // the model of the element behind the property, else the active model when asked
+        public static Bentley.Internal.MicroStation.ModelReference GetModelRefFrom(IECPropertyValue propValue, bool useActive)
+        {
+            IPropertyData propData = GetPropertyData(propValue);
+            if (null != propData && null != propData.Element && propData.Element.IsValid)
+            {
+                return propData.Element.ModelRef;
+            }
+            return useActive ? Bentley.Internal.MicroStation.ModelReference.Active : null;
+        }
+
 		// 创建属性
         public static LightweightProperty CreateProperty(
             string propName,

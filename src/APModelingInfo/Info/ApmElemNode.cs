@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using Bentley.Ustn.Element;
+using Bentley.Ustn.Relationship;
 
 namespace Bentley.APModeling.Info
 {
@@ -16,7 +18,7 @@ namespace Bentley.APModeling.Info
         {
             if (m_pLocator != null)
             {
-                Module1.FreeLocatorMembers(m_pLocator, 1u);
+                Module1.LocatorExDeletingDestructor(m_pLocator, 1u);
                 m_pLocator = null;
             }
             if (m_pVariable != null)
@@ -31,6 +33,154 @@ namespace Bentley.APModeling.Info
         private void ReleaseNativeData()
         {
             this.FreeNativeData();
+        }
+
+        public unsafe ApmElemNode(ElementEx element)
+               : base(element)
+        {
+            ElemHandle eh;
+            if (element.GetElemHandle(&eh))
+            {
+                ApmWrapper wrapper;
+                Module1.ApmWrapperConstruct(&wrapper, &eh);
+                m_isEnabled = APModelingWrapper.IsEnabled((APModelingWrapper*)&wrapper);
+                Module1.ApmWrapperDestruct(&wrapper);
+            }
+        }
+
+        // the locator of the element, read once
+        public unsafe LocatorEx* Locator
+        {
+            get
+            {
+                if (m_pLocator == null)
+                {
+                    m_pLocator = (LocatorEx*)Module1.@new((uint)sizeof(LocatorEx));
+                    ElemHandle eh;
+                    if (Element.GetElemHandle(&eh))
+                    {
+                        ApmWrapper wrapper;
+                        Module1.ApmWrapperConstruct(&wrapper, &eh);
+                        Module1.LocatorExLoad(m_pLocator, &wrapper);
+                        Module1.ApmWrapperDestruct(&wrapper);
+                    }
+                }
+                return m_pLocator;
+            }
+        }
+
+        // the local variables of the element, read once
+        public unsafe VariableVector* Variables
+        {
+            get
+            {
+                if (m_pVariable == null)
+                {
+                    m_pVariable = (VariableVector*)Module1.@new((uint)sizeof(VariableVector));
+                    ElemHandle eh;
+                    if (Element.GetElemHandle(&eh))
+                    {
+                        ApmWrapper wrapper;
+                        Module1.ApmWrapperConstruct(&wrapper, &eh);
+                        APModelingWrapper.GetVariables((APModelingWrapper*)&wrapper, m_pVariable);
+                        Module1.ApmWrapperDestruct(&wrapper);
+                    }
+                }
+                return m_pVariable;
+            }
+        }
+
+        // a feature node for each feature of the history
+        public override unsafe void FillChildren()
+        {
+            if (Children.Count > 0)
+            {
+                return;
+            }
+            ElemHandle eh;
+            if (!Element.GetElemHandle(&eh))
+            {
+                return;
+            }
+            ApmWrapper wrapper;
+            Module1.ApmWrapperConstruct(&wrapper, &eh);
+            int count = APModelingWrapper.GetHistoryCount((APModelingWrapper*)&wrapper);
+            Module1.ApmWrapperDestruct(&wrapper);
+            ApmElemNodeTag tag = this as ApmElemNodeTag;
+            for (int i = 0; i < count; i++)
+            {
+                Children.Add(tag != null ? new FeatureNodeTag(tag, i) : new FeatureNode(this, i));
+            }
+        }
+
+        // the changed locator, variables and features go to the element
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override unsafe bool SynchrToElement()
+        {
+            bool done = true;
+            if (*((byte*)Locator + 4) != 0 || Module1.HasValueChanged(Variables))
+            {
+                done = 0 == EditElement((APModelingWrapper* wrapper) =>
+                {
+                    int status = APModelingWrapper.SetLocator(wrapper, (Bentley.Ustn.Relationship.Locator*)Locator);
+                    return 0 == status ? APModelingWrapper.SetVariables(wrapper, Variables) : status;
+                });
+                if (done)
+                {
+                    *((byte*)Locator + 4) = 0;
+                }
+            }
+            foreach (IDataNode child in Children)
+            {
+                if (child.IsModified)
+                {
+                    done = child.SynchrToElement() && done;
+                }
+            }
+            return done;
+        }
+
+        // the element locked (disabled) or unlocked, written; a BentleyStatus
+        public unsafe int EnableElement([MarshalAs(UnmanagedType.U1)] bool enable)
+        {
+            return EditElement((APModelingWrapper* wrapper) => APModelingWrapper.SetEnabled(wrapper, enable));
+        }
+
+        // the whole history removed from the element; a BentleyStatus
+        public unsafe int RemoveHistory()
+        {
+            return EditElement((APModelingWrapper* wrapper) =>
+            {
+                while (APModelingWrapper.GetHistoryCount(wrapper) > 0)
+                {
+                    APModelingWrapper.RemoveHistory(wrapper, 0);
+                }
+                return 0;
+            });
+        }
+
+        internal unsafe delegate int WrapperEdit(APModelingWrapper* wrapper);
+
+        // one change of the element's APM data, written back; a BentleyStatus
+        internal unsafe int EditElement(WrapperEdit edit)
+        {
+            ElemHandle eh;
+            if (!Element.GetElemHandle(&eh))
+            {
+                return (int)BentleyStatus.ERROR;
+            }
+            EditElemHandle eeh;
+            EditElemHandle.Construct(&eeh, &eh);
+            ApmWrapper wrapper;
+            Module1.ApmWrapperConstruct(&wrapper, &eeh, false);
+            int status = edit((APModelingWrapper*)&wrapper);
+            Module1.ApmWrapperDestruct(&wrapper);
+            if (status == 0)
+            {
+                status = EditElemHandle.ReplaceInModel(&eeh);
+            }
+            EditElemHandle.Destruct(&eeh);
+            return status == 0 ? (int)BentleyStatus.SUCCESS : (int)BentleyStatus.ERROR;
         }
 
         public bool IsEnabled

@@ -118,6 +118,15 @@ namespace Bentley.APModeling.Info
             }
         }
 
+        public virtual bool Has3DData
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return ModelRef != null && ModelRef.Is3D;
+            }
+        }
+
         public virtual object Tag
         {
             get

@@ -19,6 +19,104 @@ namespace Bentley.APModeling.Info
 
         private MonikerType m_monikerType;
 
+        public unsafe DataItemNode(FeatureNode parent, int dimensionId)
+        {
+            Parent = parent;
+            m_dimensionId = dimensionId;
+            indexOf3d = -1;
+            DisplayDimension* dimension = Dimension;
+            if (dimension != null)
+            {
+                Name = DisplayDimension.GetName(dimension);
+                m_currentId = DisplayDimension.GetParameterIndex(dimension);
+                m_monikerType = (MonikerType)DisplayDimension.GetMonikerKind(dimension);
+            }
+        }
+
+        // the dimension of the feature that shows this item
+        public unsafe DisplayDimension* Dimension
+        {
+            get
+            {
+                if (FeatureNode == null || FeatureNode.Dimensions == null)
+                {
+                    return null;
+                }
+                DimensionVector* dimensions = (DimensionVector*)FeatureNode.Dimensions;
+                return m_dimensionId < DimensionVector.GetCount(dimensions) ? DimensionVector.GetAt(dimensions, m_dimensionId) : null;
+            }
+        }
+
+        public IDataOption DataOption
+        {
+            get
+            {
+                return m_dataOption;
+            }
+        }
+
+        public bool HasReplicator
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return MonikerType.Replicator == m_monikerType;
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool GetVariant(MSVariant* var)
+        {
+            DisplayDimension* dimension = Dimension;
+            if (dimension == null)
+            {
+                return false;
+            }
+            MSVariant.Copy(var, DisplayDimension.GetValue(dimension));
+            return true;
+        }
+
+        // the value of the item changed in its dimension, which SynchrToElement writes
+        public unsafe void SetVariant(MSVariant* var)
+        {
+            DisplayDimension* dimension = Dimension;
+            if (dimension != null)
+            {
+                MSVariant.Copy(DisplayDimension.GetValue(dimension), var);
+                DisplayDimension.SetModified(dimension, true);
+            }
+        }
+
+        public unsafe bool IsExpression
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return Dimension != null && DisplayDimension.GetValue(Dimension)->IsExpression();
+            }
+        }
+
+        public unsafe string Expression
+        {
+            get
+            {
+                return IsExpression ? new string(DisplayDimension.GetValue(Dimension)->GetExpression()) : string.Empty;
+            }
+        }
+
+        // the text of the value
+        public unsafe string ValueString
+        {
+            get
+            {
+                MSVariantEx variant;
+                Module1.MSVariantExConstruct(&variant, this);
+                string text = Module1.we(&variant);
+                Module1.MSVariantExDestruct(&variant);
+                return text;
+            }
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool GetHistoryNode(HistoryNode* history)
         {

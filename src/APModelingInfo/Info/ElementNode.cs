@@ -1,4 +1,4 @@
-using Bentley.ECObjects.UI.ECPropertyPane;
+using static Bentley.ECObjects.UI.ECPropertyPane;
 using Bentley.Internal.MicroStation.Elements;
 using Bentley.Properties;
 using Bentley.Ustn.Element;
@@ -16,6 +16,25 @@ namespace Bentley.APModeling.Info
 
         protected bool m_isEditable;
 
+        public ElementNode(ElementEx element)
+        {
+            m_element = element;
+            if (element != null && element.IsValid)
+            {
+                Name = element.Element.Name;
+            }
+        }
+
+        // the node of an APM element, or null
+        public static ElementNode CreateNode(ElementEx element)
+        {
+            if (element == null || !element.IsApm)
+            {
+                return null;
+            }
+            return new ApmElemNode(element);
+        }
+
         private void AddOtherProperties(Bentley.ECObjects.Instance.ECInstanceList instances)
         {
             checked
@@ -30,7 +49,7 @@ namespace Bentley.APModeling.Info
                         while (enumerator.MoveNext())
                         {
                             Bentley.ECObjects.Instance.IECInstance current = enumerator.Current;
-                            if (current != null || current.Enabler != null)
+                            if (current != null && current.Enabler != null)
                             {
                                 if (current.Enabler as ApmElementEnabler == null && (current.Enabler as NavPropertyEnabler == null))
                                 {

@@ -21,9 +21,10 @@ namespace Bentley.APModeling.Info
 			s_instance = this;
 		}
 
-		protected override int Run(string[] commandLine)
+		protected override unsafe int Run(string[] commandLine)
 		{
 			NewDesignFileEvent += new NewDesignFileEventHandler(OnNewDesignFile);
+			m_pToolEvent = Module1.ToolEventManagerConstruct((ToolEventManager*)Module1.@new((uint)sizeof(ToolEventManager)));
 			// the design file is already open
 			InitEnvironment();
 			return 0;
@@ -157,9 +158,15 @@ namespace Bentley.APModeling.Info
 		#endregion implement event
 
         #region Dispose
-		private void ReleaseManagedResources()
+		private unsafe void ReleaseManagedResources()
 		{
 			NewDesignFileEvent -= new NewDesignFileEventHandler(OnNewDesignFile);
+			if (null != m_pToolEvent)
+			{
+				Module1.ToolEventManagerDestruct(m_pToolEvent);
+				Module1.delete(m_pToolEvent);
+				m_pToolEvent = null;
+			}
 			if (null != m_resManager)
 			{
 				m_resManager.ReleaseAllResources();

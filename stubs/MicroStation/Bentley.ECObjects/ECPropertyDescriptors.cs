@@ -18,7 +18,7 @@ namespace Bentley.ECObjects.UI
 
         public ECMultiInstancePropertyAdapter(IEnumerable<IECInstance> instances)
         {
-            m_rows = ECEnumerablePropertyDescriptor.CreateRows(instances.Where(i => null != i).SelectMany(i => i), false);
+            m_rows = ECEnumerablePropertyDescriptor.CreateRows(instances.Where(i => null != i).SelectMany(i => i), false, null);
         }
 
         // the EC property value a row shows, or null
@@ -49,17 +49,18 @@ namespace Bentley.ECObjects.UI
         TypeConverter m_converter;
         object m_editor;
 
-        internal ECEnumerablePropertyDescriptor(IECPropertyValue propertyValue, bool parentReadOnly)
-            : base(propertyValue.Property.Name, null)
+        // the name is the row's path (class, struct rows, member), as the grid keeps its rows by name
+        internal ECEnumerablePropertyDescriptor(IECPropertyValue propertyValue, bool parentReadOnly, string path)
+            : base(path + propertyValue.Property.Name, null)
         {
             PropertyValue = propertyValue;
             m_parentReadOnly = parentReadOnly;
         }
 
         // rows of the values, higher priority first, equal ones in their order
-        internal static PropertyDescriptorCollection CreateRows(IEnumerable<IECPropertyValue> values, bool readOnly)
+        internal static PropertyDescriptorCollection CreateRows(IEnumerable<IECPropertyValue> values, bool readOnly, string path)
         {
-            return new PropertyDescriptorCollection(values.Select(v => new ECEnumerablePropertyDescriptor(v, readOnly))
+            return new PropertyDescriptorCollection(values.Select(v => new ECEnumerablePropertyDescriptor(v, readOnly, path ?? v.Instance.ClassDefinition.Name + "."))
                 .OrderByDescending(r => r.Priority).ToArray(), true);
         }
 

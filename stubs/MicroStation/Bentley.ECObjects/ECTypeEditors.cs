@@ -100,7 +100,7 @@ namespace Bentley.ECObjects.UI
         {
             ECEnumerablePropertyDescriptor row = Row(context);
             IECStructValue structValue = null == row ? null : row.PropertyValue as IECStructValue;
-            return null == structValue ? null : ECEnumerablePropertyDescriptor.CreateRows(structValue, row.IsReadOnly);
+            return null == structValue ? null : ECEnumerablePropertyDescriptor.CreateRows(structValue, row.IsReadOnly, row.Name + ".");
         }
     }
 

@@ -48,11 +48,38 @@ namespace Bentley.MicroStation
             public When WhenCode { get; private set; }
         }
 
+        public sealed class ModelChangedEventArgs : EventArgs
+        {
+            public enum ChangeType
+            {
+                Active,
+            }
+
+            internal ModelChangedEventArgs(ChangeType change) { Change = change; }
+            public ChangeType Change { get; private set; }
+        }
+
+        public sealed class SelectionChangedEventArgs : EventArgs
+        {
+        }
+
+        public sealed class ElementChangedEventArgs : EventArgs
+        {
+            internal ElementChangedEventArgs(long id) { ElementId = id; }
+            public long ElementId { get; private set; }
+        }
+
         public delegate void NewDesignFileEventHandler(AddIn sender, NewDesignFileEventArgs eventArgs);
+        public delegate void ModelChangedEventHandler(AddIn sender, ModelChangedEventArgs eventArgs);
+        public delegate void SelectionChangedEventHandler(AddIn sender, SelectionChangedEventArgs eventArgs);
+        public delegate void ElementChangedEventHandler(AddIn sender, ElementChangedEventArgs eventArgs);
         public delegate void UnloadingEventHandler(AddIn sender, UnloadingEventArgs eventArgs);
         public delegate void UnloadAnyAppEventHandler(AddIn sender, UnloadAnyAppEventArgs eventArgs);
 
         public event NewDesignFileEventHandler NewDesignFileEvent;
+        public event ModelChangedEventHandler ModelChangedEvent;
+        public event SelectionChangedEventHandler SelectionChangedEvent;
+        public event ElementChangedEventHandler ElementChangedEvent;
         public event UnloadingEventHandler UnloadingEvent;
         public event UnloadAnyAppEventHandler UnloadAnyAppEvent;
 
@@ -83,6 +110,9 @@ namespace Bentley.MicroStation
         internal int InvokeRun(string[] commandLine) { return Run(commandLine); }
         internal void InvokeOnUnloaded() { OnUnloaded(new UnloadedEventArgs()); }
         internal void RaiseNewDesignFile(string name, NewDesignFileEventArgs.When when) { NewDesignFileEvent?.Invoke(this, new NewDesignFileEventArgs(name, when)); }
+        internal void RaiseModelChanged() { ModelChangedEvent?.Invoke(this, new ModelChangedEventArgs(ModelChangedEventArgs.ChangeType.Active)); }
+        internal void RaiseSelectionChanged() { SelectionChangedEvent?.Invoke(this, new SelectionChangedEventArgs()); }
+        internal void RaiseElementChanged(long id) { ElementChangedEvent?.Invoke(this, new ElementChangedEventArgs(id)); }
         internal void RaiseUnloading() { UnloadingEvent?.Invoke(this, new UnloadingEventArgs()); }
         internal void RaiseUnloadAnyApp(string name, UnloadKind kind) { UnloadAnyAppEvent?.Invoke(this, new UnloadAnyAppEventArgs(name, kind)); }
     }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace Ustation
@@ -11,6 +12,7 @@ namespace Ustation
     public class DgnFile
     {
         [XmlAttribute] public bool ApmEnabled = true;
+        [XmlAttribute] public int LocatorOption;
         [XmlElement("Model")] public List<DgnModel> Models = new List<DgnModel>();
         [XmlElement("GlobalVariable")] public List<DgnVariable> GlobalVariables = new List<DgnVariable>();
         [XmlElement("Tool")] public List<DgnTool> Tools = new List<DgnTool>();
@@ -66,13 +68,23 @@ namespace Ustation
 
         public DgnElement FindElement(long id)
         {
-            foreach (DgnElement element in Elements)
-            {
-                DgnElement found = element.Find(id);
-                if (null != found)
-                    return found;
-            }
+            foreach (DgnElement element in AllElements())
+                if (element.Id == id)
+                    return element;
             return null;
+        }
+
+        // the elements and the elements of their cells, in file order
+        public IEnumerable<DgnElement> AllElements()
+        {
+            Stack<DgnElement> pending = new Stack<DgnElement>(Enumerable.Reverse(Elements));
+            while (pending.Count > 0)
+            {
+                DgnElement element = pending.Pop();
+                yield return element;
+                foreach (DgnElement child in Enumerable.Reverse(element.Children))
+                    pending.Push(child);
+            }
         }
     }
 
@@ -90,6 +102,7 @@ namespace Ustation
         [XmlAttribute] public int Type;
         [XmlAttribute] public string Name;
         [XmlAttribute] public bool Visible = true;
+        [XmlAttribute] public bool Locked;
         [XmlAttribute] public string Points;
         [XmlAttribute] public double PrimaryAxis;
         [XmlAttribute] public double SecondaryAxis;
@@ -100,7 +113,7 @@ namespace Ustation
         [XmlIgnore] public DgnElement Parent;
         [XmlIgnore] public bool LocateHidden;
 
-        internal void Attach(DgnModel model, DgnElement parent)
+        public void Attach(DgnModel model, DgnElement parent)
         {
             Model = model;
             Parent = parent;
@@ -108,18 +121,6 @@ namespace Ustation
                 child.Attach(model, this);
         }
 
-        public DgnElement Find(long id)
-        {
-            if (Id == id)
-                return this;
-            foreach (DgnElement child in Children)
-            {
-                DgnElement found = child.Find(id);
-                if (null != found)
-                    return found;
-            }
-            return null;
-        }
     }
 
     // the APM data of an element: enabled state, locator, local variables and history features
@@ -158,6 +159,7 @@ namespace Ustation
         [XmlAttribute] public string Tool;
         [XmlAttribute] public string Name;
         [XmlAttribute] public int Version = 1;
+        [XmlIgnore] public int Owner;
         [XmlElement("Parameter")] public List<DgnParameter> Parameters = new List<DgnParameter>();
     }
 
@@ -191,6 +193,7 @@ namespace Ustation
         [XmlAttribute] public string Name;
         [XmlAttribute] public uint Version = 1;
         [XmlAttribute] public bool Loaded = true;
+        [XmlAttribute] public bool Primitive;
         [XmlElement("Item")] public List<DgnToolItem> Items = new List<DgnToolItem>();
     }
 

@@ -32,6 +32,18 @@ namespace Ustation
             return (T*)Of(value);
         }
 
+        // the object may go; its handle is not given out again
+        public static void Release(int handle)
+        {
+            lock (s_objects)
+            {
+                if (handle <= 0 || handle >= s_objects.Count || null == s_objects[handle])
+                    return;
+                s_handles.Remove(s_objects[handle]);
+                s_objects[handle] = null;
+            }
+        }
+
         public static T Get<T>(int handle) where T : class
         {
             lock (s_objects)

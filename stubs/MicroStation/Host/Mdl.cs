@@ -17,6 +17,12 @@ namespace Ustation
             return null == element ? null : Handles.Pointer<IElementRef>(element.Parent);
         }
 
+        // the message center
+        public static void mdlOutput_error(string message)
+        {
+            Session.Current.Message("Error: " + message);
+        }
+
         // hides the element from locate (restore == 0), or gives it back to locate
         public static void mdlLocate_hideElement(IElementRef* elemRef, DgnModelRef* modelRef, int reserved, int restore)
         {

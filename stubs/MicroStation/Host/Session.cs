@@ -42,6 +42,10 @@ namespace Ustation
             m_commands["save"] = args => { File.Save(args.Length > 0 ? args : File.FileName); Message("Saved " + (args.Length > 0 ? args : File.FileName)); };
             m_commands["print"] = PrintKeyin;
             m_commands["exit"] = args => Exit();
+            m_commands["select"] = SelectKeyin;
+            m_commands["model"] = ModelKeyin;
+            m_commands["point"] = PointKeyin;
+            m_commands["reset"] = args => ResetKeyin();
             if (!string.IsNullOrEmpty(designFile))
                 Open(designFile);
         }
@@ -133,9 +137,13 @@ namespace Ustation
             {
                 case "load":
                 case "silentload":
+                    if (LoadApmTool(words[1], true))
+                        break;
                     LoadAddIn(words[1], words.Skip(2).ToArray(), words[0].Equals("silentload", StringComparison.OrdinalIgnoreCase));
                     break;
                 case "unload":
+                    if (LoadApmTool(words[1], false))
+                        break;
                     LoadedAddIn addIn = FindAddIn(words[1]);
                     if (null == addIn)
                         Message(words[1] + " is not loaded");
@@ -146,6 +154,151 @@ namespace Ustation
                     Message("mdl load|silentload|unload NAME");
                     break;
             }
+        }
+
+        // an APM tool registered with the design file loads and unloads as an MDL application does
+        bool LoadApmTool(string name, bool load)
+        {
+            DgnTool tool = File.Tools.Find(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (null == tool)
+                return false;
+            tool.Loaded = load;
+            Message((load ? "Loaded APM tool " : "Unloaded APM tool ") + tool.Name);
+            Bentley.Ustn.Relationship.IAPModeling.RaiseToolEvent(tool, load);
+            return true;
+        }
+
+        void SelectKeyin(string args)
+        {
+            SelectionSet.Clear();
+            foreach (string word in args.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            {
+                long id;
+                if (long.TryParse(word, out id) && null != File.FindElement(id))
+                    SelectionSet.Add(id);
+                else
+                    Message("No element " + word);
+            }
+            Message(SelectionSet.Count + " element(s) selected");
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                addIn.AddIn.RaiseSelectionChanged();
+        }
+
+        void ModelKeyin(string args)
+        {
+            string[] words = args.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+            DgnModel model = words.Length == 2 && words[0].Equals("active", StringComparison.OrdinalIgnoreCase)
+                ? File.Models.Find(m => string.Equals(m.Name, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : null;
+            if (null == model)
+            {
+                Message("model active NAME: no such model");
+                return;
+            }
+            File.Models.ForEach(m => m.Active = ReferenceEquals(m, model));
+            Message("Active model " + model.Name);
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                addIn.AddIn.RaiseModelChanged();
+        }
+
+        public void RaiseElementChanged(DgnElement element)
+        {
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                addIn.AddIn.RaiseElementChanged(element.Id);
+        }
+
+        // the active tool, and the data and reset buttons that drive it
+        unsafe Bentley.Ustn.MstnTool* m_activeTool;
+        public readonly List<long> SelectionSet = new List<long>();
+
+        public unsafe bool HasActiveTool { get { return null != m_activeTool; } }
+
+        public unsafe void InstallTool(Bentley.Ustn.MstnTool* tool)
+        {
+            Bentley.Ustn.MstnTool* previous = m_activeTool;
+            m_activeTool = tool;
+            if (null != previous && previous != tool)
+                CleanupTool(previous);
+            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
+            if (null != callbacks && null != callbacks.OnPostInstall)
+                callbacks.OnPostInstall();
+        }
+
+        public unsafe void StartDefaultCommand()
+        {
+            Bentley.Ustn.MstnTool* previous = m_activeTool;
+            m_activeTool = null;
+            if (null != previous)
+                CleanupTool(previous);
+        }
+
+        unsafe void CleanupTool(Bentley.Ustn.MstnTool* tool)
+        {
+            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
+            if (null != callbacks && null != callbacks.OnCleanup)
+                callbacks.OnCleanup();
+            else
+                Bentley.Ustn.MstnTool.Cleanup(tool);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)tool);
+        }
+
+        unsafe void PointKeyin(string args)
+        {
+            double[] numbers = args.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(w => double.Parse(w, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            DgnElement element = numbers.Length > 0 ? File.FindElement((long)numbers[0]) : null;
+            if (null == m_activeTool)
+            {
+                Message("No active tool");
+                return;
+            }
+            Bentley.Ustn.MstnButtonEvent ev = new Bentley.Ustn.MstnButtonEvent();
+            ev.m_element = Handles.Pointer<IElementRef>(element);
+            ev.m_point = new Bentley.Geometry.DPoint3d(numbers.Length > 1 ? numbers[1] : 0, numbers.Length > 2 ? numbers[2] : 0, numbers.Length > 3 ? numbers[3] : 0);
+            Bentley.Ustn.ToolCallbacks callbacks = m_activeTool->Callbacks;
+            if (null != callbacks && null != callbacks.OnDataButton)
+                callbacks.OnDataButton(&ev, false);
+            else
+                ModifyElement(m_activeTool, &ev);
+        }
+
+        unsafe void ResetKeyin()
+        {
+            Bentley.Ustn.ToolCallbacks callbacks = null == m_activeTool ? null : m_activeTool->Callbacks;
+            Bentley.Ustn.MstnButtonEvent ev = new Bentley.Ustn.MstnButtonEvent();
+            if (null != callbacks && null != callbacks.OnResetButton)
+                callbacks.OnResetButton(&ev);
+            else
+                StartDefaultCommand();
+        }
+
+        // the element under the button, if the tool takes it, is changed on a copy and written back; then the tool restarts
+        public unsafe bool ModifyElement(Bentley.Ustn.MstnTool* tool, Bentley.Ustn.MstnButtonEvent* ev)
+        {
+            DgnElement element = Handles.Get<DgnElement>(ev->m_element);
+            if (null == element || element.LocateHidden)
+            {
+                Message("No element found");
+                return false;
+            }
+            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
+            Bentley.Ustn.Element.ElemHandle eh;
+            Bentley.Ustn.Element.ElemHandle.Construct(&eh, ev->m_element, Handles.Pointer<Bentley.Ustn.DgnModelRef>(element.Model));
+            sbyte* reason = stackalloc sbyte[256];
+            reason[0] = 0;
+            if (null != callbacks.IsElementValid && !callbacks.IsElementValid(&eh, reason))
+            {
+                Message("Element " + element.Id + " not accepted " + new string(reason));
+                return false;
+            }
+            Bentley.Ustn.Element.EditElemHandle eeh;
+            Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, &eh);
+            int status = null == callbacks.OnElementModify ? 1 : callbacks.OnElementModify(&eeh);
+            if (0 == status)
+                Bentley.Ustn.Element.EditElemHandle.ReplaceInModel(&eeh);
+            Bentley.Ustn.Element.EditElemHandle.Destruct(&eeh);
+            Message("Element " + element.Id + (0 == status ? " modified" : " not modified"));
+            if (null != callbacks.OnRestartTool)
+                callbacks.OnRestartTool();
+            return 0 == status;
         }
 
         void PrintKeyin(string args)
@@ -246,6 +399,7 @@ namespace Ustation
             if (HasExited)
                 return;
             HasExited = true;
+            StartDefaultCommand();
             foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
             {
                 try { UnloadAddIn(addIn, UnloadKind.UnloadedByExit); }

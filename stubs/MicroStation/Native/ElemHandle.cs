@@ -1,5 +1,6 @@
-// Stand-in for MicroStation's native element access: ElemHandle (Bentley.Ustn.Element) and the opaque
-// IElementRef, DgnModelRef and msElementUnion. Element and model refs are small host handles here.
+// Stand-in for MicroStation's native element access: ElemHandle and EditElemHandle (Bentley.Ustn.Element)
+// and the opaque IElementRef, DgnModelRef and msElementUnion. Element and model refs are small host handles
+// here. An EditElemHandle edits a copy of the element, which ReplaceInModel writes back.
 using System.Runtime.InteropServices;
 using Ustation;
 
@@ -29,9 +30,17 @@ namespace Bentley.Ustn.Element
         internal IElementRef* m_elementRef;
         internal DgnModelRef* m_modelRef;
 
+        internal DgnElement Element { get { return Handles.Get<DgnElement>(m_elementRef); } }
+
+        public static void Construct(ElemHandle* eh, IElementRef* elementRef, DgnModelRef* modelRef)
+        {
+            eh->m_elementRef = elementRef;
+            eh->m_modelRef = modelRef;
+        }
+
         public static bool IsValid(ElemHandle* eh)
         {
-            return null != eh && null != Handles.Get<DgnElement>(eh->m_elementRef);
+            return null != eh && null != eh->Element;
         }
 
         public static IElementRef* GetElementRef(ElemHandle* eh)
@@ -42,6 +51,63 @@ namespace Bentley.Ustn.Element
         public static DgnModelRef* GetModelRef(ElemHandle* eh)
         {
             return null == eh ? null : eh->m_modelRef;
+        }
+
+        public static int GetElementType(ElemHandle* eh)
+        {
+            return null == eh->Element ? 0 : eh->Element.Type;
+        }
+
+        public static bool IsApm(ElemHandle* eh)
+        {
+            return null != eh->Element && null != eh->Element.Apm;
+        }
+    }
+
+    // the reference a base CS keeps: "ACS:name" or "APM:id"
+    public struct PersistentElementPath
+    {
+        public static unsafe string GetText(PersistentElementPath* path)
+        {
+            return Handles.Get<string>(path) ?? string.Empty;
+        }
+
+        public static unsafe PersistentElementPath* Create(string text)
+        {
+            return (PersistentElementPath*)Handles.Of(text);
+        }
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct EditElemHandle
+    {
+        internal ElemHandle m_base;
+        internal int m_copy;
+
+        public static void Construct(EditElemHandle* eeh, ElemHandle* eh)
+        {
+            eeh->m_base = *eh;
+            eeh->m_copy = Handles.Of(Copies.Clone(eh->Element));
+        }
+
+        public static void Destruct(EditElemHandle* eeh)
+        {
+            Handles.Release(eeh->m_copy);
+            eeh->m_copy = 0;
+        }
+
+        // writes the edited copy back to the element; 0 = success
+        public static int ReplaceInModel(EditElemHandle* eeh)
+        {
+            DgnElement element = eeh->m_base.Element, copy = Handles.Get<DgnElement>(eeh->m_copy);
+            if (null == element || null == copy)
+                return 1;
+            element.Apm = copy.Apm;
+            element.Visible = copy.Visible;
+            Handles.Release(eeh->m_copy);
+            eeh->m_copy = Handles.Of(Copies.Clone(element));
+            Session.Current.RaiseElementChanged(element);
+            return 0;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 
 using Bentley.ECObjects.Schema;
 using Bentley.ECObjects.Instance;
@@ -14,6 +13,8 @@ using Bentley.MicroStation.ECPropertyPane;
 using Bentley.Internal.MicroStation.Elements;
 using Bentley.Internal.MicroStation.Collections;
 using Bentley.Ustn.APM;
+using Bentley.Ustn.Element;
+using Bentley.Ustn.Relationship;
 
 namespace Bentley.APModeling.Info
 {
@@ -248,6 +249,259 @@ namespace Bentley.APModeling.Info
 			return false;
 		}
 		#endregion
+		#region delegates - values between lw properties and apm data items
+		private unsafe delegate bool VariantEdit (MSVariantEx* variant);
+
+		// the item's value in a variant, read or changed; a change goes to the element
+		[return: MarshalAs(UnmanagedType.U1)]
+		private static unsafe bool UseVariant (object propData, VariantEdit edit, 
+						  [MarshalAs(UnmanagedType.U1)] bool write)
+		{
+			DataItemNode node = propData as DataItemNode;
+			if (null == node)
+			{
+				return false;
+			}
+			MSVariantEx variant;
+			Module1.MSVariantExConstruct (&variant, node);
+			bool done = edit (&variant);
+			if (done && write)
+			{
+				node.SetVariant ((MSVariant*)&variant);
+				done = node.SynchrToElement ();
+			}
+			Module1.MSVariantExDestruct (&variant);
+			return done;
+		}
+
+		private unsafe Int32Ex GetInt32Delegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			Int32Ex value = new Int32Ex (0, null);
+			UseVariant (propData, variant => Module1.MSVariantExGetInt32 (variant, value, false), false);
+			return value;
+		}
+
+		private unsafe void SetInt32Delegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, Int32Ex value)
+		{
+			UseVariant (propData, variant => Module1.vz (variant, value, true), true);
+		}
+
+		private unsafe DoubleEx GetDoubleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			DoubleEx value = new DoubleEx (0.0, null);
+			UseVariant (propData, variant => Module1.MSVariantExGetDouble (variant, value, false), false);
+			return value;
+		}
+
+		private unsafe void SetDoubleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			UseVariant (propData, variant => Module1.vx (variant, value, true), true);
+		}
+
+		private unsafe string GetStringDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			string value = string.Empty;
+			UseVariant (propData, variant => 
+			{
+				value = Module1.MSVariantExGetStringValue (variant, true, false);
+				return true;
+			}, false);
+			return value;
+		}
+
+		private unsafe void SetStringDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, string value)
+		{
+			UseVariant (propData, variant => 
+			{
+				MSVariant* var = (MSVariant*)variant;
+				MSVariant.VARTYPE type = MSVariant.GetType (var);
+				if (MSVariant.VARTYPE.String == type || MSVariant.VARTYPE.FileName == type 
+					|| MSVariant.VARTYPE.Script == type)
+				{
+					var->SetString (value);
+					return true;
+				}
+				return Module1.MSVariantExSetFromString (variant, value, true);
+			}, true);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool GetBooleanDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			bool value = false;
+			UseVariant (propData, variant => 
+			{
+				value = 0 != Module1.azh ((MSVariant*)variant);
+				return true;
+			}, false);
+			return value;
+		}
+
+		private unsafe void SetBooleanDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, 
+							   [MarshalAs(UnmanagedType.U1)] bool value)
+		{
+			UseVariant (propData, variant => 
+			{
+				Module1.azn ((MSVariant*)variant, value);
+				return true;
+			}, true);
+		}
+
+		// one component (IndexOf3d) of a point, vector or rotation
+		private static unsafe DoubleEx GetComponent (object propData)
+		{
+			IPropertyData data = propData as IPropertyData;
+			Double3d value = new Double3d ();
+			UseVariant (propData, variant => Module1.MSVariantExGetDouble3d (variant, value, false), false);
+			return value[null == data ? 0 : Math.Max (0, data.IndexOf3d)];
+		}
+
+		private static unsafe void SetComponent (object propData, DoubleEx component)
+		{
+			IPropertyData data = propData as IPropertyData;
+			int index = null == data ? 0 : Math.Max (0, data.IndexOf3d);
+			UseVariant (propData, variant => 
+			{
+				Double3d value = new Double3d ();
+				Module1.MSVariantExGetDouble3d (variant, value, false);
+				value.StringFor3d = component.StringFor3d;
+				value.NativeValue[index] = component.NativeValue;
+				value.StringValue[index] = component.StringValue;
+				return Module1.wb (variant, value, true);
+			}, true);
+		}
+
+		private DoubleEx GetVectorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetComponent (propData);
+		}
+
+		private void SetVectorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			SetComponent (propData, value);
+		}
+
+		private DoubleEx GetAngle3dDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetComponent (propData);
+		}
+
+		private void SetAngle3dDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			SetComponent (propData, value);
+		}
+
+		private DoubleEx GetPoint3dDDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetComponent (propData);
+		}
+
+		private void SetPoint3dDDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			SetComponent (propData, value);
+		}
+
+		private DoubleEx GetPoint3dMDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetComponent (propData);
+		}
+
+		private void SetPoint3dMDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			SetComponent (propData, value);
+		}
+
+		private Int32Ex GetReplicatorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetInt32Delegate (instanceData, propData, arrayIndex, propValue);
+		}
+
+		private void SetReplicatorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, Int32Ex value)
+		{
+			SetInt32Delegate (instanceData, propData, arrayIndex, propValue, value);
+		}
+
+		private string GetDefaultDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetStringDelegate (instanceData, propData, arrayIndex, propValue);
+		}
+
+		// the row of a data item that is not a moniker, by the type of its value
+		[return: MarshalAs(UnmanagedType.U1)]
+		private unsafe bool AddDatumProperty (LightweightClass lwClass, DataItemNode node)
+		{
+			if (null == lwClass || null == node || !node.IsVisible)
+			{
+				return false;
+			}
+			// name has to be unique
+			string propName = string.Format ("Datum{0}", ((ushort)node.CurrentId));
+			// want result sorted by instance id
+			int priority = 1000 - node.CurrentId;
+			bool readOnly = node.IsReadOnly;
+			IDataOption option = node.DataOption;
+
+			MSVariant* var = MSVariant.Create ();
+			node.GetVariant (var);
+			MSVariant.VARTYPE type = MSVariant.GetType (var);
+			string text = node.ValueString;
+			MSVariant.Free (var);
+
+			LightweightProperty lwProperty;
+			switch (type)
+			{
+				case MSVariant.VARTYPE.Boolean:
+					lwProperty = PropertyUtil.CreateBooleanProperty (propName, node.Name, m_booleanType, node, priority, m_category, readOnly);
+					break;
+				case MSVariant.VARTYPE.Int32:
+				case MSVariant.VARTYPE.ArraySize:
+					lwProperty = PropertyUtil.CreateIntProperty (propName, node.Name, m_int32Type, node, priority, m_category, readOnly, option);
+					break;
+				case MSVariant.VARTYPE.Double:
+					lwProperty = PropertyUtil.CreateDoubleProperty (propName, node.Name, m_doubleType, node, priority, m_category, readOnly, option);
+					break;
+				case MSVariant.VARTYPE.Distance:
+					lwProperty = PropertyUtil.CreateDistanceProperty (propName, node.Name, m_doubleType, node, priority, m_category, readOnly, option);
+					break;
+				case MSVariant.VARTYPE.Angle:
+					lwProperty = PropertyUtil.CreateAngleProperty (propName, node.Name, m_doubleType, node, priority, m_category, readOnly, option);
+					break;
+				case MSVariant.VARTYPE.Point:
+					lwProperty = PropertyUtil.CreatePoint3dProperty (propName, node.Name, m_point3dDType, node, priority, m_category, readOnly);
+					break;
+				case MSVariant.VARTYPE.Vector:
+					lwProperty = PropertyUtil.CreateDouble3dProperty (propName, node.Name, m_vectorType, node, priority, m_category, readOnly);
+					break;
+				case MSVariant.VARTYPE.RotMatrix:
+					lwProperty = PropertyUtil.CreateAngle3dProperty (propName, node.Name, m_angle3dType, node, priority, m_category, readOnly);
+					break;
+				case MSVariant.VARTYPE.String:
+					lwProperty = PropertyUtil.CreateProperty (propName, node.Name, m_stringType, node, priority, m_category, readOnly);
+					break;
+				case MSVariant.VARTYPE.FileName:
+					lwProperty = PropertyUtil.CreateFilePickerProperty (propName, node.Name, m_stringType, node, priority, m_category, readOnly, text, null);
+					break;
+				default:
+					lwProperty = PropertyUtil.CreateProperty (propName, node.Name, m_defaultType, node, priority, m_category, true);
+					break;
+			}
+			if (null != lwProperty)
+			{
+				lwClass.Add ((IECProperty)lwProperty);
+				return true;
+			}
+			return false;
+		}
+		#endregion
+
 		#region CreateTypes - set up conversions between lw properties and apm
 		private void CreateTypes ()
 		{
@@ -391,6 +645,149 @@ namespace Bentley.APModeling.Info
 		#endregion
 		#region methods which extend data for commands which don't specifically
 		// store them.
+
+		#region delegates - values between lw properties and the locator
+		private unsafe delegate bool LocatorEdit (MSVariantEx* variant);
+
+		// the locator component's value in a variant, read or changed; a change goes to the element
+		[return: MarshalAs(UnmanagedType.U1)]
+		private static unsafe bool UseLocator (object propData, LocatorEdit edit,
+						  [MarshalAs(UnmanagedType.U1)] bool write)
+		{
+			LocatorComponent loc = propData as LocatorComponent;
+			if (null == loc)
+			{
+				return false;
+			}
+			MSVariantEx variant;
+			Module1.MSVariantExConstruct (&variant, loc);
+			bool done = edit (&variant);
+			if (done && write)
+			{
+				MSVariant* var = (MSVariant*)&variant;
+				Module1.LocatorExSetTransform (loc.Locator,
+					LocatorComponent.ComponentType.Origin == loc.Component ? var : null,
+					LocatorComponent.ComponentType.Angle == loc.Component ? var : null,
+					LocatorComponent.ComponentType.Scale == loc.Component ? var : null);
+				done = loc.ElementNode.SynchrToElement ();
+			}
+			Module1.MSVariantExDestruct (&variant);
+			return done;
+		}
+
+		private unsafe DoubleEx GetOriginDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			IPropertyData data = propData as IPropertyData;
+			Double3d value = new Double3d ();
+			UseLocator (propData, variant => Module1.MSVariantExGetDouble3d (variant, value, false), false);
+			return value[null == data ? 0 : Math.Max (0, data.IndexOf3d)];
+		}
+
+		private unsafe void SetOriginDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, DoubleEx component)
+		{
+			IPropertyData data = propData as IPropertyData;
+			int index = null == data ? 0 : Math.Max (0, data.IndexOf3d);
+			UseLocator (propData, variant => 
+			{
+				Double3d value = new Double3d ();
+				Module1.MSVariantExGetDouble3d (variant, value, false);
+				value.StringFor3d = component.StringFor3d;
+				value.NativeValue[index] = component.NativeValue;
+				value.StringValue[index] = component.StringValue;
+				return Module1.wb (variant, value, true);
+			}, true);
+		}
+
+		private unsafe DoubleEx GetAngleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			DoubleEx value = new DoubleEx (0.0, null);
+			UseLocator (propData, variant => Module1.MSVariantExGetDouble (variant, value, false), false);
+			return value;
+		}
+
+		private unsafe void SetAngleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			UseLocator (propData, variant => Module1.vx (variant, value, true), true);
+		}
+
+		private DoubleEx GetScaleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue)
+		{
+			return GetAngleDelegate (instanceData, propData, arrayIndex, propValue);
+		}
+
+		private void SetScaleDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
+		{
+			SetAngleDelegate (instanceData, propData, arrayIndex, propValue, value);
+		}
+
+		// the world, a named ACS, or an APM element
+		private unsafe void SetBaseCSDelegate (object instanceData, object propData, 
+							   int arrayIndex, IECPropertyValue propValue, BaseCS value)
+		{
+			LocatorComponent loc = propData as LocatorComponent;
+			if (null == loc || null == value)
+			{
+				return;
+			}
+			string path = string.Empty;
+			if (BaseCS.CSType.LocalCS == value.Type)
+			{
+				path = "ACS:" + value.Text;
+			}
+			else if (BaseCS.CSType.Apm == value.Type)
+			{
+				if (null == value.Element)
+				{
+					return;
+				}
+				path = "APM:" + value.Element.ElementID;
+			}
+			Module1.LocatorExSetPath (loc.Locator, PersistentElementPath.Create (path));
+			loc.ElementNode.SynchrToElement ();
+		}
+
+		private LocatorOption GetOptionF ()
+		{
+			return MainModule.GetLocatorOption ();
+		}
+
+		// the base CS, origin, angle and scale rows
+		[return: MarshalAs(UnmanagedType.U1)]
+		private bool AddProperty (LightweightClass lwClass, ApmElemNode elemNode, 
+								 [MarshalAs(UnmanagedType.U1)] bool locked)
+		{
+			if (null == lwClass || null == elemNode)
+			{
+				return false;
+			}
+			LocatorComponent baseCS = new LocatorComponent (elemNode, LocatorComponent.ComponentType.BaseCS);
+			LocatorComponent origin = new LocatorComponent (elemNode, LocatorComponent.ComponentType.Origin);
+			LocatorComponent angle = new LocatorComponent (elemNode, LocatorComponent.ComponentType.Angle);
+			LocatorComponent scale = new LocatorComponent (elemNode, LocatorComponent.ComponentType.Scale);
+			LightweightProperty[] properties = 
+			{
+				PropertyUtil.CreateBaseCSProperty ("BaseCS", baseCS.Name, m_baseCSType, baseCS, 4, m_category, locked),
+				PropertyUtil.CreatePoint3dProperty ("Origin", origin.Name, m_originType, origin, 3, m_category, locked),
+				PropertyUtil.CreateAngleProperty ("Angle", angle.Name, m_angleType, angle, 2, m_category, locked, null),
+				PropertyUtil.CreateDoubleProperty ("Scale", scale.Name, m_scaleType, scale, 1, m_category, locked, null),
+			};
+			foreach (LightweightProperty property in properties)
+			{
+				if (null == property)
+				{
+					return false;
+				}
+				lwClass.Add ((IECProperty)property);
+			}
+			return true;
+		}
+		#endregion
 
 		#region CreateTypes - set up conversions between lw properties and data
 		private BaseCS GetBaseCSDelegate (object instanceData, 
@@ -599,7 +996,8 @@ namespace Bentley.APModeling.Info
 		}
 		#endregion
 
-		private IECSchema m_schema;
+		private IECSchema m_schema = new ECSchema("ApmElementSchema", 1, 0,
+			"Lanbetor.APModeling.Info");
 		private IObjectPropertyEnabler m_locatorEnabler;
 		private IObjectPropertyEnabler m_dataItemEnabler;
 

@@ -91,13 +91,13 @@ namespace Bentley.APModeling.Info
                     bReturn = false;
                     break;
                 case ComponentType.Origin:
-                    Locator_QuickGetAndStoreData((Locator*)Locator, var, null, null);
+                    Module1.Locator_QuickGetAndStoreData((Locator*)Locator, var, null, null);
                     break;
                 case ComponentType.Angle:
-                    Locator_QuickGetAndStoreData((Locator*)Locator, null, var, null);
+                    Module1.Locator_QuickGetAndStoreData((Locator*)Locator, null, var, null);
                     break;
                 case ComponentType.Scale:
-                    Locator_QuickGetAndStoreData((Locator*)Locator, null, null, var);
+                    Module1.Locator_QuickGetAndStoreData((Locator*)Locator, null, null, var);
                     break;
                 default:
                     bReturn = false;
@@ -178,5 +178,76 @@ namespace Bentley.APModeling.Info
         /// IndexOf3d Get the index of the name in the 3D name list.
         /// </summary>
         public virtual int IndexOf3d { get; set; }
+
+        /// <summary>
+        /// Locator the locator of the element.
+        /// </summary>
+        public unsafe LocatorEx* Locator
+        {
+            get { return m_element.Locator; }
+        }
+
+        /// <summary>
+        /// GetBaseCS the coordinate system the locator is based on.
+        /// </summary>
+        public unsafe BaseCS GetBaseCS()
+        {
+            string baseCS = Bentley.Ustn.Relationship.Locator.GetBaseCS((Locator*)Locator);
+            if (baseCS.StartsWith("ACS:"))
+                return new BaseCS(BaseCS.CSType.LocalCS, baseCS.Substring(4), null);
+            long id;
+            if (baseCS.StartsWith("APM:") && long.TryParse(baseCS.Substring(4), out id))
+            {
+                Bentley.Internal.MicroStation.Elements.Element element = Bentley.Internal.MicroStation.Elements.Element.FromId(id, m_element.ModelRef);
+                if (null != element)
+                    return new BaseCS(BaseCS.CSType.Apm, new ElementEx(element).ApmName, element);
+            }
+            return new BaseCS(BaseCS.CSType.WorldCS, ElementUtil.GetWcsName(), null);
+        }
+
+        /// <summary>
+        /// IsExpression is the value an expression.
+        /// </summary>
+        public virtual unsafe bool IsExpression
+        {
+            get
+            {
+                MSVariantEx variant;
+                Module1.MSVariantExConstruct(&variant, this);
+                bool isExpression = ((MSVariant*)&variant)->IsExpression();
+                Module1.MSVariantExDestruct(&variant);
+                return isExpression;
+            }
+        }
+
+        /// <summary>
+        /// Expression the expression of the value, or empty.
+        /// </summary>
+        public virtual unsafe string Expression
+        {
+            get
+            {
+                MSVariantEx variant;
+                Module1.MSVariantExConstruct(&variant, this);
+                string expression = ((MSVariant*)&variant)->IsExpression() ? new string(((MSVariant*)&variant)->GetExpression()) : string.Empty;
+                Module1.MSVariantExDestruct(&variant);
+                return expression;
+            }
+        }
+
+        /// <summary>
+        /// ValueString the text of the value.
+        /// </summary>
+        public virtual unsafe string ValueString
+        {
+            get
+            {
+                MSVariantEx variant;
+                Module1.MSVariantExConstruct(&variant, this);
+                string text = Module1.we(&variant);
+                Module1.MSVariantExDestruct(&variant);
+                return text;
+            }
+        }
     }
 }

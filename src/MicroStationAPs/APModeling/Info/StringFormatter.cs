@@ -394,6 +394,77 @@ namespace Bentley.APModeling.Info
         }
         #endregion
 
+        #region parse
+        // MicroStation's value of a disconnected point
+        private const double Disconnect = 4.5035996273704955e15;
+
+        public static bool IsDisconnect(double value)
+        {
+            return Disconnect == value;
+        }
+
+        public static bool IsNativeDoubleString(string value)
+        {
+            double result;
+            return !string.IsNullOrEmpty(value) && double.TryParse(value.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
+        }
+
+        // a number, or arithmetic on numbers
+        public static bool DoubleFromString(ref double result, string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return false;
+            string text = IsExpression(value) ? EvaluateExpression(value) : value.Trim();
+            if (!IsNativeDoubleString(text))
+                return false;
+            result = double.Parse(text.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+            return true;
+        }
+
+        public static bool Int32FromString(ref int result, string value)
+        {
+            double number = 0;
+            if (!DoubleFromString(ref number, value) || number != Math.Floor(number) || number < int.MinValue || number > int.MaxValue)
+                return false;
+            result = (int)number;
+            return true;
+        }
+
+        // a number in working units, with or without a unit label, or arithmetic on numbers
+        public static bool DistanceFromString(ref double result, string value, ModelReference modelRef)
+        {
+            if (string.IsNullOrEmpty(value))
+                return false;
+            if (null == modelRef)
+            {
+                modelRef = ModelReference.Active;
+                if (null == modelRef)
+                    return false;
+            }
+            if (value.Trim() == DisconnectString)
+            {
+                result = Disconnect;
+                return true;
+            }
+            string text = IsExpression(value) ? EvaluateExpression(value) : value;
+            double distance;
+            if (!modelRef.ParseDistance(text, out distance))
+                return false;
+            result = distance;
+            return true;
+        }
+
+        // degrees: 30, 30d or 30°; pi is 180 degrees; arithmetic on these
+        public static bool AngleFromString(ref double result, string value, ModelReference modelRef)
+        {
+            if (string.IsNullOrEmpty(value))
+                return false;
+            string text = Regex.Replace(value.Trim(), @"\bpi\b", "180", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, @"(\d)\s*(d|°)(?![A-Za-z_])", "$1", RegexOptions.IgnoreCase);
+            return DoubleFromString(ref result, text);
+        }
+        #endregion
+
         public static string DisconnectString
         {
             get { return APModelingInfoApp.Instance.GetLocalizedString("PROP_Value_Disconnect"); }

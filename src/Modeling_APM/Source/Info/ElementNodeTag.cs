@@ -15,6 +15,16 @@ namespace Bentley.APModeling.Info
             base.OnLockChanged ();
             SetNodeState (Tag as TreeNode, this);
             }
+
+        // the tree node shows the element's name, grey when it is locked
+        public static void SetNodeState (TreeNode node, ElementNode element)
+            {
+            if (null == node || null == element)
+                return;
+            node.Text = element.Name;
+            Color myColor = SystemColors.ControlText;
+            node.ForeColor = element.IsLocked ? ControlPaint.LightLight (myColor) : myColor;
+            }
         }
 
     internal class CellNodeTag : CellNode

@@ -461,7 +461,7 @@ namespace Bentley.APModeling.Info
                         }
 
                         item.GenerateModulusList(curValue);
-                        item.StandardStrings = IDataOption.StringsFromValues(item, modelRef);
+                        item.StandardStrings = DataOptionUtil.StringsFromValues(item, modelRef);
                     }
                     return item;
                 }

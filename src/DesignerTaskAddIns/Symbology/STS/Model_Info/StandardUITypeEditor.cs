@@ -62,6 +62,20 @@ namespace Bentley.APModeling.Info
             m_edSvc = null;
         }
 
+        /// <summary>
+        /// The standard values attribute of the property being edited, or null.
+        /// </summary>
+        /// <param name="context"></param>
+        /// <returns></returns>
+        internal static IECInstance GetStandardValuesInstance(ITypeDescriptorContext context)
+        {
+            if (null == context || null == context.PropertyDescriptor) return null;
+            IECPropertyValue propValue = ECMultiInstancePropertyAdapter.GetPropertyValueFromPropertyDescriptor(context.PropertyDescriptor);
+            if (null == propValue || null == propValue.Property) return null;
+            IECCustomAttributeContainer container = propValue.Property as IECCustomAttributeContainer;
+            return null == container ? null : container.GetCustomAttributes(ValuesClassName);
+        }
+
         private static IECArrayValue GetStandardValueMap(IECPropertyValue propValue)
         {
             if (null != propValue && null != propValue.Property)

@@ -97,9 +97,9 @@ namespace Bentley.APModeling.Info
                         dblEx.NativeValue = doubleVal;
                         dblEx.StringValue = ConvertToString(doubleVal, modelRef, coordinate, true);
                     }
-                    else if (typeof(Double3d).Equals(value.GetType()))
+                    else if (typeof(Double3d).Equals(ret.GetType()))
                     {
-                        Double3d d3d = (object)value as Double3d;
+                        Double3d d3d = ret as Double3d;
                         dblEx = d3d[coordinate];
                     }
                     else if (typeof(string).Equals(ret.GetType()))
@@ -479,14 +479,14 @@ namespace Bentley.APModeling.Info
                         if (String.IsNullOrEmpty(dblValue.StringValue))
                         {
                             ModelReference modelRef = PropertyUtil.GetModelRefFrom(struct3d, true);
-                            dblValue.StringValue = ConvertToString(dblValue.NativeValue, modelRef, 0, true);
+                            dblValue.StringValue = ConvertToString(dblValue.NativeValue, modelRef, subIndex, true);
                         }
                         return dblValue.StringValue; 
                     }
                     else if (typeof(double).Equals(nativeValue.GetType()))
                     {
                         ModelReference modelRef = PropertyUtil.GetModelRefFrom(struct3d, true);
-                        return ConvertToString((double)nativeValue, modelRef, 0, true);
+                        return ConvertToString((double)nativeValue, modelRef, subIndex, true);
                     }
                 }
 
@@ -539,6 +539,23 @@ namespace Bentley.APModeling.Info
                 {
                     propValue.NativeValue = value3d[subIndex];
                 }
+            }
+        }
+
+        /// <summary>
+        /// Writes the three members of a 3d struct from "x,y,z" or one expression.
+        /// </summary>
+        /// <param name="propValue"></param>
+        /// <param name="propDescr"></param>
+        /// <param name="value"></param>
+        private void SetDouble3dValue(IECPropertyValue propValue, ECEnumerablePropertyDescriptor propDescr, string value)
+        {
+            IECStructValue struct3d = propValue as IECStructValue;
+            Double3d value3d = new Double3d(value);
+            FormatDouble3d(value3d, PropertyUtil.GetModelRefFrom(propValue, true));
+            for (int index = 0; index < 3; ++index)
+            {
+                SetDouble3dSubValue(struct3d, value3d, index);
             }
         }
 

@@ -117,6 +117,17 @@ namespace Bentley.APModeling.Info
             return false;
             }
 
+        // the named ACSs of the active model
+        private BaseCS[] GetACSs ()
+            {
+            Bentley.Internal.MicroStation.ModelReference modelRef = Bentley.Internal.MicroStation.ModelReference.Active;
+            string[] names = (null == modelRef) ? new string[0] : modelRef.NamedACSs;
+            BaseCS[] acss = new BaseCS[names.Length];
+            for (int i = 0; i < names.Length; i++)
+                acss[i] = new BaseCS (BaseCS.CSType.LocalCS, names[i], null);
+            return acss;
+            }
+
         private void RemoveEventHandlers ()
             {
             m_listBox.SelectedValueChanged -= OnListSelectedValueChanged;

@@ -1,0 +1,105 @@
+using System.Linq;
+using Bentley.Internal.MicroStation;
+using Bentley.Internal.MicroStation.Elements;
+using Bentley.Ustn;
+using Bentley.Ustn.Relationship;
+using Ustation;
+using Xunit;
+
+namespace Bentley.APModeling.Info.Tests
+{
+    public class DataLayerTests
+    {
+        static ApmElemNode Node(TestHost host, long id)
+        {
+            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
+            node.FillChildren();
+            return node;
+        }
+
+        static DataItemNode Item(ApmElemNode node, string feature, string item)
+        {
+            FeatureNode featureNode = node.Children.OfType<FeatureNode>().First(f => f.Name == feature);
+            featureNode.FillChildren();
+            return featureNode.Children.OfType<DataItemNode>().First(d => d.Name == item);
+        }
+
+        [Fact]
+        public void TheNodeTreeHoldsTheFeaturesAndTheirEvaluatedItems()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                ApmElemNode block = Node(host, 1001);
+                Assert.Equal(new[] { "Block", "Rotate" }, block.Children.Select(c => c.Name));
+                Assert.Equal("10.0000", Item(block, "Block", "Length").ValueString);
+                DataItemNode width = Item(block, "Block", "Width");
+                Assert.True(width.IsExpression);
+                Assert.Equal("W", width.Expression);
+                Assert.Equal("5.0000", width.ValueString);
+                Assert.Equal("10.0000", Item(block, "Block", "Height").ValueString);
+                Assert.Equal("30.0000", Item(block, "Rotate", "Angle").ValueString);
+                Assert.False(block.IsLocked);
+
+                Assert.Equal("2.0000", Item(Node(host, 1005), "Block", "Height").ValueString);
+                Assert.True(Node(host, 1003).IsLocked);
+            }
+        }
+
+        [Fact]
+        public unsafe void AChangedItemReachesTheElement()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                DataItemNode length = Item(Node(host, 1001), "Block", "Length");
+                MSVariantEx variant;
+                Module1.MSVariantExConstruct(&variant, length);
+                Assert.True(Module1.MSVariantExSetFromString(&variant, "W*3", true));
+                length.SetVariant((MSVariant*)&variant);
+                Module1.MSVariantExDestruct(&variant);
+                Assert.True(length.IsModified);
+
+                Assert.True(length.SynchrToElement());
+                Assert.False(length.IsModified);
+                DgnParameter stored = host.Session.File.FindElement(1001).Apm.Features[0].Parameters[0];
+                Assert.Equal("W*3", stored.Expression);
+                Assert.Equal("15.0000", Item(Node(host, 1001), "Block", "Length").ValueString);
+            }
+        }
+
+        [Fact]
+        public unsafe void TheLockToolLocksThePickedElementAndItsChildren()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                APModelingInfoApp.Instance.UserPref.lockApm.isSelectedChecked = true;
+                Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), true));
+                host.Keyin("point 1001");
+                Assert.False(host.Session.File.FindElement(1001).Apm.Enabled);
+                Assert.False(host.Session.File.FindElement(1005).Apm.Enabled);
+                Assert.True(host.Session.File.FindElement(1002).Apm.Enabled);
+                Assert.True(Node(host, 1005).IsLocked);
+
+                host.Keyin("point 1007");
+                Assert.Contains("Element 1007 not accepted ", host.Session.Messages);
+            }
+        }
+
+        [Fact]
+        public void LoadingAnApmToolReachesTheAddIn()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                ToolEventArgs heard = null;
+                APModelingInfoApp.Instance.ToolChanged += (sender, e) => heard = e;
+                host.Keyin("mdl load Fillet");
+                Assert.Equal("Fillet", heard.ToolName);
+                Assert.Equal(ToolAction.Loaded, heard.Action);
+                Assert.False(Node(host, 1003).IsLocked);
+            }
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using Bentley.ECObjects.Instance;
+using Bentley.ECObjects.UI;
+using Bentley.Internal.MicroStation;
+using Bentley.Internal.MicroStation.Elements;
+using Xunit;
+
+namespace Bentley.APModeling.Info.Tests
+{
+    public class PropertyPaneTests
+    {
+        // the element properties of an element, in the host's property pane
+        static ECPropertyPane Pane(long id)
+        {
+            ECPropertyPane pane = new ECPropertyPane();
+            pane.Instances = Bentley.Properties.PropertyManager.Instance.GetElementProperties(Element.FromId(id, ModelReference.Active), (ECPropertyPane.PropertyCategory)(-1), false);
+            return pane;
+        }
+
+        static GridItem Row(ECPropertyPane pane, string category, string label)
+        {
+            GridItem root = pane.SelectedGridItem;
+            while (null != root.Parent)
+                root = root.Parent;
+            return Rows(root.GridItems.Cast<GridItem>().First(c => c.Label == category)).First(item => item.Label == label);
+        }
+
+        static System.Collections.Generic.IEnumerable<GridItem> Rows(GridItem item)
+        {
+            foreach (GridItem child in item.GridItems)
+            {
+                yield return child;
+                foreach (GridItem grandChild in Rows(child))
+                    yield return grandChild;
+            }
+        }
+
+        static string Text(GridItem row)
+        {
+            return row.PropertyDescriptor.Converter.ConvertToString((ITypeDescriptorContext)row, row.Value);
+        }
+
+        static void Type(GridItem row, string text)
+        {
+            ITypeDescriptorContext context = (ITypeDescriptorContext)row;
+            row.PropertyDescriptor.SetValue(null, row.PropertyDescriptor.Converter.ConvertFromString(context, text));
+        }
+
+        [Fact]
+        public void TheElementPropertiesOfAnApmElementShowItsRowsAndWriteThem()
+        {
+            using (TestHost host = new TestHost())
+            using (Form form = new Form())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                ECPropertyPane pane = Pane(1001);
+                form.Controls.Add(pane);
+                form.Show();
+                Assert.Equal("10.0000", Text(Row(pane, "Input", "Length")));
+                Assert.Equal("W", Text(Row(pane, "Input", "Width")));
+                Assert.Equal("30.0000", Text(Row(pane, "Input", "Angle")));
+                Assert.Equal("0.0000", Text(Row(pane, "Locator", "Angle")));
+                Assert.Equal("1.00000", Text(Row(pane, "Locator", "Scale")).Trim());
+                Assert.Equal("WCS", Text(Row(pane, "Locator", "Base CS")));
+
+                Type(Row(pane, "Input", "Length"), "12.5");
+                Assert.Equal("12.5", host.Session.File.FindElement(1001).Apm.Features[0].Parameters[0].Value);
+                Type(Row(pane, "Input", "Height"), "W*3");
+                Assert.Equal("W*3", host.Session.File.FindElement(1001).Apm.Features[0].Parameters[2].Expression);
+                Type(Row(pane, "Locator", "Scale"), "2");
+                Assert.Equal("2", host.Session.File.FindElement(1001).Apm.Locator.Scale.Value);
+            }
+        }
+    
+        [Fact]
+        public void RowsKeepExpressionsParseTheirUnitsAndRefuseBadText()
+        {
+            using (TestHost host = new TestHost())
+            using (Form form = new Form())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                ECPropertyPane pane = Pane(1001);
+                form.Controls.Add(pane);
+                form.Show();
+                DgnApmView element = new DgnApmView(host, 1001);
+
+                Type(Row(pane, "Input", "Angle"), "pi/4");
+                Assert.Equal("45", element.Parameter(1, 0).Value);
+                Type(Row(pane, "Locator", "Origin"), "1,2,G_Height");
+                Assert.Equal("1,2,G_Height", element.Apm.Locator.Origin.Expression);
+                Type(Row(pane, "Input", "Length"), "250mm");
+                Assert.Equal("0.25", element.Parameter(0, 0).Value);
+
+                Type(Row(pane, "Input", "Length"), "12 parsecs");
+                Assert.Equal("0.25", element.Parameter(0, 0).Value);
+                Assert.Contains(host.Session.Messages, m => m.StartsWith("Error: Invalid value: Length = 12 parsecs"));
+
+                GridItem width = Row(pane, "Input", "Width");
+                Bentley.ECObjects.Schema.IECProperty property = ((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue.Property;
+                StandardUITypeEditor.SetStandardValues(property, false, new[] { "1.0000", "2.0000" }, new object[] { 1.0, 2.0 });
+                Assert.False(width.PropertyDescriptor.Converter.GetStandardValuesExclusive((ITypeDescriptorContext)width));
+                StandardUITypeEditor.SetStandardValues(property, true, new[] { "1.0000", "2.0000" }, new object[] { 1.0, 2.0 });
+                Assert.True(width.PropertyDescriptor.Converter.GetStandardValuesExclusive((ITypeDescriptorContext)width));
+                Assert.Equal(2.0, StandardUITypeEditor.GetStandardNativeValue(((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue, "2.0000"));
+                Assert.ThrowsAny<System.Exception>(() => Type(width, "3"));
+            }
+        }
+
+        [Fact]
+        public void TheExpressionEditorRefusesABadExpressionAndWritesAGoodOne()
+        {
+            using (TestHost host = new TestHost())
+            using (Form form = new Form())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                using (ExpDlg dialog = new ExpDlg())
+                {
+                    dialog.ConverterType = Bentley.Ustn.Relationship.MSVariant.VARTYPE.Distance;
+                    dialog.IsVectorEditor = false;
+                    dialog.Expression = "G_Height*";
+                    Assert.False(dialog.VerifyExpression());
+                    dialog.Expression = "G_Height*2";
+                    Assert.True(dialog.VerifyExpression());
+                }
+
+                ECPropertyPane pane = Pane(1001);
+                form.Controls.Add(pane);
+                form.Show();
+                GridItem width = Row(pane, "Input", "Width");
+                Timer answer = new Timer { Interval = 100 };
+                answer.Tick += (sender, e) =>
+                {
+                    foreach (ExpDlg open in Application.OpenForms.OfType<ExpDlg>().ToArray())
+                    {
+                        answer.Stop();
+                        Assert.Equal("W", open.Expression);
+                        open.Expression = "W+G_Height";
+                        ((Button)open.AcceptButton).PerformClick();
+                    }
+                };
+                answer.Start();
+                EditorFactory.GetMethod(((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue).Execute();
+                Assert.Equal("W+G_Height", new DgnApmView(host, 1001).Parameter(0, 1).Expression);
+                Assert.Equal("13.0000", Item(host, 1001, "Width").ValueString);
+            }
+        }
+
+        static DataItemNode Item(TestHost host, long id, string name)
+        {
+            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
+            node.FillChildren();
+            FeatureNode feature = (FeatureNode)node.Children[0];
+            feature.FillChildren();
+            return feature.Children.OfType<DataItemNode>().First(d => d.Name == name);
+        }
+
+        // the stored APM data of an element
+        sealed class DgnApmView
+        {
+            readonly TestHost m_host;
+            readonly long m_id;
+            public DgnApmView(TestHost host, long id) { m_host = host; m_id = id; }
+            public Ustation.DgnApm Apm { get { return m_host.Session.File.FindElement(m_id).Apm; } }
+            public Ustation.DgnParameter Parameter(int feature, int index) { return Apm.Features[feature].Parameters[index]; }
+        }
+    }
+}
