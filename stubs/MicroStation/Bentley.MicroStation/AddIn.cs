@@ -35,6 +35,11 @@ namespace Bentley.MicroStation
             public UnloadKind UnloadKind { get; private set; }
         }
 
+        // there is no undo in the stand-in: the event is never raised, its handlers are not kept
+        public sealed class ElementUndoRedoEventArgs : EventArgs
+        {
+        }
+
         public sealed class NewDesignFileEventArgs : EventArgs
         {
             public enum When
@@ -51,10 +56,12 @@ namespace Bentley.MicroStation
         public delegate void NewDesignFileEventHandler(AddIn sender, NewDesignFileEventArgs eventArgs);
         public delegate void UnloadingEventHandler(AddIn sender, UnloadingEventArgs eventArgs);
         public delegate void UnloadAnyAppEventHandler(AddIn sender, UnloadAnyAppEventArgs eventArgs);
+        public delegate void ElementUndoRedoEventHandler(AddIn sender, ElementUndoRedoEventArgs eventArgs);
 
         public event NewDesignFileEventHandler NewDesignFileEvent;
         public event UnloadingEventHandler UnloadingEvent;
         public event UnloadAnyAppEventHandler UnloadAnyAppEvent;
+        public event ElementUndoRedoEventHandler ElementUndoRedoEvent { add { } remove { } }
 
         protected AddIn(IntPtr mdlDesc)
         {

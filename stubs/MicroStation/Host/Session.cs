@@ -39,6 +39,7 @@ namespace Ustation
         {
             Current = this;
             m_commands["mdl"] = MdlKeyin;
+            m_commands["elementinfo"] = args => Bentley.DesignExplorer.DesignExplorerDialog.ElementInformation.Open();
             m_commands["save"] = args => { File.Save(args.Length > 0 ? args : File.FileName); Message("Saved " + (args.Length > 0 ? args : File.FileName)); };
             m_commands["print"] = PrintKeyin;
             m_commands["exit"] = args => Exit();
