@@ -203,6 +203,7 @@ namespace Ustation
 
         public void RaiseElementChanged(DgnElement element)
         {
+            Bentley.DesignExplorer.PowerPlatformIntegration.ChangeHandlerManager.OnElementChanged(element);
             foreach (LoadedAddIn addIn in m_addIns.ToArray())
                 addIn.AddIn.RaiseElementChanged(element.Id);
         }
