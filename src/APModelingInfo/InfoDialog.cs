@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Bentley.MicroStation.WinForms;
 using Bentley.Windowing;
 using Bentley.UI.Controls.WinForms;
-using Bentley.MicroStation.AddIn;
-using ElmInfo;
 
 namespace Bentley.APModeling.Info
 {
@@ -123,6 +121,29 @@ namespace Bentley.APModeling.Info
       this.SaveUserPrefs();
       if (this != null)
         this.Dispose();
+    }
+
+    private void OnNewDesignFile(Bentley.MicroStation.AddIn sender, Bentley.MicroStation.AddIn.NewDesignFileEventArgs e)
+    {
+      if (Bentley.MicroStation.AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen == e.WhenCode)
+        this.Reload();
+      else
+        this.Clear();
+    }
+
+    private void OnModelChanged(Bentley.MicroStation.AddIn sender, Bentley.MicroStation.AddIn.ModelChangedEventArgs e)
+    {
+      if (Bentley.MicroStation.AddIn.ModelChangedEventArgs.ChangeType.Active == e.Change)
+        this.Reload();
+    }
+
+    // the settings dialog and the dimension handles opened from this dialog go with it
+    private void CloseOtherDialogs()
+    {
+      if (null != SettingDlg.Instance)
+        SettingDlg.Instance.Close();
+      if (this.ToolStrip.IsDimensionOn())
+        Module1.mdlState_startDefaultCommand();
     }
 
     internal InfoContainer Container

@@ -10,8 +10,7 @@ namespace Bentley.APModeling.Info
 {
 	public sealed partial class Keyins
 	{
-		[DllImport("ustation.dll")]
-		private static extern void mdlState_startDefaultCommand();
+		private static void mdlState_startDefaultCommand() { Module1.mdlState_startDefaultCommand(); }
 
 		private Keyins()
 		{
@@ -47,27 +46,19 @@ namespace Bentley.APModeling.Info
 
         public unsafe static void ApmLock(string keyin)
         {
-            LockApmTool p = new LockApmTool(true);
-            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
-            mdlTool_start(activeTool);
+            Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), true));
         }
         public unsafe static void ApmUnlock(string keyin)
         {
-            LockApmTool p = new LockApmTool(false);
-            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
-            mdlTool_start(activeTool);
+            Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), false));
         }
         public unsafe static void ApmClear(string keyin)
         {
-            ClearApmTool p = new ClearApmTool();
-            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
-            mdlTool_start(activeTool);
+            Module1.yf(null);
         }
         public unsafe static void ApmFixMoniker(string keyin)
         {
-            FixMonikerTool p = new FixMonikerTool();
-            AutoHandle<MstnTool> activeTool = p.MstnToolPtr;
-            mdlTool_start(activeTool);
+            Module1.ym(null);
         }
 		
 		// include all keyins here

@@ -27,6 +27,11 @@ namespace Bentley.Internal.MicroStation.Elements
             return null == modelRef ? null : Of(modelRef.Model.FindElement(id));
         }
 
+        public static unsafe Element FromElementRef(IElementRef* elementRef)
+        {
+            return Of(Handles.Get<DgnElement>(elementRef));
+        }
+
         public unsafe IElementRef* ElementRef { get { return Handles.Pointer<IElementRef>(Dgn); } }
         public ModelReference ModelRef { get { return ModelReference.Of(Dgn.Model); } }
         public long ElementID { get { return Dgn.Id; } }
@@ -35,5 +40,12 @@ namespace Bentley.Internal.MicroStation.Elements
         public bool IsLocked { get { return Dgn.Locked; } }
         public bool IsApm { get { return null != Dgn.Apm; } }
         public string Name { get { return string.IsNullOrEmpty(Dgn.Name) ? "Element " + Dgn.Id : Dgn.Name; } }
+        public int ElementType { get { return Dgn.Type; } }
+
+        // the elements of a cell
+        public Element[] GetChildren()
+        {
+            return Dgn.Children.ConvertAll(Of).ToArray();
+        }
     }
 }

@@ -40,6 +40,12 @@ namespace Bentley.Internal.MicroStation
         public unsafe Bentley.Ustn.DgnModelRef* DgnModelRefPtr { get { return Handles.Pointer<Bentley.Ustn.DgnModelRef>(Model); } }
         public bool IsActive { get { return this == Active; } }
         public bool Is3D { get { return true; } }
+        // the elements of the model, cells without their elements
+        public Elements.Element[] GetElements()
+        {
+            return Model.Elements.ConvertAll(Elements.Element.Of).ToArray();
+        }
+
         public string[] NamedACSs { get { return Model.Acs.ConvertAll(a => a.Name).ToArray(); } }
         public string Name { get { return Model.Name; } }
 

@@ -64,7 +64,6 @@ namespace Ustation
         [XmlAttribute] public string GlobalOrigin = "0,0,0";
         [XmlElement("Acs")] public List<DgnAcs> Acs = new List<DgnAcs>();
         [XmlElement("Element")] public List<DgnElement> Elements = new List<DgnElement>();
-        [XmlElement("Relationship")] public List<DgnRelationship> Relationships = new List<DgnRelationship>();
 
         public DgnElement FindElement(long id)
         {
@@ -173,18 +172,6 @@ namespace Ustation
         [XmlAttribute] public string End;
         [XmlAttribute] public bool Visible = true;
         [XmlAttribute] public bool ReadOnly;
-    }
-
-    // a non-graphic parametric relationship between elements
-    public class DgnRelationship
-    {
-        [XmlAttribute] public long Id;
-        [XmlAttribute] public string Name;
-        [XmlAttribute] public string Tool;
-        [XmlAttribute] public string Members;
-        [XmlAttribute] public string Detail;
-        [XmlAttribute] public bool Locked;
-        [XmlAttribute] public bool ReverseLocked;
     }
 
     // an APM tool registered with the design file, and the parameter items it takes

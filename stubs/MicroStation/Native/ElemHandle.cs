@@ -40,7 +40,7 @@ namespace Bentley.Ustn.Element
 
         public static bool IsValid(ElemHandle* eh)
         {
-            return null != eh && null != eh->Element;
+            return null != eh && null != eh->Element && null != eh->Element.Model;
         }
 
         public static IElementRef* GetElementRef(ElemHandle* eh)
@@ -61,6 +61,40 @@ namespace Bentley.Ustn.Element
         public static bool IsApm(ElemHandle* eh)
         {
             return null != eh->Element && null != eh->Element.Apm;
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DgnElement, object> s_buffers = new System.Runtime.CompilerServices.ConditionalWeakTable<DgnElement, object>();
+
+        // the element's native buffer: the type at +0, the 3d flag (0x800) at +40; from +104 a line's start and
+        // end, an ellipse's axes, an arc's start and sweep angles and then its axes
+        public static msElementUnion* GetElement(ElemHandle* eh)
+        {
+            DgnElement element = eh->Element;
+            if (null == element)
+                return null;
+            byte* buffer = (byte*)(System.IntPtr)s_buffers.GetValue(element, e => Marshal.AllocHGlobal(160));
+            for (int i = 0; i < 160; i++)
+                buffer[i] = 0;
+            *(ushort*)buffer = (ushort)element.Type;
+            *(ushort*)(buffer + 40) = 0x800;
+            double[] numbers = Expressions.ParseNumbers((element.Points ?? string.Empty).Replace(' ', ','));
+            double* geometry = (double*)(buffer + 104);
+            if (15 == element.Type)
+            {
+                geometry[0] = element.PrimaryAxis;
+                geometry[1] = element.SecondaryAxis;
+            }
+            else
+            {
+                for (int i = 0; i < numbers.Length && i < 6; i++)
+                    geometry[i] = numbers[i];
+                if (16 == element.Type)
+                {
+                    geometry[2] = element.PrimaryAxis;
+                    geometry[3] = element.SecondaryAxis;
+                }
+            }
+            return (msElementUnion*)buffer;
         }
     }
 
@@ -94,6 +128,25 @@ namespace Bentley.Ustn.Element
         {
             Handles.Release(eeh->m_copy);
             eeh->m_copy = 0;
+        }
+
+        public static void SetVisible(EditElemHandle* eeh, bool visible)
+        {
+            DgnElement copy = Handles.Get<DgnElement>(eeh->m_copy);
+            if (null != copy)
+                copy.Visible = visible;
+        }
+
+        // takes the element out of its model (or its cell); 0 = success
+        public static int DeleteFromModel(EditElemHandle* eeh)
+        {
+            DgnElement element = eeh->m_base.Element;
+            if (null == element || null == element.Model)
+                return 1;
+            (null == element.Parent ? element.Model.Elements : element.Parent.Children).Remove(element);
+            Session.Current.RaiseElementChanged(element);
+            element.Model = null;
+            return 0;
         }
 
         // writes the edited copy back to the element; 0 = success

@@ -438,6 +438,25 @@ namespace Bentley.Ustn.Relationship
             return 0;
         }
 
+        // evaluates the history again: each expression input takes its value, each line dimension its length
+        public static int Evaluate(APModelingWrapper* wrapper)
+        {
+            if (!CanWrite(wrapper))
+                return 1;
+            foreach (DgnFeature feature in wrapper->Apm.Features)
+                foreach (DgnParameter parameter in feature.Parameters)
+                {
+                    DisplayDimension dimension;
+                    DisplayDimension.Load(&dimension, parameter, 0, wrapper->Apm);
+                    dimension.Redraw();
+                    dimension.Store(parameter);
+                    if (!string.IsNullOrEmpty(parameter.Expression))
+                        parameter.Value = MSVariant.Text(&dimension.m_value);
+                    DisplayDimension.Free(&dimension);
+                }
+            return 0;
+        }
+
         // clears the APM data of the element
         public static int Clear(APModelingWrapper* wrapper)
         {

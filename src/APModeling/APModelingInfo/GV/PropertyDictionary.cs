@@ -164,7 +164,7 @@ namespace Bentley.APModeling.Info
                 for (int i = 0; i < l.Count; i++)
                 {
                     PropertyItem pi = new PropertyItem(this, s, i);
-                    pi.Category = Category;
+                    pi.SetCategory(Category);
                     pdc.Add(pi);
                 }
             }

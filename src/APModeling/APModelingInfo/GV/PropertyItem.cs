@@ -77,10 +77,10 @@ namespace Bentley.APModeling.Info
             {
                 return m_category;
             }
-            set
-            {
-                m_category = value;
-            }
+        }
+        internal void SetCategory(string category)
+        {
+            m_category = category;
         }
         public override Type ComponentType
         {

@@ -333,7 +333,7 @@ namespace Bentley.APModeling.Info
 
                 if (null != dataNode && null != dataNode.Element && null != dataNode.Element.Element)
                     {
-                    Element element = dataNode.Element.Element;
+                    var element = dataNode.Element.Element;
 
                     if (element.IsVisible == true)
                         m_btnVisibleState.ToolTipText = APModelingInfoApp.Instance.GetLocalizedString("TOOLTIP_MakeInVisible");

@@ -80,6 +80,123 @@ namespace Bentley.APModeling.Info
             }
         }
 
+        /// <summary>
+        /// List the relationship elements of the active model
+        /// </summary>
+        public unsafe void UpdateRelations()
+        {
+            BeginUpdate();
+            Items.Clear();
+            foreach (ElementEx element in RelationElements.Collect(ref m_toolElemRefData))
+            {
+                List<string> names = new List<string>();
+                string tool = string.Empty;
+                int members = 0;
+                using (ApmElemNode node = new ApmElemNode(element))
+                {
+                    foreach (DataItemNode item in RelationElements.Items(node))
+                    {
+                        tool = item.FeatureNode.ToolName;
+                        if (MonikerType.Element == item.MonikerType)
+                            ++members;
+                        names.Add(item.Name + " = " + item.ValueString);
+                    }
+                }
+                ListViewItem listItem = new ListViewItem(new string[] { element.ApmName, tool, members.ToString(), string.Join(", ", names) });
+                listItem.Tag = element;
+                listItem.ImageKey = RelationElements.ImageKey(element);
+                Items.Add(listItem);
+            }
+            EndUpdate();
+            OnSelectedChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Delete the selected relationship elements
+        /// </summary>
+        public unsafe void DeleteRelations()
+        {
+            foreach (ListViewItem item in SelectedItems)
+            {
+                Bentley.Ustn.Element.ElemHandle eh;
+                if (!((ElementEx)item.Tag).GetElemHandle(&eh))
+                    continue;
+                Bentley.Ustn.Element.EditElemHandle eeh;
+                Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, &eh);
+                Bentley.Ustn.Element.EditElemHandle.DeleteFromModel(&eeh);
+                Bentley.Ustn.Element.EditElemHandle.Destruct(&eeh);
+            }
+            UpdateRelations();
+        }
+
+        /// <summary>
+        /// Lock the selected relationships
+        /// </summary>
+        public void LockRelation()
+        {
+            ChangeSelected(node => node.EnableElement(false));
+        }
+
+        /// <summary>
+        /// Lock the unlocked and unlock the locked of the selected relationships
+        /// </summary>
+        public void ReverseLockRelations()
+        {
+            ChangeSelected(node => node.EnableElement(!node.IsEnabled));
+        }
+
+        /// <summary>
+        /// Unlock the selected relationships and evaluate them again
+        /// </summary>
+        public unsafe void ResetAll()
+        {
+            ChangeSelected(node =>
+            {
+                int status = node.EnableElement(true);
+                return 0 != status ? status : node.EditElement((Bentley.Ustn.Relationship.APModelingWrapper* wrapper) => Bentley.Ustn.Relationship.APModelingWrapper.Evaluate(wrapper));
+            });
+        }
+
+        private void ChangeSelected(Func<ApmElemNode, int> change)
+        {
+            foreach (ListViewItem item in SelectedItems)
+            {
+                using (ApmElemNode node = new ApmElemNode((ElementEx)item.Tag))
+                    change(node);
+            }
+            UpdateRelations();
+        }
+
+        /// <summary>
+        /// Reset and open need a selection
+        /// </summary>
+        private void OnSelectedChanged(object sender, EventArgs e)
+        {
+            if (null != NonGraphicsDlg.Instance)
+            {
+                NonGraphicsDlg.Instance.RelPageToolBar.ResetAll.Enabled = 0 < SelectedItems.Count;
+                NonGraphicsDlg.Instance.RelPageToolBar.PMDialog.Enabled = 1 == SelectedItems.Count;
+            }
+        }
+
+        /// <summary>
+        /// Draw a cell: the item's image before the name, the selection highlighted
+        /// </summary>
+        private void OnDrawSubItem(object sender, DrawListViewSubItemEventArgs e)
+        {
+            Rectangle bounds = e.Bounds;
+            e.Graphics.FillRectangle(e.Item.Selected ? SystemBrushes.Highlight : SystemBrushes.Window, bounds);
+            if (0 == e.ColumnIndex && null != SmallImageList && SmallImageList.Images.ContainsKey(e.Item.ImageKey))
+            {
+                e.Graphics.DrawImage(SmallImageList.Images[e.Item.ImageKey], bounds.X, bounds.Y);
+                bounds.X += SmallImageList.ImageSize.Width;
+                bounds.Width -= SmallImageList.ImageSize.Width;
+            }
+            TextRenderer.DrawText(e.Graphics, e.SubItem.Text, Font, bounds,
+                e.Item.Selected ? SystemColors.HighlightText : SystemColors.WindowText,
+                TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+        }
+
         #endregion Methods
              
         #region Initialize

@@ -16,7 +16,7 @@ namespace Bentley.APModeling.Info
         private PropertyGrid m_propGridInput;
         private PropertyGrid m_propGridOutput;
 
-        private unsafe ElementRefData* m_toolElemRefData;
+        private unsafe ToolElemRefData* m_toolElemRefData;
         private uint m_chkCount;
 
         #endregion Private
@@ -159,13 +159,13 @@ namespace Bentley.APModeling.Info
             int clientWidth = Width - SplitterWidth;
             vSplitScale = (double)SplitterDistance / clientWidth;
             // Only when the splitter is not on the borders
-            if (vSplitScale > JustDouble.fc_epsilonP && vSplitScale < 1.0 - JustDouble.fc_epsilonP)
+            if (vSplitScale > *Module1.fc_epsilonP && vSplitScale < 1.0 - *Module1.fc_epsilonP)
                 APModelingInfoApp.Instance.UserPref.setting.relPageVSplitScale = vSplitScale;
 
             // For horizontal splitter
             int clientHeight = SplitCntner.Height - SplitCntner.SplitterWidth;
             hSplitScale = (double)SplitCntner.SplitterDistance / clientHeight;
-            if (hSplitScale > JustDouble.fc_epsilonP && hSplitScale < 1.0 - JustDouble.fc_epsilonP)
+            if (hSplitScale > *Module1.fc_epsilonP && hSplitScale < 1.0 - *Module1.fc_epsilonP)
                 APModelingInfoApp.Instance.UserPref.setting.relPageHSplitScale = hSplitScale;
         }
 
@@ -197,6 +197,46 @@ namespace Bentley.APModeling.Info
                     InfoDialog.Instance.PropPane.OnSelectionChanged(null, eventArgs);
                 }
             } 
+        }
+
+        /// <summary>
+        /// Load the relationship elements of the active model into the tree
+        /// </summary>
+        public unsafe void LoadRelations()
+        {
+            TreeView.BeginUpdate();
+            TreeView.Nodes.Clear();
+            m_chkCount = 0;
+            foreach (ElementEx element in RelationElements.Collect(ref m_toolElemRefData))
+            {
+                TreeNode node = new TreeNode(element.ApmName);
+                node.Tag = element;
+                node.ImageKey = node.SelectedImageKey = RelationElements.ImageKey(element);
+                TreeView.Nodes.Add(node);
+            }
+            TreeView.EndUpdate();
+        }
+
+        /// <summary>
+        /// Show the inputs and the members of the selected relationship
+        /// </summary>
+        private void OnTreeNodeSelected(object sender, TreeViewEventArgs e)
+        {
+            ElementEx element = null == e.Node ? null : e.Node.Tag as ElementEx;
+            PropertyDictionary inputs = new PropertyDictionary();
+            PropertyDictionary members = new PropertyDictionary();
+            inputs.Category = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_Detail");
+            members.Category = APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_Members");
+            if (null != element)
+            {
+                using (ApmElemNode node = new ApmElemNode(element))
+                {
+                    foreach (DataItemNode item in RelationElements.Items(node))
+                        (MonikerType.Element == item.MonikerType ? members : inputs).Add(item.Name, item.ValueString);
+                }
+            }
+            PropGridInput.SelectedObject = inputs;
+            PropGridOutput.SelectedObject = members;
         }
         #endregion Public Methods
 
@@ -381,13 +421,13 @@ namespace Bentley.APModeling.Info
         /// </summary>
         private unsafe void DisposeLocalData()
         {
-            ElementRefData* tempPtr = m_toolElemRefData;
+            ToolElemRefData* tempPtr = m_toolElemRefData;
             if (null != tempPtr)
             {
-                ElementRefFunc.clear(tempPtr);
+                ToolElemRefFunc.toolClear(tempPtr);
                 tempPtr = m_toolElemRefData;
                 if (null != tempPtr)
-                    DgnUtil.reference_freeF(tempPtr);
+                    DgnUtil.ung_free(tempPtr);
             }
         }
 

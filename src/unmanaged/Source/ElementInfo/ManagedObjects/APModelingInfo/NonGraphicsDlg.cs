@@ -176,7 +176,7 @@ namespace Bentley.APModeling.Info
 
         void LoadData()
         {
-        RelationshipView.LoadRelations();
+        ListView.UpdateRelations();
         }
 
         protected override void Dispose (bool b)
