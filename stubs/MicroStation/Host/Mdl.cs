@@ -3,7 +3,7 @@ using Bentley.Ustn;
 
 namespace Ustation
 {
-    public static unsafe class Mdl
+    public static unsafe partial class Mdl
     {
         public static long elementRef_getElemID(IElementRef* elemRef)
         {
@@ -21,6 +21,14 @@ namespace Ustation
         public static void mdlOutput_error(string message)
         {
             Session.Current.Message("Error: " + message);
+        }
+
+        // the identity transform: a 3x4 matrix row by row
+        public static void mdlTMatrix_getIdentity(transform* trans)
+        {
+            double* form = (double*)trans;
+            for (int i = 0; i < 12; i++)
+                form[i] = i % 5 == 0 ? 1.0 : 0.0;
         }
 
         // hides the element from locate (restore == 0), or gives it back to locate

@@ -10,6 +10,9 @@ using Bentley.MicroStation;
 
 namespace Ustation
 {
+    // a scan's callback for each element descriptor; the host keeps no file positions (0)
+    public unsafe delegate int SelectionScanHandler(int* mayContinueP, uint filePos, msElementDescr* edP, void* userDataP);
+
     public sealed class Session
     {
         public sealed class LoadedAddIn
@@ -272,35 +275,102 @@ namespace Ustation
                 StartDefaultCommand();
         }
 
-        // the element under the button, if the tool takes it, is changed on a copy and written back; then the tool restarts
+        // the element under the button, if the tool takes it, is changed on a copy and written back; then the tool restarts.
+        // A tool that uses the selection set works on the selected elements instead: the button accepts them.
         public unsafe bool ModifyElement(Bentley.Ustn.MstnTool* tool, Bentley.Ustn.MstnButtonEvent* ev)
         {
+            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
+            Bentley.Ustn.MstnElementSetTool.UsesSelection uses = null == callbacks.AllowSelection ? Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_None : callbacks.AllowSelection();
+            if (Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_None != uses && SelectionSet.Count > 0)
+                return AcceptSelectionSet(tool, ev);
+            if (Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_Required == uses)
+            {
+                Message("Select elements first");
+                return false;
+            }
             DgnElement element = Handles.Get<DgnElement>(ev->m_element);
             if (null == element || element.LocateHidden)
             {
                 Message("No element found");
                 return false;
             }
-            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
             Bentley.Ustn.Element.ElemHandle eh;
             Bentley.Ustn.Element.ElemHandle.Construct(&eh, ev->m_element, Handles.Pointer<Bentley.Ustn.DgnModelRef>(element.Model));
+            int status = ModifyOne(callbacks, &eh);
+            if (null != callbacks.OnRestartTool)
+                callbacks.OnRestartTool();
+            return 0 == status;
+        }
+
+        // one element: if the tool takes it, it is changed on a copy and written back; 0 = modified
+        unsafe int ModifyOne(Bentley.Ustn.ToolCallbacks callbacks, Bentley.Ustn.Element.ElemHandle* eh)
+        {
+            DgnElement element = eh->Element;
             sbyte* reason = stackalloc sbyte[256];
             reason[0] = 0;
-            if (null != callbacks.IsElementValid && !callbacks.IsElementValid(&eh, reason))
+            if (null != callbacks.IsElementValid && !callbacks.IsElementValid(eh, reason))
             {
                 Message("Element " + element.Id + " not accepted " + new string(reason));
-                return false;
+                return 1;
             }
             Bentley.Ustn.Element.EditElemHandle eeh;
-            Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, &eh);
+            Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, eh);
             int status = null == callbacks.OnElementModify ? 1 : callbacks.OnElementModify(&eeh);
             if (0 == status)
                 Bentley.Ustn.Element.EditElemHandle.ReplaceInModel(&eeh);
             Bentley.Ustn.Element.EditElemHandle.Destruct(&eeh);
             Message("Element " + element.Id + (0 == status ? " modified" : " not modified"));
+            return status;
+        }
+
+        // the tool's agenda: the selected elements (or those the tool takes from them); it processes them (or each
+        // is modified); then the tool restarts
+        unsafe bool AcceptSelectionSet(Bentley.Ustn.MstnTool* tool, Bentley.Ustn.MstnButtonEvent* ev)
+        {
+            Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
+            Bentley.Ustn.Element.ElementAgenda agenda;
+            Bentley.Ustn.Element.ElementAgenda.Construct(&agenda);
+            if (null != callbacks.BuildAgenda)
+                callbacks.BuildAgenda(&agenda);
+            else
+                foreach (long id in SelectionSet)
+                {
+                    DgnElement element = File.FindElement(id);
+                    Bentley.Ustn.Element.ElementAgenda.Insert(&agenda, Handles.Pointer<IElementRef>(element), Handles.Pointer<Bentley.Ustn.DgnModelRef>(element.Model), false);
+                }
+            int status = 0;
+            if (null != callbacks.ProcessAgenda)
+                status = callbacks.ProcessAgenda(&agenda, ev);
+            else
+                for (int i = 0; i < Bentley.Ustn.Element.ElementAgenda.GetCount(&agenda); i++)
+                {
+                    Bentley.Ustn.Element.ElemHandle eh;
+                    Bentley.Ustn.Element.ElementAgenda.GetEntry(&agenda, i, &eh);
+                    status |= ModifyOne(callbacks, &eh);
+                }
+            Bentley.Ustn.Element.ElementAgenda.Destruct(&agenda);
+            Message("Selection set " + (0 == status ? "processed" : "not processed"));
             if (null != callbacks.OnRestartTool)
                 callbacks.OnRestartTool();
             return 0 == status;
+        }
+
+        // hands each selected element, as an element descriptor, to the callback, while it may continue
+        public unsafe void ScanSelectionSet(SelectionScanHandler handler, void* userData)
+        {
+            foreach (long id in SelectionSet.ToArray())
+            {
+                DgnElement element = File.FindElement(id);
+                if (null == element)
+                    continue;
+                msElementDescr descr = new msElementDescr();
+                descr.m_modelRef = Handles.Of(element.Model);
+                descr.m_elementRef = Handles.Of(element);
+                int mayContinue = 1;
+                handler(&mayContinue, 0u, &descr, userData);
+                if (0 == mayContinue)
+                    break;
+            }
         }
 
         void PrintKeyin(string args)

@@ -1,6 +1,7 @@
 // Stand-in for MicroStation's native element access: ElemHandle and EditElemHandle (Bentley.Ustn.Element)
 // and the opaque IElementRef, DgnModelRef and msElementUnion. Element and model refs are small host handles
-// here. An EditElemHandle edits a copy of the element, which ReplaceInModel writes back.
+// here. An EditElemHandle edits a copy of the element, which ReplaceInModel writes back. An ElementAgenda is
+// the list of elements an element set tool works on.
 using System.Runtime.InteropServices;
 using Ustation;
 
@@ -109,5 +110,35 @@ namespace Bentley.Ustn.Element
             Session.Current.RaiseElementChanged(element);
             return 0;
         }
+    }
+
+    // the elements a tool works on: element and model refs, in order
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct ElementAgenda
+    {
+        internal int m_entries;
+
+        System.Collections.Generic.List<ElemHandle> Entries { get { return Handles.Get<System.Collections.Generic.List<ElemHandle>>(m_entries); } }
+
+        public static void Construct(ElementAgenda* agenda)
+        {
+            agenda->m_entries = Handles.Of(new System.Collections.Generic.List<ElemHandle>());
+        }
+
+        public static void Destruct(ElementAgenda* agenda)
+        {
+            Handles.Release(agenda->m_entries);
+            agenda->m_entries = 0;
+        }
+
+        public static void Insert(ElementAgenda* agenda, IElementRef* elementRef, DgnModelRef* modelRef, bool atHead)
+        {
+            ElemHandle entry;
+            ElemHandle.Construct(&entry, elementRef, modelRef);
+            agenda->Entries.Insert(atHead ? 0 : agenda->Entries.Count, entry);
+        }
+
+        public static int GetCount(ElementAgenda* agenda) { return agenda->Entries.Count; }
+        public static void GetEntry(ElementAgenda* agenda, int index, ElemHandle* eh) { *eh = agenda->Entries[index]; }
     }
 }

@@ -238,6 +238,34 @@ namespace Bentley.Ustn.Relationship
             }
             return true;
         }
+
+        // a line dimension takes the two points; its value becomes their distance
+        public static bool SetLine(DisplayDimension* d, double* start, double* end)
+        {
+            if (DimType.LocateLine != d->m_type)
+                return false;
+            for (int i = 0; i < 3; i++)
+            {
+                d->m_start[i] = start[i];
+                d->m_end[i] = end[i];
+            }
+            d->m_value.SetDouble(Math.Sqrt((end[0] - start[0]) * (end[0] - start[0]) + (end[1] - start[1]) * (end[1] - start[1]) + (end[2] - start[2]) * (end[2] - start[2])));
+            return true;
+        }
+
+        // an arc dimension turns about its start point from its end point by its value, in degrees,
+        // counter-clockwise in the XY plane
+        public static bool GetArc(DisplayDimension* d, double* centre, double* from)
+        {
+            if (DimType.LocateArc != d->m_type)
+                return false;
+            for (int i = 0; i < 3; i++)
+            {
+                centre[i] = d->m_start[i];
+                from[i] = d->m_end[i];
+            }
+            return true;
+        }
     }
 
     // a vector of DisplayDimension, as std::vector lays it out: first, last
@@ -436,6 +464,26 @@ namespace Bentley.Ustn.Relationship
                 return 1;
             wrapper->Apm.Features.RemoveAt(index);
             return 0;
+        }
+
+        // fixes the element monikers of a feature that no longer resolve: an element moniker names an element of the
+        // owner's model by its id; one whose element is gone finds nothing to re-attach to, so it is disconnected:
+        // the input keeps its value, without the moniker. 0 = one or more were fixed
+        public static int FixMonikers(APModelingWrapper* wrapper, int index)
+        {
+            if (!CanWrite(wrapper) || index < 0 || index >= wrapper->Apm.Features.Count)
+                return 1;
+            int fixedCount = 0;
+            foreach (DgnParameter parameter in wrapper->Apm.Features[index].Parameters)
+            {
+                long id;
+                if ("Element" == parameter.Moniker && (!long.TryParse(parameter.Value, out id) || null == wrapper->Element.Model.FindElement(id)))
+                {
+                    parameter.Moniker = null;
+                    fixedCount++;
+                }
+            }
+            return fixedCount > 0 ? 0 : 1;
         }
 
         // clears the APM data of the element

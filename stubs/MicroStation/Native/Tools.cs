@@ -35,6 +35,8 @@ namespace Bentley.Ustn
     public unsafe delegate int ElementModifyHandler(EditElemHandle* eeh);
     public unsafe delegate bool DataButtonHandler(MstnButtonEvent* ev, bool isDynamics);
     public unsafe delegate bool ResetButtonHandler(MstnButtonEvent* ev);
+    public unsafe delegate void BuildAgendaHandler(ElementAgenda* agenda);
+    public unsafe delegate int ProcessAgendaHandler(ElementAgenda* agenda, MstnButtonEvent* ev);
 
     // the virtual members of a tool, as its native constructor gives them to the host; null: the base's
     public sealed class ToolCallbacks
@@ -46,6 +48,9 @@ namespace Bentley.Ustn
         public Action OnPostInstall;
         public Action OnCleanup;
         public Action OnRestartTool;
+        public Func<MstnElementSetTool.UsesSelection> AllowSelection;
+        public BuildAgendaHandler BuildAgenda;
+        public ProcessAgendaHandler ProcessAgenda;
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 256)]
@@ -93,5 +98,9 @@ namespace Bentley.Ustn
         internal IElementRef* m_element;
 
         public static DPoint3d* GetPoint(MstnButtonEvent* ev) { return &ev->m_point; }
+
+        // how near a point must be to the button's to be hit, in master units: the host has no view to measure
+        // pixels in, so this is its setting
+        public static double GetLocateTolerance(MstnButtonEvent* ev) { return 0.5; }
     }
 }

@@ -1,5 +1,8 @@
-// Stand-in for small MicroStation native types: the status of a call, and the opaque display and hit paths
-// and fence parameters that the dimension handles are given.
+// Stand-in for small MicroStation native types: the status of a call, points and vectors, the opaque display
+// and hit paths, fence parameters and viewports that the dimension handles are given, element descriptors
+// and transient element descriptors.
+using System.Runtime.InteropServices;
+
 public enum BentleyStatus
 {
     SUCCESS = 0,
@@ -12,6 +15,29 @@ public struct HICON__
 }
 
 public struct DisplayPath
+{
+}
+
+public struct _dPoint3d
+{
+    public double x, y, z;
+}
+
+public struct _dVec3d
+{
+    public double x, y, z;
+}
+
+// an element descriptor as a scan hands it over: the model ref at +16 and the element ref at +20 (host handles)
+[StructLayout(LayoutKind.Explicit, Size = 24)]
+public struct msElementDescr
+{
+    [FieldOffset(16)] internal int m_modelRef;
+    [FieldOffset(20)] internal int m_elementRef;
+}
+
+// transient graphics: the host has no view, so it makes none
+public struct TransElemDescr
 {
 }
 
@@ -29,6 +55,11 @@ namespace Bentley.Ustn
     }
 
     public struct FenceParams
+    {
+    }
+
+    // a view: the host has none of its own (there is no renderer)
+    public struct Viewport
     {
     }
 }
