@@ -40,6 +40,28 @@ internal static unsafe void yk(ClearApmTool* self)
 	axw((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
+internal static unsafe ClearApmTool* yi(ClearApmTool* self)
+{
+	nint tool = (nint)self;
+	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
+	callbacks.IsElementValid = (eh, cantAcceptReason) => yh((ClearApmTool*)tool, eh, cantAcceptReason);
+	callbacks.OnElementModify = eeh => ClearApmToolOnElementModify((ClearApmTool*)tool, eeh);
+	callbacks.OnCleanup = () => yk((ClearApmTool*)tool);
+	callbacks.OnRestartTool = () => yf((ClearApmTool*)tool);
+	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
+	return self;
+}
+
+// the APM data of the element cleared: it is a plain element then
+internal static unsafe int ClearApmToolOnElementModify(ClearApmTool* self, Bentley.Ustn.Element.EditElemHandle* eeh)
+{
+	ApmWrapper wrapper;
+	ApmWrapperConstruct(&wrapper, eeh, false);
+	int status = Bentley.Ustn.Relationship.APModelingWrapper.Clear((Bentley.Ustn.Relationship.APModelingWrapper*)&wrapper);
+	ApmWrapperDestruct(&wrapper);
+	return (int)(status == 0 ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
+}
+
 internal static unsafe void ym(FixMonikerTool* self)
 {
 	bool constructed = false;
@@ -77,6 +99,38 @@ internal static unsafe void yr(FixMonikerTool* self)
 	axw((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
+internal static unsafe FixMonikerTool* yp(FixMonikerTool* self)
+{
+	nint tool = (nint)self;
+	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
+	callbacks.IsElementValid = (eh, cantAcceptReason) => yo((FixMonikerTool*)tool, eh, cantAcceptReason);
+	callbacks.OnElementModify = eeh => FixMonikerToolOnElementModify((FixMonikerTool*)tool, eeh);
+	callbacks.OnCleanup = () => yr((FixMonikerTool*)tool);
+	callbacks.OnRestartTool = () => ym((FixMonikerTool*)tool);
+	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
+	return self;
+}
+
+// each feature of the element whose monikers no longer resolve has them re-attached; ERROR when there was none
+internal static unsafe int FixMonikerToolOnElementModify(FixMonikerTool* self, Bentley.Ustn.Element.EditElemHandle* eeh)
+{
+	ApmWrapper wrapper;
+	ApmWrapperConstruct(&wrapper, eeh, false);
+	Bentley.Ustn.Relationship.APModelingWrapper* apm = (Bentley.Ustn.Relationship.APModelingWrapper*)&wrapper;
+	bool fixedAny = false;
+	int count = Bentley.Ustn.Relationship.APModelingWrapper.GetHistoryCount(apm);
+	for (int index = 0; index < count; index++)
+	{
+		Bentley.Ustn.Relationship.HistoryNode history;
+		if (Bentley.Ustn.Relationship.APModelingWrapper.GetHistoryNode(apm, index, &history) && !Bentley.Ustn.Relationship.HistoryNode.IsResolved(&history))
+		{
+			fixedAny = Bentley.Ustn.Relationship.APModelingWrapper.FixMonikers(apm, index) == 0 || fixedAny;
+		}
+	}
+	ApmWrapperDestruct(&wrapper);
+	return (int)(fixedAny ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
+}
+
 internal static unsafe void yu(ReplicationTool* self)
 {
 	axw((Bentley.Ustn.MstnElementSetTool*)self);
@@ -108,6 +162,198 @@ internal static unsafe void yz(BaseCSSelectTool* self)
 internal static unsafe bool za(BaseCSSelectTool* self)
 {
 	return axk((Bentley.Ustn.MstnElementSetTool*)self);
+}
+
+// starts the tool that picks an APM element as the base CS of the locator (the base CS drop-down's "select APM")
+internal static unsafe void BaseCSSelectToolStart(LocatorComponent locator)
+{
+	BaseCSSelectTool* memory = (BaseCSSelectTool*)@new(264u);
+	alr((Bentley.Ustn.MstnTool*)BaseCSSelectToolConstruct(memory, locator));
+}
+
+internal static unsafe BaseCSSelectTool* BaseCSSelectToolConstruct(BaseCSSelectTool* self, LocatorComponent locator)
+{
+	nint tool = (nint)self;
+	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
+	callbacks.AllowSelection = () => BaseCSSelectToolAllowSelection((BaseCSSelectTool*)tool);
+	callbacks.OnElementModify = eeh => BaseCSSelectToolOnElementModify((BaseCSSelectTool*)tool, eeh);
+	callbacks.BuildAgenda = agenda => BaseCSSelectToolBuildAgenda((BaseCSSelectTool*)tool, agenda);
+	callbacks.ProcessAgenda = (agenda, ev) => BaseCSSelectToolProcessAgenda((BaseCSSelectTool*)tool, agenda, ev);
+	callbacks.OnRestartTool = () => yz((BaseCSSelectTool*)tool);
+	callbacks.OnPostInstall = () => za((BaseCSSelectTool*)tool);
+	callbacks.OnCleanup = () => BaseCSSelectToolOnCleanup((BaseCSSelectTool*)tool);
+	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
+	GCRootSet((int*)((nint)self + 256), locator);
+	return self;
+}
+
+// the agenda: the selected elements, through yy
+internal static unsafe void BaseCSSelectToolBuildAgenda(BaseCSSelectTool* self, Bentley.Ustn.Element.ElementAgenda* agenda)
+{
+	SelectionSet_Scan(yy, agenda);
+}
+
+// the first APM element of the agenda becomes the base CS of the locator, which its element is written with;
+// the picked element itself is not changed
+internal static unsafe int BaseCSSelectToolProcessAgenda(BaseCSSelectTool* self, Bentley.Ustn.Element.ElementAgenda* agenda, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	LocatorComponent locator = (LocatorComponent)GCRootGet((int*)((nint)self + 256));
+	for (int index = 0; index < Bentley.Ustn.Element.ElementAgenda.GetCount(agenda); index++)
+	{
+		Bentley.Ustn.Element.ElemHandle eh;
+		Bentley.Ustn.Element.ElementAgenda.GetEntry(agenda, index, &eh);
+		if (akn(&eh) && bcn(&eh))
+		{
+			LocatorExSetPath(locator.Locator, Bentley.Ustn.Element.PersistentElementPath.Create("APM:" + elementRef_getElemID(ElemHandle_GetElementRef(&eh))));
+			return (int)(locator.ElementNode.SynchrToElement() ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
+		}
+	}
+	return (int)BentleyStatus.ERROR;
+}
+
+internal static unsafe void BaseCSSelectToolOnCleanup(BaseCSSelectTool* self)
+{
+	GCRootSet((int*)((nint)self + 256), null);
+	yx(self);
+}
+
+// starts the dimension handles of the feature in the view: a handle for each visible dimension (the info dialog's
+// Dimensions button)
+internal static unsafe void DimensionToolStart(FeatureNode feature)
+{
+	DimensionTool* memory = (DimensionTool*)@new(280u);
+	alr((Bentley.Ustn.MstnTool*)DimensionToolConstruct(memory, feature));
+}
+
+internal static unsafe DimensionTool* DimensionToolConstruct(DimensionTool* self, FeatureNode feature)
+{
+	nint tool = (nint)self;
+	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
+	callbacks.OnElementModify = eeh => DimensionToolOnElementModify((DimensionTool*)tool, eeh);
+	callbacks.OnDataButton = (ev, isDynamics) => DimensionToolOnDataButton((DimensionTool*)tool, ev, isDynamics);
+	callbacks.OnResetButton = ev => DimensionToolOnResetButton((DimensionTool*)tool, ev);
+	callbacks.OnCleanup = () => DimensionToolOnCleanup((DimensionTool*)tool);
+	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
+	GCRootSet((int*)((nint)self + 256), feature);
+	Bentley.Ustn.Element.ElemHandle eh;
+	if (!feature.Element.GetElemHandle(&eh))
+	{
+		return self;
+	}
+	feature.FillChildren();
+	foreach (IDataNode child in feature.Children)
+	{
+		DataItemNode item = child as DataItemNode;
+		BaseDimManipulator* manipulator = item != null && item.IsVisible ? DimensionToolNewManipulator(item) : null;
+		if (manipulator != null)
+		{
+			Bentley.Ustn.Element.IDragManipulator.CreateControls(Bentley.Ustn.Element.IDragManipulator.GetHandle((Bentley.Ustn.Element.IDragManipulator*)manipulator), &eh);
+			StdVectorPushBack((void*)((nint)self + 264), &manipulator, (uint)sizeof(BaseDimManipulator*));
+		}
+	}
+	return self;
+}
+
+// the handle of the item's kind of dimension, or none
+internal static unsafe BaseDimManipulator* DimensionToolNewManipulator(DataItemNode item)
+{
+	switch (bat(item.Dimension))
+	{
+		case Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine:
+			return (BaseDimManipulator*)LineDimManipulatorConstruct((LineDimManipulator*)@new(184u), item);
+		case Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc:
+			return (BaseDimManipulator*)ArcDimManipulatorConstruct((ArcDimManipulator*)@new(192u), item);
+		case Bentley.Ustn.Relationship.DisplayDimension.DimType.Point:
+			return (BaseDimManipulator*)PointDimManipulatorConstruct((PointDimManipulator*)@new(116u), item);
+		case Bentley.Ustn.Relationship.DisplayDimension.DimType.Vector:
+			return (BaseDimManipulator*)VectorDimManipulatorConstruct((VectorDimManipulator*)@new(112u), item);
+		case Bentley.Ustn.Relationship.DisplayDimension.DimType.Moniker:
+			return (BaseDimManipulator*)MonikerDimManipulatorConstruct((MonikerDimManipulator*)@new(440u));
+		default:
+			return null;
+	}
+}
+
+// the host handle of the tool's manipulator at index, or 0
+internal static unsafe int DimensionToolManipulator(DimensionTool* self, int index)
+{
+	std.bo* manipulators = (std.bo*)((nint)self + 264);
+	if (index < 0 || index >= (int)((BaseDimManipulator**)manipulators->_Mylast - (BaseDimManipulator**)manipulators->_Myfirst))
+	{
+		return 0;
+	}
+	return Bentley.Ustn.Element.IDragManipulator.GetHandle((Bentley.Ustn.Element.IDragManipulator*)((BaseDimManipulator**)manipulators->_Myfirst)[index]);
+}
+
+// a point on a handle selects it; the next point is where the selected handle goes: the drag is accepted there,
+// and the handles are made again where the dimension is now
+internal static unsafe bool DimensionToolOnDataButton(DimensionTool* self, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+{
+	FeatureNode feature = (FeatureNode)GCRootGet((int*)((nint)self + 256));
+	Bentley.Ustn.Element.ElemHandle eh;
+	if (feature == null || !feature.Element.GetElemHandle(&eh))
+	{
+		return false;
+	}
+	int manipulator;
+	for (int index = 0; 0 != (manipulator = DimensionToolManipulator(self, index)); index++)
+	{
+		if (Bentley.Ustn.Element.IDragManipulator.HasSelectedControls(manipulator, &eh))
+		{
+			Bentley.Ustn.Element.EditElemHandle eeh;
+			Bentley.Ustn.Element.EditElemHandle.Construct(&eeh, &eh);
+			Bentley.Ustn.Element.IDragManipulator.Drag(manipulator, &eeh, ev);
+			int status = Bentley.Ustn.Element.IDragManipulator.ModifyAccept(manipulator, &eeh, ev);
+			Bentley.Ustn.Element.EditElemHandle.Destruct(&eeh);
+			Bentley.Ustn.Element.IDragManipulator.CleanupControls(manipulator, &eh);
+			Bentley.Ustn.Element.IDragManipulator.CreateControls(manipulator, &eh);
+			return status == 0;
+		}
+	}
+	for (int index = 0; 0 != (manipulator = DimensionToolManipulator(self, index)); index++)
+	{
+		if (Bentley.Ustn.Element.IDragManipulator.SelectControl(manipulator, &eh, ev))
+		{
+			return true;
+		}
+	}
+	return false;
+}
+
+// a reset lets go of the selected handle; when none is, the default command comes back
+internal static unsafe bool DimensionToolOnResetButton(DimensionTool* self, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	FeatureNode feature = (FeatureNode)GCRootGet((int*)((nint)self + 256));
+	Bentley.Ustn.Element.ElemHandle eh;
+	if (feature != null && feature.Element.GetElemHandle(&eh))
+	{
+		int manipulator;
+		for (int index = 0; 0 != (manipulator = DimensionToolManipulator(self, index)); index++)
+		{
+			if (Bentley.Ustn.Element.IDragManipulator.HasSelectedControls(manipulator, &eh))
+			{
+				Bentley.Ustn.Element.IDragManipulator.ModifyCancel(manipulator, &eh, ev);
+				Bentley.Ustn.Element.IDragManipulator.CleanupControls(manipulator, &eh);
+				Bentley.Ustn.Element.IDragManipulator.CreateControls(manipulator, &eh);
+				return true;
+			}
+		}
+	}
+	return axu((Bentley.Ustn.MstnElementSetTool*)self, ev);
+}
+
+internal static unsafe void DimensionToolOnCleanup(DimensionTool* self)
+{
+	Bentley.Ustn.Element.ElemHandle eh = default(Bentley.Ustn.Element.ElemHandle);
+	int manipulator;
+	for (int index = 0; 0 != (manipulator = DimensionToolManipulator(self, index)); index++)
+	{
+		Bentley.Ustn.Element.IDragManipulator.CleanupControls(manipulator, &eh);
+		Bentley.Ustn.Element.IDragManipulator.Release(manipulator);
+	}
+	StdVectorFree((void*)((nint)self + 264));
+	GCRootSet((int*)((nint)self + 256), null);
+	alq((Bentley.Ustn.MstnTool*)self);
 }
 
 internal static unsafe int zz(BaseDimManipulator* self)
@@ -195,6 +441,88 @@ internal static unsafe int aak(BaseDimManipulator* self, Bentley.Ustn.Element.Ed
 		return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 	}
 	return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+}
+
+// the virtual members of a dimension handle as the host calls them: the base's; each kind replaces its own
+internal static unsafe Bentley.Ustn.Element.ManipulatorCallbacks BaseDimManipulatorCallbacks(BaseDimManipulator* self)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = new Bentley.Ustn.Element.ManipulatorCallbacks();
+	callbacks.CreateControls = eh => aaa((BaseDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => aab((BaseDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => tj((BaseDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => aae((BaseDimManipulator*)manipulator, eh);
+	callbacks.Modify = (eeh, ev, isDynamics) => aai((BaseDimManipulator*)manipulator, eeh, ev, isDynamics);
+	callbacks.Drag = (eeh, ev) => aaj((BaseDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => aak((BaseDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyCancel = (eh, ev) => BaseDimManipulatorOnModifyCancel((BaseDimManipulator*)manipulator, eh, ev);
+	callbacks.RightClick = (eh, ev) => BaseDimManipulatorOnRightClick((BaseDimManipulator*)manipulator, eh, ev);
+	callbacks.DoubleClick = (eh, ev) => BaseDimManipulatorOnDoubleClick((BaseDimManipulator*)manipulator, eh, ev);
+	callbacks.Release = () => BaseDimManipulatorDestruct((BaseDimManipulator*)manipulator);
+	return callbacks;
+}
+
+// the handle's callbacks go to the host; no control is active yet
+internal static unsafe void BaseDimManipulatorConstruct(BaseDimManipulator* self, Bentley.Ustn.Element.ManipulatorCallbacks callbacks)
+{
+	Bentley.Ustn.Element.IDragManipulator.Construct((Bentley.Ustn.Element.IDragManipulator*)self, callbacks);
+	*(int*)((nint)self + 100) = -1;
+}
+
+internal static unsafe void BaseDimManipulatorDestruct(BaseDimManipulator* self)
+{
+	StdVectorFree((void*)((nint)self + 8));
+	StdVectorFree((void*)((nint)self + 24));
+	delete((void*)self);
+}
+
+// a point of the item's dimension into the view (toView) or back; isVector: a direction. The host keeps the
+// dimensions in design coordinates, which its one view shows as they are (there is no view here): the point stays.
+internal static unsafe void zt(_dPoint3d* point, bool toView, bool isVector, DataItemNode item)
+{
+}
+
+// the point of the item's dimension line or arc nearest to the cursor, if it is within the locate tolerance; the
+// mode is 2, or 3 with shift toggled: the host has no snaps, so both locate the nearest point
+internal static unsafe bool zh(_dPoint3d* located, _dPoint3d* cursor, Bentley.Ustn.MstnButtonEvent* ev, uint mode, bool isDynamics, DataItemNode item)
+{
+	Bentley.Ustn.Relationship.DisplayDimension* dimension = item.Dimension;
+	_dPoint3d nearest;
+	_dPoint3d start;
+	_dPoint3d end;
+	_dVec3d direction;
+	double radius;
+	double sweep;
+	if (bay(dimension, &start, &end))
+	{
+		zt(&start, true, false, item);
+		zt(&end, true, false, item);
+		DimensionSegmentDistance(&start, &end, cursor, &nearest);
+	}
+	else if (DimensionArc(dimension, item, &start, &direction, &radius, &sweep))
+	{
+		double angle = DimensionArcAngle(&start, &direction, cursor);
+		DimensionArcPoint(&nearest, &start, &direction, radius, angle);
+		if (angle > sweep)
+		{
+			DimensionArcPoint(&end, &start, &direction, radius, 0.0);
+			DimensionArcPoint(&nearest, &start, &direction, radius, sweep);
+			if (DimensionPointDistance(&end, cursor) < DimensionPointDistance(&nearest, cursor))
+			{
+				nearest = end;
+			}
+		}
+	}
+	else
+	{
+		return false;
+	}
+	if (DimensionPointDistance(&nearest, cursor) > Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev))
+	{
+		return false;
+	}
+	*located = nearest;
+	return true;
 }
 
 internal static unsafe void aaq(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
@@ -305,6 +633,78 @@ internal static unsafe bool abb(LineDimManipulator* self, Bentley.Ustn.Element.E
 	return found;
 }
 
+internal static unsafe LineDimManipulator* LineDimManipulatorConstruct(LineDimManipulator* self, DataItemNode item)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
+	callbacks.CreateControls = eh => LineDimManipulatorCreateControls((LineDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => aaq((LineDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => abb((LineDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => aax((LineDimManipulator*)manipulator, eh);
+	callbacks.Drag = (eeh, ev) => aas((LineDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => aat((LineDimManipulator*)manipulator, eeh, ev);
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		GCRootSet((int*)(manipulator + 180), null);
+		release();
+	};
+	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	aaq(self, null);
+	GCRootSet((int*)((nint)self + 180), item);
+	return self;
+}
+
+// the handles are the two ends of the line; its direction and start are kept for the drag
+internal static unsafe bool LineDimManipulatorCreateControls(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+{
+	_dPoint3d start;
+	_dPoint3d end;
+	if (!aoo((std.ax*)((nint)self + 8)) || !aba(self, &start, &end))
+	{
+		return aaa((BaseDimManipulator*)self, elHandle);
+	}
+	double length = DimensionPointDistance(&start, &end);
+	if (length > 0.0)
+	{
+		aun((_dVec3d*)((nint)self + 104), (end.x - start.x) / length, (end.y - start.y) / length, (end.z - start.z) / length);
+	}
+	*(_dPoint3d*)((nint)self + 128) = start;
+	int unselected = 0;
+	StdVectorPushBack((void*)((nint)self + 8), &start, (uint)sizeof(_dPoint3d));
+	StdVectorPushBack((void*)((nint)self + 8), &end, (uint)sizeof(_dPoint3d));
+	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	return true;
+}
+
+// the active end of the line goes where the cursor is along the line: the line keeps its direction, and its value
+// (its length) changes
+internal static unsafe bool aaw(LineDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	_dPoint3d start;
+	_dPoint3d end;
+	if (!aba(self, &start, &end))
+	{
+		return false;
+	}
+	_dVec3d* direction = (_dVec3d*)((nint)self + 104);
+	_dPoint3d* cursor = aln(ev);
+	if (0 == *(int*)((nint)self + 100))
+	{
+		double along = (end.x - cursor->x) * direction->x + (end.y - cursor->y) * direction->y + (end.z - cursor->z) * direction->z;
+		aui(&start, end.x - along * direction->x, end.y - along * direction->y, end.z - along * direction->z);
+	}
+	else
+	{
+		double along = (cursor->x - start.x) * direction->x + (cursor->y - start.y) * direction->y + (cursor->z - start.z) * direction->z;
+		aui(&end, start.x + along * direction->x, start.y + along * direction->y, start.z + along * direction->z);
+	}
+	zt(&start, false, false, aie((cb*)((nint)self + 180)));
+	zt(&end, false, false, aie((cb*)((nint)self + 180)));
+	return Bentley.Ustn.Relationship.DisplayDimension.SetLine(dimension, (double*)&start, (double*)&end);
+}
+
 internal static unsafe void abi(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	aun
@@ -397,6 +797,65 @@ internal static unsafe bool abu(ArcDimManipulator* self, Bentley.Ustn.Element.El
 	return found;
 }
 
+internal static unsafe ArcDimManipulator* ArcDimManipulatorConstruct(ArcDimManipulator* self, DataItemNode item)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
+	callbacks.CreateControls = eh => ArcDimManipulatorCreateControls((ArcDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => abi((ArcDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => abu((ArcDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => abq((ArcDimManipulator*)manipulator, eh);
+	callbacks.Drag = (eeh, ev) => ArcDimManipulatorDrag((ArcDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => abm((ArcDimManipulator*)manipulator, eeh, ev);
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		GCRootSet((int*)(manipulator + 188), null);
+		release();
+	};
+	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	abi(self, null);
+	GCRootSet((int*)((nint)self + 188), item);
+	return self;
+}
+
+// the handle is the end of the arc; its centre, start direction and radius are kept for the drag
+internal static unsafe bool ArcDimManipulatorCreateControls(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+{
+	DataItemNode item = aie((cb*)((nint)self + 188));
+	double sweep;
+	if (!aoo((std.ax*)((nint)self + 8)) || !DimensionArc(item.Dimension, item, (_dPoint3d*)((nint)self + 128), (_dVec3d*)((nint)self + 104), (double*)((nint)self + 152), &sweep))
+	{
+		return aaa((BaseDimManipulator*)self, elHandle);
+	}
+	_dPoint3d end;
+	DimensionArcPoint(&end, (_dPoint3d*)((nint)self + 128), (_dVec3d*)((nint)self + 104), *(double*)((nint)self + 152), sweep);
+	int unselected = 0;
+	StdVectorPushBack((void*)((nint)self + 8), &end, (uint)sizeof(_dPoint3d));
+	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	return true;
+}
+
+// the drag of the arc's selected handle: it becomes the active one, as the line's does
+internal static unsafe int ArcDimManipulatorDrag(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	*(int*)((nint)self + 100) = zz((BaseDimManipulator*)self);
+	return abl(self, elHandle, ev);
+}
+
+// the end of the arc turns to the cursor's direction from the centre: its value (the sweep, in degrees) changes
+internal static unsafe bool abp(ArcDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	_dPoint3d* centre = (_dPoint3d*)((nint)self + 128);
+	_dPoint3d* cursor = aln(ev);
+	if (cursor->x == centre->x && cursor->y == centre->y)
+	{
+		return false;
+	}
+	Bentley.Ustn.Relationship.DisplayDimension.GetValue(dimension)->SetDouble(DimensionArcAngle(centre, (_dVec3d*)((nint)self + 104), cursor));
+	return true;
+}
+
 internal static unsafe bool abw(Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	if (!akn(elHandle))
@@ -442,6 +901,50 @@ internal static unsafe bool aci(PointDimManipulator* self, Bentley.Ustn.Element.
 	return ach(self, aop((std.ax*)pointList, 0u));
 }
 
+internal static unsafe PointDimManipulator* PointDimManipulatorConstruct(PointDimManipulator* self, DataItemNode item)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
+	callbacks.CreateControls = eh => PointDimManipulatorCreateControls((PointDimManipulator*)manipulator, eh);
+	callbacks.HasSelectedControls = eh => acg((PointDimManipulator*)manipulator, eh);
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		GCRootSet((int*)(manipulator + 112), null);
+		release();
+	};
+	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	GCRootSet((int*)((nint)self + 112), item);
+	return self;
+}
+
+// the handle is the point itself
+internal static unsafe bool PointDimManipulatorCreateControls(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+{
+	if (aoo((std.ax*)((nint)self + 8)))
+	{
+		_dPoint3d point = default(_dPoint3d);
+		int unselected = 0;
+		StdVectorPushBack((void*)((nint)self + 8), &point, (uint)sizeof(_dPoint3d));
+		StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	}
+	return aci(self, elHandle);
+}
+
+// the point of the point dimension, in the view
+internal static unsafe bool ach(PointDimManipulator* self, _dPoint3d* point)
+{
+	DataItemNode item = aif((cb*)((nint)self + 112));
+	Bentley.Ustn.Relationship.MSVariant* value = Bentley.Ustn.Relationship.DisplayDimension.GetValue(item.Dimension);
+	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_POINT != aze(value))
+	{
+		return false;
+	}
+	aui(point, value->GetComponent(0), value->GetComponent(1), value->GetComponent(2));
+	zt(point, true, false, item);
+	return true;
+}
+
 internal static unsafe void acq(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	*(int*)((nint)self + 104) = -1;
@@ -476,6 +979,66 @@ internal static unsafe bool act(VectorDimManipulator* self, Bentley.Ustn.Element
 internal static unsafe int acw(VectorDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	return awp(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+}
+
+internal static unsafe VectorDimManipulator* VectorDimManipulatorConstruct(VectorDimManipulator* self, DataItemNode item)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
+	callbacks.CreateControls = eh => VectorDimManipulatorCreateControls((VectorDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => acq((VectorDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => acr((VectorDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => act((VectorDimManipulator*)manipulator, eh);
+	callbacks.Drag = (eeh, ev) => acw((VectorDimManipulator*)manipulator, eeh, ev);
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		GCRootSet((int*)(manipulator + 108), null);
+		release();
+	};
+	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	acq(self, null);
+	GCRootSet((int*)((nint)self + 108), item);
+	return self;
+}
+
+// the handle is an arrow of the vector from the element's origin
+internal static unsafe bool VectorDimManipulatorCreateControls(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+{
+	DataItemNode item = aif((cb*)((nint)self + 108));
+	Bentley.Ustn.Relationship.MSVariant* value = Bentley.Ustn.Relationship.DisplayDimension.GetValue(item.Dimension);
+	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_VECTOR != aze(value) || item.ElementNode == null)
+	{
+		return false;
+	}
+	Bentley.Ustn.Relationship.MSVariant origin = default(Bentley.Ustn.Relationship.MSVariant);
+	Locator_QuickGetAndStoreData((Bentley.Ustn.Relationship.Locator*)item.ElementNode.Locator, &origin, null, null);
+	_dPoint3d start;
+	_dPoint3d end;
+	aui(&start, origin.GetComponent(0), origin.GetComponent(1), origin.GetComponent(2));
+	aui(&end, start.x + value->GetComponent(0), start.y + value->GetComponent(1), start.z + value->GetComponent(2));
+	Bentley.Ustn.Relationship.MSVariant.Clear(&origin);
+	zt(&start, true, false, item);
+	zt(&end, true, false, item);
+	int unselected = 0;
+	aor((std.ax*)((nint)self + 8));
+	aqj((std.ay*)((nint)self + 24));
+	StdVectorPushBack((void*)((nint)self + 8), &start, (uint)sizeof(_dPoint3d));
+	StdVectorPushBack((void*)((nint)self + 8), &end, (uint)sizeof(_dPoint3d));
+	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
+	return true;
+}
+
+// whether the cursor is on the arrow from the point at index to the next
+internal static unsafe bool aco(VectorDimManipulator* self, _dPoint3d* cursor, uint index, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+{
+	std.ax* points = (std.ax*)((nint)self + 8);
+	if (index + 1u >= aon(points))
+	{
+		return false;
+	}
+	return DimensionSegmentDistance(aop(points, index), aop(points, index + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
 }
 
 internal static unsafe void ade(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
@@ -586,6 +1149,50 @@ internal static unsafe int adt(MonikerDimManipulator* self, void** ppFace, _dPoi
 	return 32768;
 }
 
+internal static unsafe MonikerDimManipulator* MonikerDimManipulatorConstruct(MonikerDimManipulator* self)
+{
+	nint manipulator = (nint)self;
+	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
+	callbacks.CleanupControls = eh => adp((MonikerDimManipulator*)manipulator, eh);
+	callbacks.HasSelectedControls = eh => adj((MonikerDimManipulator*)manipulator, eh);
+	callbacks.ModifyCancel = (eh, ev) => ade((MonikerDimManipulator*)manipulator, eh, ev);
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		StdVectorFree((void*)(manipulator + 104));
+		release();
+	};
+	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	adp(self, null);
+	return self;
+}
+
+// the face of the solid under the hit point (in the body's coordinates through invTransform); the point is kept as
+// the last cursor point. 0 = a face was found
+internal static unsafe int adu(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, _dPoint3d* lastCursorPoint, _dPoint3d* lastTentativePoint, void* pBody, int view, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, bool IsDynamic)
+{
+	*lastCursorPoint = *hitPoint;
+	_dPoint3d point = *hitPoint;
+	if (invTransform != null)
+	{
+		double* form = (double*)invTransform;
+		aui(&point, form[0] * hitPoint->x + form[1] * hitPoint->y + form[2] * hitPoint->z + form[3], form[4] * hitPoint->x + form[5] * hitPoint->y + form[6] * hitPoint->z + form[7], form[8] * hitPoint->x + form[9] * hitPoint->y + form[10] * hitPoint->z + form[11]);
+	}
+	*(int*)ppFace = (int)Solid_GetFaceAtPoint(pBody, &point);
+	return 0 != *(int*)ppFace ? 0 : 32768;
+}
+
+// the picked face: its highlight (a transient) replaces the last one, and the test point is kept as the last
+// tentative point; there is no view here to show a transient in
+internal static unsafe void adz(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, void* pBody, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, _dPoint3d* testPoint, int view, bool IsDynamic)
+{
+	if (0 != *(int*)((nint)self + 380))
+	{
+		mdlTransient_free((TransElemDescr**)((nint)self + 380), 1);
+	}
+	*(_dPoint3d*)((nint)self + 408) = *testPoint;
+}
+
 internal static unsafe int aee(HistDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	return avz(*(int*)((nint)self + 124), elHandle, ev);
@@ -626,6 +1233,12 @@ internal static unsafe void aes(HistDimManipulator* self, Bentley.Ustn.Element.E
 	avx(*(int*)((nint)self + 124), elHandle, ev);
 }
 
+// the inner manipulator's right click; the history handle takes the click
+internal static unsafe void zx(uint histogram, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+{
+	Bentley.Ustn.Element.IDragManipulator.RightClick((int)histogram, elHandle, ev);
+}
+
 internal static unsafe void afc(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	*(int*)((nint)self + 104) = 0;
@@ -659,5 +1272,169 @@ internal static unsafe bool afd(LocatorManipulator* self, Bentley.Ustn.Element.E
 internal static unsafe bool afe(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return 0 != *(int*)((nint)self + 104);
+}
+
+// whether the cursor is on the locator's origin, the first control point
+internal static unsafe bool aey(LocatorManipulator* self, _dPoint3d* cursor, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+{
+	std.ax* points = (std.ax*)((nint)self + 8);
+	return !aoo(points) && DimensionPointDistance(aop(points, 0u), cursor) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
+}
+
+// whether the cursor is on an axis of the locator: from the origin to the axis's control point
+internal static unsafe bool afa(LocatorManipulator* self, _dPoint3d* cursor, int axis, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+{
+	std.ax* points = (std.ax*)((nint)self + 8);
+	if (axis < 0 || (uint)axis + 1u >= aon(points))
+	{
+		return false;
+	}
+	return DimensionSegmentDistance(aop(points, 0u), aop(points, (uint)axis + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
+}
+
+// the std vectors of the handles: first and last of memory from @new
+internal static unsafe bool aoo(std.ax* vector)
+{
+	return vector->_Myfirst == vector->_Mylast;
+}
+
+internal static unsafe uint aon(std.ax* vector)
+{
+	return (uint)(vector->_Mylast - vector->_Myfirst);
+}
+
+internal static unsafe _dPoint3d* aop(std.ax* vector, uint index)
+{
+	return vector->_Myfirst + index;
+}
+
+internal static unsafe void aor(std.ax* vector)
+{
+	vector->_Mylast = vector->_Myfirst;
+}
+
+internal static unsafe bool aqg(std.ay* vector)
+{
+	return vector->_Myfirst == vector->_Mylast;
+}
+
+internal static unsafe uint aqf(std.ay* vector)
+{
+	return (uint)(vector->_Mylast - vector->_Myfirst);
+}
+
+internal static unsafe int* aqh(std.ay* vector, uint index)
+{
+	return vector->_Myfirst + index;
+}
+
+internal static unsafe int* bit(std.ay* vector, uint index)
+{
+	return vector->_Myfirst + index;
+}
+
+internal static unsafe void aqj(std.ay* vector)
+{
+	vector->_Mylast = vector->_Myfirst;
+}
+
+internal static unsafe void aod(std.bf* vector)
+{
+	vector->_Mylast = vector->_Myfirst;
+}
+
+// one element of size bytes more at the end of a vector (first, last)
+internal static unsafe void StdVectorPushBack(void* vector, void* element, uint size)
+{
+	byte** bounds = (byte**)vector;
+	uint used = (uint)(bounds[1] - bounds[0]);
+	byte* memory = (byte*)@new(used + size);
+	for (uint i = 0u; i < used; i++)
+	{
+		memory[i] = bounds[0][i];
+	}
+	for (uint i = 0u; i < size; i++)
+	{
+		memory[used + i] = ((byte*)element)[i];
+	}
+	if (bounds[0] != null)
+	{
+		delete((void*)bounds[0]);
+	}
+	bounds[0] = memory;
+	bounds[1] = memory + used + size;
+}
+
+internal static unsafe void StdVectorFree(void* vector)
+{
+	byte** bounds = (byte**)vector;
+	if (bounds[0] != null)
+	{
+		delete((void*)bounds[0]);
+	}
+	bounds[0] = null;
+	bounds[1] = null;
+}
+
+// the geometry of the handles
+internal static unsafe double DimensionPointDistance(_dPoint3d* a, _dPoint3d* b)
+{
+	return System.Math.Sqrt((a->x - b->x) * (a->x - b->x) + (a->y - b->y) * (a->y - b->y) + (a->z - b->z) * (a->z - b->z));
+}
+
+// the distance of point from the segment start-end, and the segment's point nearest to it
+internal static unsafe double DimensionSegmentDistance(_dPoint3d* start, _dPoint3d* end, _dPoint3d* point, _dPoint3d* nearest)
+{
+	double dx = end->x - start->x;
+	double dy = end->y - start->y;
+	double dz = end->z - start->z;
+	double lengthSquared = dx * dx + dy * dy + dz * dz;
+	double t = lengthSquared > 0.0 ? ((point->x - start->x) * dx + (point->y - start->y) * dy + (point->z - start->z) * dz) / lengthSquared : 0.0;
+	t = System.Math.Max(0.0, System.Math.Min(1.0, t));
+	_dPoint3d onSegment;
+	aui(&onSegment, start->x + t * dx, start->y + t * dy, start->z + t * dz);
+	if (nearest != null)
+	{
+		*nearest = onSegment;
+	}
+	return DimensionPointDistance(&onSegment, point);
+}
+
+// an arc dimension in the view: its centre, the direction from it to where the arc starts, its radius and sweep
+internal static unsafe bool DimensionArc(Bentley.Ustn.Relationship.DisplayDimension* dimension, DataItemNode item, _dPoint3d* centre, _dVec3d* direction, double* radius, double* sweep)
+{
+	_dPoint3d from;
+	if (!Bentley.Ustn.Relationship.DisplayDimension.GetArc(dimension, (double*)centre, (double*)&from))
+	{
+		return false;
+	}
+	zt(centre, true, false, item);
+	zt(&from, true, false, item);
+	*radius = DimensionPointDistance(centre, &from);
+	if (*radius == 0.0)
+	{
+		return false;
+	}
+	aun(direction, (from.x - centre->x) / *radius, (from.y - centre->y) / *radius, (from.z - centre->z) / *radius);
+	*sweep = Bentley.Ustn.Relationship.DisplayDimension.GetValue(dimension)->GetDouble();
+	return true;
+}
+
+// the point of an arc about centre, turned from direction by degrees counter-clockwise in the XY plane
+internal static unsafe void DimensionArcPoint(_dPoint3d* point, _dPoint3d* centre, _dVec3d* direction, double radius, double degrees)
+{
+	double angle = degrees * System.Math.PI / 180.0;
+	double cos = System.Math.Cos(angle);
+	double sin = System.Math.Sin(angle);
+	aui(point, centre->x + radius * (cos * direction->x - sin * direction->y), centre->y + radius * (sin * direction->x + cos * direction->y), centre->z + radius * direction->z);
+}
+
+// how far a point is turned about centre from direction, counter-clockwise in the XY plane: 0 to 360 degrees
+internal static unsafe double DimensionArcAngle(_dPoint3d* centre, _dVec3d* direction, _dPoint3d* point)
+{
+	double x = point->x - centre->x;
+	double y = point->y - centre->y;
+	double degrees = System.Math.Atan2(direction->x * y - direction->y * x, direction->x * x + direction->y * y) * 180.0 / System.Math.PI;
+	return degrees < 0.0 ? degrees + 360.0 : degrees;
 }
 }

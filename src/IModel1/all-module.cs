@@ -731,6 +731,12 @@ internal partial class Module1 {
     internal static unsafe Bentley.APModeling.Info.IPropertyData aib(bz* slot) {
         return (Bentley.APModeling.Info.IPropertyData)GCRootGet((int*)slot);
     }
+    internal static unsafe Bentley.APModeling.Info.DataItemNode aif(cb* slot) {
+        return (Bentley.APModeling.Info.DataItemNode)GCRootGet((int*)slot);
+    }
+    internal static unsafe Bentley.APModeling.Info.DataItemNode aie(cb* slot) {
+        return (Bentley.APModeling.Info.DataItemNode)GCRootGet((int*)slot);
+    }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool apf(std.bo* vector) {
         return vector->_Myfirst == vector->_Mylast;

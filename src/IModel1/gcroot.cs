@@ -26,4 +26,25 @@ namespace std
         internal void* _Myfirst;
         internal void* _Mylast;
     }
+
+    // a vector of points: first, last
+    internal unsafe struct ax
+    {
+        internal _dPoint3d* _Myfirst;
+        internal _dPoint3d* _Mylast;
+    }
+
+    // a vector of int flags: first, last
+    internal unsafe struct ay
+    {
+        internal int* _Myfirst;
+        internal int* _Mylast;
+    }
+
+    // a vector that the moniker handle clears: first, last
+    internal unsafe struct bf
+    {
+        internal void* _Myfirst;
+        internal void* _Mylast;
+    }
 }

@@ -32,6 +32,7 @@ internal partial class Module1 {
     internal static unsafe void mdlLocate_hideElement(IElementRef* elemRef, DgnModelRef* modelRef, int reserved, int restore) => Ustation.Mdl.mdlLocate_hideElement(elemRef, modelRef, reserved, restore);
     internal static unsafe bool akn(ElemHandle* eh) => ElemHandle.IsValid(eh);
     internal static unsafe bool bcn(ElemHandle* eh) => ElemHandle.IsApm(eh);
+    internal static unsafe int akp(ElemHandle* eh) => ElemHandle.GetElementType(eh);
     internal static unsafe void DeleteEditElemHandle(EditElemHandle* eeh, uint flags) {
         EditElemHandle.Destruct(eeh);
         if ((flags & 1u) != 0u) {
@@ -70,6 +71,16 @@ internal partial class Module1 {
     internal static unsafe double azi(MSVariant* var) => var->GetDouble();
     internal static unsafe void azn(MSVariant* var, bool value) => var->SetBoolean(value);
 
+    // dimensions
+    internal static unsafe DisplayDimension.DimType bat(DisplayDimension* dimension) => DisplayDimension.GetDimType(dimension);
+    internal static unsafe void bau(DisplayDimension* dimension, bool modified) => DisplayDimension.SetModified(dimension, modified);
+    internal static unsafe bool bay(DisplayDimension* dimension, _dPoint3d* start, _dPoint3d* end) => DisplayDimension.GetLine(dimension, (double*)start, (double*)end);
+
+    // geometry
+    internal static unsafe void aun(_dVec3d* vector, double x, double y, double z) { vector->x = x; vector->y = y; vector->z = z; }
+    internal static unsafe void aui(_dPoint3d* point, double x, double y, double z) { point->x = x; point->y = y; point->z = z; }
+    internal static unsafe void mdlTMatrix_getIdentity(transform* trans) => Ustation.Mdl.mdlTMatrix_getIdentity(trans);
+
     // tools
     internal static unsafe void alq(MstnTool* tool) => MstnTool.Cleanup(tool);
     internal static unsafe void alr(MstnTool* tool) => MstnTool.Install(tool);
@@ -77,5 +88,31 @@ internal partial class Module1 {
     internal static unsafe bool axu(MstnElementSetTool* tool, MstnButtonEvent* ev) => MstnElementSetTool.OnResetButton(tool, ev);
     internal static unsafe bool axk(MstnElementSetTool* tool) => MstnElementSetTool.OnPostInstall(tool);
     internal static unsafe void axw(MstnElementSetTool* tool) => MstnElementSetTool.Destruct(tool);
+    internal static void mdlState_startDefaultCommand() => Ustation.Session.Current.StartDefaultCommand();
+    internal static unsafe void awx(ElementAgenda* agenda, int elementRef, int modelRef, bool atHead) => ElementAgenda.Insert(agenda, (IElementRef*)elementRef, (DgnModelRef*)modelRef, atHead);
+    internal static unsafe void SelectionSet_Scan(Ustation.SelectionScanHandler handler, void* userData) => Ustation.Session.Current.ScanSelectionSet(handler, userData);
+    internal static unsafe _dPoint3d* aln(MstnButtonEvent* ev) => (_dPoint3d*)MstnButtonEvent.GetPoint(ev);
+
+    // manipulators and their control points
+    internal static unsafe int awl(int* flags, int count) => IDragManipulator.GetFirstSelected(flags, count);
+    internal static unsafe bool awn(int* selectedCount, int* flags, _dPoint3d* points, int count, int start, MstnButtonEvent* ev, int mode, bool isDynamics) => IDragManipulator.SelectControls(selectedCount, flags, points, count, start, ev, mode, isDynamics);
+    internal static unsafe void awm(Viewport* viewport, _dPoint3d* points, int* flags, int count, int start, uint color, uint selectedColor) => IDragManipulator.DrawControls(viewport, points, flags, count, start, color, selectedColor);
+    internal static unsafe int awp(EditElemHandle* eeh, MstnButtonEvent* ev, IDragManipulator* manipulator) => IDragManipulator.DefaultModify(eeh, ev, manipulator);
+    internal static unsafe int awq(EditElemHandle* eeh, MstnButtonEvent* ev, IDragManipulator* manipulator) => IDragManipulator.DefaultModifyAccept(eeh, ev, manipulator);
+    internal static unsafe int avz(int manipulator, EditElemHandle* eeh, MstnButtonEvent* ev) => IDragManipulator.Drag(manipulator, eeh, ev);
+    internal static unsafe int avy(int manipulator, EditElemHandle* eeh, MstnButtonEvent* ev) => IDragManipulator.ModifyAccept(manipulator, eeh, ev);
+    internal static unsafe bool avv(int manipulator, MstnButtonEvent* ev, EditElemHandle* eeh) => IDragManipulator.Modify(manipulator, eeh, ev, true) == 0;
+    internal static unsafe bool avu(int manipulator, ElemHandle* eh, MstnButtonEvent* ev) => IDragManipulator.SelectControl(manipulator, eh, ev);
+    internal static unsafe void avw(int manipulator, ElemHandle* eh, MstnButtonEvent* ev) => IDragManipulator.ModifyCancel(manipulator, eh, ev);
+    internal static unsafe void avx(int manipulator, ElemHandle* eh, MstnButtonEvent* ev) => IDragManipulator.DoubleClick(manipulator, eh, ev);
+
+    // the view: there is none here (see the stand-in)
+    internal static int axg() => Ustation.Mdl.GetCurrentView();
+    internal static void axi(int view) => Ustation.Mdl.mdlView_updateSingle(view);
+    internal static void mdlAccuSnap_clear() => Ustation.Mdl.mdlAccuSnap_clear();
+    internal static unsafe void mdlTransient_free(TransElemDescr** transient, int reserved) => Ustation.Mdl.mdlTransient_free(transient, reserved);
+    internal static unsafe void mdlKISolid_listDelete(void** list) => Ustation.Mdl.mdlKISolid_listDelete(list);
+    internal static void mdlSolid_listAdd(int list, uint face) => Ustation.Mdl.mdlSolid_listAdd(list, face);
+    internal static unsafe uint Solid_GetFaceAtPoint(void* body, _dPoint3d* point) => Ustation.Mdl.GetFaceAtPoint(body, point);
     internal static void mdlOutput_error(string message) => Ustation.Mdl.mdlOutput_error(message);
 }

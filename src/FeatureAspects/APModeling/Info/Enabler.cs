@@ -744,6 +744,7 @@ namespace Bentley.APModeling.Info
 			{
 				if (null == value.Element)
 				{
+					Module1.BaseCSSelectToolStart (loc);
 					return;
 				}
 				path = "APM:" + value.Element.ElementID;

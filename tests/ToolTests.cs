@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Bentley.ECObjects.UI;
+using Bentley.Internal.MicroStation;
+using Bentley.Internal.MicroStation.Elements;
+using Xunit;
+
+namespace Bentley.APModeling.Info.Tests
+{
+    public class ToolTests
+    {
+        static FeatureNode Feature(long id, string name)
+        {
+            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
+            node.FillChildren();
+            return node.Children.OfType<FeatureNode>().First(f => f.Name == name);
+        }
+
+        static Ustation.DgnParameter Parameter(TestHost host, long id, int feature, int index)
+        {
+            return host.Session.File.FindElement(id).Apm.Features[feature].Parameters[index];
+        }
+
+        static IEnumerable<GridItem> Rows(GridItem item)
+        {
+            foreach (GridItem child in item.GridItems)
+                foreach (GridItem row in new[] { child }.Concat(Rows(child)))
+                    yield return row;
+        }
+
+        [Fact]
+        public void ClearAndFixMonikerChangeThePickedElement()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                unsafe { Module1.yf(null); }
+                host.Keyin("point 1007");
+                Assert.Contains("Element 1007 not accepted ", host.Session.Messages);
+                host.Keyin("point 1001");
+                Assert.Null(host.Session.File.FindElement(1001).Apm);
+                Assert.True(host.Session.HasActiveTool);
+
+                unsafe { Module1.ym(null); }
+                host.Keyin("point 1005");
+                Assert.Contains("Element 1005 not modified", host.Session.Messages);
+                Assert.False(Feature(1002, "Pattern").IsResolved);
+                host.Keyin("point 1002");
+                Assert.Null(Parameter(host, 1002, 1, 2).Moniker);
+                Assert.Equal("1099", Parameter(host, 1002, 1, 2).Value);
+                Assert.True(Feature(1002, "Pattern").IsResolved);
+            }
+        }
+
+        [Fact]
+        public void ALineDimensionDraggedByTwoPointsGetsTheNewLength()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                Module1.DimensionToolStart(Feature(1001, "Block"));
+                host.Keyin("point 1001 10 0 0");
+                host.Keyin("point 1001 12 0.3 0");
+                Assert.Equal("12", Parameter(host, 1001, 0, 0).Value);
+                Assert.Equal("12,0,0", Parameter(host, 1001, 0, 0).End);
+
+                host.Keyin("point 1001 0 5 0");
+                host.Keyin("reset");
+                host.Keyin("point 1001 0 7 0");
+                Assert.Equal("W", Parameter(host, 1001, 0, 1).Expression);
+                Assert.True(host.Session.HasActiveTool);
+                host.Keyin("reset");
+                Assert.False(host.Session.HasActiveTool);
+            }
+        }
+
+        [Fact]
+        public void SelectApmInTheBaseCSRowMakesTheSelectedElementTheBaseCS()
+        {
+            using (TestHost host = new TestHost())
+            using (Form form = new Form())
+            {
+                host.Keyin("mdl load APModelingInfo");
+                ECPropertyPane pane = new ECPropertyPane();
+                pane.Instances = Bentley.Properties.PropertyManager.Instance.GetElementProperties(Element.FromId(1005, ModelReference.Active), (ECPropertyPane.PropertyCategory)(-1), false);
+                form.Controls.Add(pane);
+                form.Show();
+                GridItem root = pane.SelectedGridItem;
+                while (null != root.Parent)
+                    root = root.Parent;
+                GridItem baseCS = Rows(root).First(row => row.Label == "Base CS");
+                baseCS.PropertyDescriptor.SetValue(null, new BaseCS(BaseCS.CSType.Apm, "Select APM...", null));
+
+                host.Keyin("point");
+                Assert.Contains("Select elements first", host.Session.Messages);
+                host.Keyin("select 1001");
+                host.Keyin("point");
+                Assert.Equal("APM:1001", host.Session.File.FindElement(1005).Apm.Locator.BaseCS);
+                Assert.False(host.Session.HasActiveTool);
+            }
+        }
+    }
+}
