@@ -47,8 +47,8 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Contains("Element 1005 not modified", host.Session.Messages);
                 Assert.False(Feature(1002, "Pattern").IsResolved);
                 host.Keyin("point 1002");
-                Assert.Null(Parameter(host, 1002, 1, 2).Moniker);
-                Assert.Equal("1099", Parameter(host, 1002, 1, 2).Value);
+                Assert.Equal("Element", Parameter(host, 1002, 1, 2).Moniker);
+                Assert.Equal("1003", Parameter(host, 1002, 1, 2).Value);
                 Assert.True(Feature(1002, "Pattern").IsResolved);
             }
         }

@@ -169,6 +169,8 @@ namespace Ustation
         [XmlAttribute] public string Name;
         [XmlAttribute] public string Dimension;
         [XmlAttribute] public string Moniker;
+        // the name of the element an element moniker refers to
+        [XmlAttribute] public string Path;
         [XmlAttribute] public string Start;
         [XmlAttribute] public string End;
         [XmlAttribute] public bool Visible = true;

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Bentley.Ustn.Element;
 using Ustation;
@@ -477,9 +478,13 @@ namespace Bentley.Ustn.Relationship
             foreach (DgnParameter parameter in wrapper->Apm.Features[index].Parameters)
             {
                 long id;
-                if ("Element" == parameter.Moniker && (!long.TryParse(parameter.Value, out id) || null == wrapper->Element.Model.FindElement(id)))
+                if ("Element" != parameter.Moniker || (long.TryParse(parameter.Value, out id) && null != wrapper->Element.Model.FindElement(id)))
+                    continue;
+                // the moniker's path still names the element, which may have a new id
+                DgnElement named = wrapper->Element.Model.AllElements().FirstOrDefault(e => !string.IsNullOrEmpty(parameter.Path) && e.Name == parameter.Path);
+                if (null != named)
                 {
-                    parameter.Moniker = null;
+                    parameter.Value = named.Id.ToString(CultureInfo.InvariantCulture);
                     fixedCount++;
                 }
             }
