@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Bentley.Ustn.Element;
 using Ustation;
@@ -238,6 +239,34 @@ namespace Bentley.Ustn.Relationship
             }
             return true;
         }
+
+        // a line dimension takes the two points; its value becomes their distance
+        public static bool SetLine(DisplayDimension* d, double* start, double* end)
+        {
+            if (DimType.LocateLine != d->m_type)
+                return false;
+            for (int i = 0; i < 3; i++)
+            {
+                d->m_start[i] = start[i];
+                d->m_end[i] = end[i];
+            }
+            d->m_value.SetDouble(Math.Sqrt((end[0] - start[0]) * (end[0] - start[0]) + (end[1] - start[1]) * (end[1] - start[1]) + (end[2] - start[2]) * (end[2] - start[2])));
+            return true;
+        }
+
+        // an arc dimension turns about its start point from its end point by its value, in degrees,
+        // counter-clockwise in the XY plane
+        public static bool GetArc(DisplayDimension* d, double* centre, double* from)
+        {
+            if (DimType.LocateArc != d->m_type)
+                return false;
+            for (int i = 0; i < 3; i++)
+            {
+                centre[i] = d->m_start[i];
+                from[i] = d->m_end[i];
+            }
+            return true;
+        }
     }
 
     // a vector of DisplayDimension, as std::vector lays it out: first, last
@@ -455,6 +484,29 @@ namespace Bentley.Ustn.Relationship
                     DisplayDimension.Free(&dimension);
                 }
             return 0;
+        }
+
+        // re-attaches the element monikers of a feature that no longer resolve: an element moniker names an element
+        // of the owner's model by its id, and its path keeps the element's name. 0 = one or more were fixed
+        public static int FixMonikers(APModelingWrapper* wrapper, int index)
+        {
+            if (!CanWrite(wrapper) || index < 0 || index >= wrapper->Apm.Features.Count)
+                return 1;
+            int fixedCount = 0;
+            foreach (DgnParameter parameter in wrapper->Apm.Features[index].Parameters)
+            {
+                long id;
+                if ("Element" != parameter.Moniker || (long.TryParse(parameter.Value, out id) && null != wrapper->Element.Model.FindElement(id)))
+                    continue;
+                // the moniker's path still names the element, which may have a new id
+                DgnElement named = wrapper->Element.Model.AllElements().FirstOrDefault(e => !string.IsNullOrEmpty(parameter.Path) && e.Name == parameter.Path);
+                if (null != named)
+                {
+                    parameter.Value = named.Id.ToString(CultureInfo.InvariantCulture);
+                    fixedCount++;
+                }
+            }
+            return fixedCount > 0 ? 0 : 1;
         }
 
         // clears the APM data of the element
