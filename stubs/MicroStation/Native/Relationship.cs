@@ -467,9 +467,8 @@ namespace Bentley.Ustn.Relationship
             return 0;
         }
 
-        // fixes the element monikers of a feature that no longer resolve: an element moniker names an element of the
-        // owner's model by its id; one whose element is gone finds nothing to re-attach to, so it is disconnected:
-        // the input keeps its value, without the moniker. 0 = one or more were fixed
+        // re-attaches the element monikers of a feature that no longer resolve: an element moniker names an element
+        // of the owner's model by its id, and its path keeps the element's name. 0 = one or more were fixed
         public static int FixMonikers(APModelingWrapper* wrapper, int index)
         {
             if (!CanWrite(wrapper) || index < 0 || index >= wrapper->Apm.Features.Count)
