@@ -36,7 +36,7 @@ namespace Bentley.APModeling.Info
 
       this.BeginUpdate();
       foreach (Element element in modelRef.GetElements())
-        this.Nodes.Add(this.CreateTreeNode(new ElementEx(element), null));
+        this.Nodes.Add(this.CreateTreeNode(CreateNode(new ElementEx(element))));
       this.EndUpdate();
 
       if (null != selected)
@@ -55,47 +55,41 @@ namespace Bentley.APModeling.Info
       this.Nodes.Clear();
     }
 
-    private unsafe TreeNode CreateTreeNode(ElementEx element, ElementNode parent)
+    // the node of an element of the model, styled in the tree
+    private static ElementNode CreateNode(ElementEx element)
     {
-      ElementNode node;
-      string imageKey = "APM";
       if (element.IsApm)
-      {
-        node = new ApmElemNodeTag(element);
-      }
-      else
+        return new ApmElemNodeTag(element);
+      if ((int)Bentley.Interop.MicroStationDGN.MsdElementType.msdElementTypeCellHeader == element.Element.ElementType)
+        return new CellNodeTag(element);
+      return new ElementNodeTag(element);
+    }
+
+    // the tree node of an element node with the nodes of its children: features and their items, or the
+    // elements of a cell
+    private unsafe TreeNode CreateTreeNode(ElementNode node)
+    {
+      string imageKey = "APM";
+      if (!(node is ApmElemNode))
       {
         ElemHandle eh;
-        element.GetElemHandle(&eh);
+        node.Element.GetElemHandle(&eh);
         imageKey = APModelingInfoApp.Instance.ImageList.GetImageKey(ElemHandle.GetElement(&eh));
-        if ((int)Bentley.Interop.MicroStationDGN.MsdElementType.msdElementTypeCellHeader == element.Element.ElementType)
-          node = new CellNodeTag(element);
-        else
-          node = new ElementNodeTag(element);
       }
-      if (null != parent)
-      {
-        node.Parent = parent;
-        parent.Children.Add(node);
-      }
-
       TreeNode treeNode = NewTreeNode(node, imageKey);
-      if (node is ApmElemNode)
+      node.FillChildren();
+      foreach (IDataNode child in node.Children)
       {
-        node.FillChildren();
-        foreach (IDataNode feature in node.Children)
+        if (child is ElementNode)
         {
-          TreeNode featureNode = NewTreeNode(feature, "History");
-          feature.FillChildren();
-          foreach (IDataNode item in feature.Children)
-            featureNode.Nodes.Add(NewTreeNode(item, "Dimension"));
-          treeNode.Nodes.Add(featureNode);
+          treeNode.Nodes.Add(this.CreateTreeNode((ElementNode)child));
+          continue;
         }
-      }
-      else
-      {
-        foreach (Element child in element.Element.GetChildren())
-          treeNode.Nodes.Add(this.CreateTreeNode(new ElementEx(child), node));
+        TreeNode featureNode = NewTreeNode(child, "History");
+        child.FillChildren();
+        foreach (IDataNode item in child.Children)
+          featureNode.Nodes.Add(NewTreeNode(item, "Dimension"));
+        treeNode.Nodes.Add(featureNode);
       }
       return treeNode;
     }

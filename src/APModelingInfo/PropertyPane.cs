@@ -45,6 +45,18 @@ namespace Bentley.APModeling.Info
       m_pane.Instances = null;
     }
 
+    // the element of the node drawn highlighted in place of the last one; no node: none
+    public static unsafe void HiliteNodeElement(ref TransElemDescr* descr, IDataNode node)
+    {
+      fixed (TransElemDescr** slot = &descr)
+      {
+        Module1.mdlTransient_free(slot, 1);
+        Bentley.Ustn.Element.ElemHandle eh;
+        if (null != node && null != node.Element && node.Element.GetElemHandle(&eh))
+          Module1.mdlTransient_addElement(slot, Bentley.Ustn.Element.ElemHandle.GetElementRef(&eh));
+      }
+    }
+
     private IECPropertyValue SelectedPropertyValue
     {
       get

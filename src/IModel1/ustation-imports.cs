@@ -111,6 +111,7 @@ internal partial class Module1 {
     internal static void axi(int view) => Ustation.Mdl.mdlView_updateSingle(view);
     internal static void mdlAccuSnap_clear() => Ustation.Mdl.mdlAccuSnap_clear();
     internal static unsafe void mdlTransient_free(TransElemDescr** transient, int reserved) => Ustation.Mdl.mdlTransient_free(transient, reserved);
+    internal static unsafe void mdlTransient_addElement(TransElemDescr** transient, IElementRef* element) => Ustation.Mdl.mdlTransient_addElement(transient, element);
     internal static unsafe void mdlKISolid_listDelete(void** list) => Ustation.Mdl.mdlKISolid_listDelete(list);
     internal static void mdlSolid_listAdd(int list, uint face) => Ustation.Mdl.mdlSolid_listAdd(list, face);
     internal static unsafe uint Solid_GetFaceAtPoint(void* body, _dPoint3d* point) => Ustation.Mdl.GetFaceAtPoint(body, point);

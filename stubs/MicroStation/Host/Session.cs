@@ -28,6 +28,8 @@ namespace Ustation
         readonly Dictionary<string, Action<string>> m_commands = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
         readonly List<LoadedAddIn> m_addIns = new List<LoadedAddIn>();
         public readonly List<string> Messages = new List<string>();
+        // the elements drawn highlighted as transients
+        public readonly List<DgnElement> Hilited = new List<DgnElement>();
 
         public static Session Current { get; private set; }
         public DgnFile File { get; private set; }

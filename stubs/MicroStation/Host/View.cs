@@ -1,6 +1,7 @@
-// Part of the MicroStation stand-in: the MDL functions of the view graphics the add-in's dimension handles
-// use. There is no view here and no renderer: nothing is drawn, there are no transients, no snaps and no solid
-// bodies with faces. What is kept in 4-byte slots (transients, face lists) is a host handle.
+// Part of the MicroStation stand-in: the MDL functions of the view graphics the add-in uses. There is no view
+// here and no renderer: nothing is drawn, there are no snaps and no solid bodies with faces; a transient
+// highlight is kept as its element in Session.Hilited. What is kept in 4-byte slots (transients, face lists)
+// is a host handle.
 using System.Collections.Generic;
 
 namespace Ustation
@@ -23,9 +24,27 @@ namespace Ustation
         {
         }
 
+        sealed class Transient
+        {
+            public DgnElement Element;
+        }
+
+        // draws the element highlighted as a transient into the slot
+        public static void mdlTransient_addElement(TransElemDescr** transient, IElementRef* element)
+        {
+            DgnElement dgn = Handles.Get<DgnElement>(element);
+            if (null == dgn)
+                return;
+            Session.Current.Hilited.Add(dgn);
+            *(int*)transient = Handles.Of(new Transient { Element = dgn });
+        }
+
         // frees the transient graphics in the slot and empties it
         public static void mdlTransient_free(TransElemDescr** transient, int reserved)
         {
+            Transient drawn = Handles.Get<Transient>(*(int*)transient);
+            if (null != drawn && null != Session.Current)
+                Session.Current.Hilited.Remove(drawn.Element);
             Handles.Release(*(int*)transient);
             *(int*)transient = 0;
         }

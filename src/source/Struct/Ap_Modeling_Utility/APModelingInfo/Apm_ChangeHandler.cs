@@ -12,6 +12,13 @@ namespace Bentley.APModeling.Info
 		public ApmChangeHandler()
 		{
 		}
+
+		// a changed element may be one the explorer shows as an APM node
+		public void ElementChanged(Bentley.Internal.MicroStation.Elements.Element element)
+		{
+			if (null != ElementInfo.Instance)
+				ElementInfo.Instance.ScheduleReload();
+		}
 		
 	}
 }

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Bentley.Windowing;
 using DSE = Bentley.Interop.DesignExplorerNet;
 using DE = Bentley.DesignExplorer;
-using DatauilAbs = ElementInfo.DatauiAbstract;
 using Bentley.MicroStation.WinForms.ECPropertyPane;
 using Bentley.Interop.MicroStationDGN;
 using System.Collections.Generic;
@@ -16,7 +15,7 @@ namespace Bentley.APModeling.Info
     /// <summary>
     /// Hooks APM element handling into the design explorer dialog.
     /// </summary>
-    [Bentley.ElementInfo.InstanceOnLoad]
+    [InstanceOnLoad]
     internal partial class ElementInfo : DE.IActionGenerator, IDisposable
     {
         #region Fields
@@ -29,7 +28,7 @@ namespace Bentley.APModeling.Info
         /// <summary>
         /// timer which is used to execute reloading
         /// </summary>
-        private readonly AutoHandle<Timer> m_refreshTimer;
+        private readonly AutoHandle<Timer> m_refreshTimer = new AutoHandle<Timer>();
 
         /// <summary>
         /// transient graphics data
@@ -40,7 +39,46 @@ namespace Bentley.APModeling.Info
 
         #endregion Fields
 
+        /// <summary>
+        /// Hooks into MicroStation's Element Information dialog when the add-in loads
+        /// </summary>
+        public ElementInfo()
+        {
+            s_instance = this;
+            this.m_dialog = DE.DesignExplorerDialog.ElementInformation;
+            RegistryAppHandler(true);
+            RegistryPaneHandler(true);
+            RegistryTreeHandler(true);
+        }
+
         #region Private Methods
+        /// <summary>
+        /// The node or one below it holds an APM element
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool HaveApmElement(DE.NavigatorNode node)
+        {
+            if (null == node)
+                return false;
+            IDataNodeHandler handler = node.DomainAdapter as IDataNodeHandler;
+            if (null != handler && handler.DataNode is ApmElemNode)
+                return true;
+            foreach (DE.NavigatorNode child in node.Children)
+            {
+                if (this.HaveApmElement(child))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The highlighted element of a property row is no longer the selection's
+        /// </summary>
+        unsafe private void OnSelectionChanged(Bentley.MicroStation.AddIn addIn, Bentley.MicroStation.AddIn.SelectionChangedEventArgs e)
+        {
+            PropertyPane.HiliteNodeElement(ref m_pPaneDescr, null);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         private bool HaveApmElement(DE.IProvider provider)
         {
@@ -310,6 +348,12 @@ namespace Bentley.APModeling.Info
 
         #endregion Fields
 
+        public NavApmNode(ApmElemNode data)
+            : base(data.Element.Element)
+        {
+            this.m_data = data;
+        }
+
         #region ActionFunctions
         private int LockAction(List<DE.NavigatorNode> nodesIn)
         {
@@ -420,10 +464,8 @@ namespace Bentley.APModeling.Info
         #region IActionGenerator
         public override int GetActionList(DE.NavigatorNode nodeIn, List<DE.Action> actionsOut)
         {
-            int result = base.GetActionList(nodeIn, actionsOut);
-            if ((int)BentleyStatus.SUCCESS != result)
-                return result;
-            return this.GetApmActionList(nodeIn, actionsOut);
+            // the APM actions come through ElementInfo, the action generator of the selection
+            return base.GetActionList(nodeIn, actionsOut);
         }
         public virtual int GetApmActionList(DE.NavigatorNode nodeIn, List<DE.Action> actionsOut)
         {
@@ -446,7 +488,7 @@ namespace Bentley.APModeling.Info
                 DE.Action lockAction = new DE.Action(
                     "Lock",
                     (this.m_data.IsEnabled) ? "ACTION_Lock" : "ACTION_Unlock",
-                    "Lock",
+                    (this.m_data.IsEnabled) ? "Lock" : "UnLock",
                     DE.ActionType.Invalid,
                     DE.ActionItemType.MenuItem,
                     LockAction,

@@ -4,7 +4,6 @@ using System.Drawing;
 
 using Bentley.APModeling.Info;
 using Bentley.Internal.MicroStation.Elements;
-using BentleyStatus = Bentley.Internal.MicroStation.BentleyStatus;
 
 namespace Bentley.APModeling.Info
     {
@@ -27,7 +26,7 @@ namespace Bentley.APModeling.Info
             CellNode      data = m_data;
 
             if (null == data || null == childrenOut || null == parentIn)
-                return (int) BentleyStatus.BSIERROR;
+                return (int) BentleyStatus.ERROR;
 
             data.FillChildren();
 
@@ -64,9 +63,15 @@ namespace Bentley.APModeling.Info
                     }
                 }
 
-            return (childrenOut.Count > 0) ? 0 : (int) BentleyStatus.BSIERROR;
+            return (childrenOut.Count > 0) ? 0 : (int) BentleyStatus.ERROR;
             }
         #endregion
+
+        public NavCellNode (CellNode dataIn)
+            : base (dataIn.Element.Element)
+            {
+            m_data = dataIn;
+            }
 
         private void ReleaseData ()
         {

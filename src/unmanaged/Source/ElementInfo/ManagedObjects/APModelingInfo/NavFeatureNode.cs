@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Bentley.Internal.MicroStation;
-using BentleyStatus = Bentley.Internal.MicroStation.BentleyStatus;
 
 namespace Bentley.APModeling.Info
     {
@@ -28,13 +27,13 @@ namespace Bentley.APModeling.Info
             {
             FeatureNode      data = m_data;
 
-            return (null != data) ? data.RemoveHistory() : (int) BentleyStatus.BSIERROR;
+            return (null != data) ? data.RemoveHistory() : (int) BentleyStatus.ERROR;
             }
 
 
         int FillChildren (List<Bentley.DesignExplorer.NavigatorNode> childrenOut, Bentley.DesignExplorer.NavigatorNode parentIn)
             {
-            return (int) BentleyStatus.BSIERROR;
+            return (int) BentleyStatus.ERROR;
             }
         #endregion
 
@@ -160,7 +159,7 @@ namespace Bentley.APModeling.Info
 
         public virtual int Delete (Bentley.DesignExplorer.NavigatorNode nodeIn)
         {
-            return (int) BentleyStatus.BSIERROR;
+            return RemoveAction (null);
         }
 
 
