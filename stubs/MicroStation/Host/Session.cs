@@ -402,6 +402,13 @@ namespace Ustation
                 return;
             HasExited = true;
             StartDefaultCommand();
+            // the design file closes before the add-ins unload
+            if (null != File)
+                foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                {
+                    try { addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
+                    catch (Exception e) { Fail(e); }
+                }
             foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
             {
                 try { UnloadAddIn(addIn, UnloadKind.UnloadedByExit); }

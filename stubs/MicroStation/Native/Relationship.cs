@@ -87,6 +87,26 @@ namespace Bentley.Ustn.Relationship
             DgnFeature feature = Handles.Get<DgnFeature>(parameters);
             return null == feature ? 0 : feature.Parameters.Count;
         }
+
+        public static unsafe string GetName(NodeParameter* parameters, int index)
+        {
+            return Handles.Get<DgnFeature>(parameters).Parameters[index].Name;
+        }
+
+        public static unsafe MSVariant.VARTYPE GetVarType(NodeParameter* parameters, int index)
+        {
+            return Expressions.TypeOf(Handles.Get<DgnFeature>(parameters).Parameters[index].Type);
+        }
+
+        // the version of the tool's data that the parameters were written with
+        public unsafe uint GetUserDataVersion()
+        {
+            fixed (NodeParameter* self = &this)
+            {
+                DgnFeature feature = Handles.Get<DgnFeature>(self);
+                return null == feature ? 0u : (uint)feature.Version;
+            }
+        }
     }
 
     // one feature of an element's history
