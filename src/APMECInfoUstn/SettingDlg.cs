@@ -8,7 +8,7 @@ using MCDebug = System.Diagnostics.Debug;
 
 using Bentley.Interop.MicroStationDGN;
 using Bentley.Internal.MicroStation.Interop;
-using Bentley.MicroStation.AddIn;
+using Bentley.MicroStation;
 using Bentley.UI;
 using Bentley.UI.Controls;
 using Bentley.UI.Controls.ECPropertyPane;
@@ -164,6 +164,20 @@ namespace Bentley.APModeling.Info
 				{
                     ToolSettingDoc.Instance.Save(ToolSettingDoc.Instance.SavePath);
 				}
+			}
+		}
+		private void OnModelChanged(AddIn sender, AddIn.ModelChangedEventArgs e)
+		{
+			// the values of the tool settings show in the units of the active model
+			ToolSetView.GridView.Refresh(Bentley.Internal.MicroStation.ModelReference.Active);
+		}
+		private void OnDesignFileClosing(AddIn sender, AddIn.NewDesignFileEventArgs e)
+		{
+			if(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose == e.WhenCode)
+			{
+				// the design file of the global variables goes: no question about them
+				m_isMSClosing = true;
+				Close();
 			}
 		}
 		#endregion // create and close

@@ -9,7 +9,7 @@ using Bentley.MicroStation.WinForms;
 
 namespace Bentley.APModeling.Info
 {
-	internal class ToolSettingView : SplitContainer
+	internal unsafe class ToolSettingView : SplitContainer
 	{
 		//file filter for import & export
 		private string m_fileFilter;
@@ -131,6 +131,7 @@ namespace Bentley.APModeling.Info
 					//Call search method to search
 					List<SettingNodeTag> input = ToolSettingDoc.Instance.Children;
                     search.Run(ref input);
+                    if (!ReferenceEquals(input, ToolSettingDoc.Instance.Children)) { ToolSettingDoc.Instance.Children.Clear(); ToolSettingDoc.Instance.Children.AddRange(input); }
                     //reload to display
                     Reload();
 					//enable tool button
@@ -221,7 +222,7 @@ namespace Bentley.APModeling.Info
                 if (node.Checked)
                 {
                     //remove in doc
-                    ToolSettingDoc.Instance.DeleteNode(node.Index);
+                    ToolSettingDoc.Instance.Children.Remove((SettingNodeTag)node.Tag);
                     //remove in tree
                     TreeView.Nodes.RemoveAt(node.Index);
                 }
@@ -277,6 +278,7 @@ namespace Bentley.APModeling.Info
 				InitComponent();
 
 				Panel1.Resize += new EventHandler(OnResize);
+				Panel1.VisibleChanged += new EventHandler(OnResize);
 				TreeView.AfterSelect += new TreeViewEventHandler(GridView.AfterTreeViewSelect);
 				TreeView.AfterCheck += new TreeViewEventHandler(AfterTVNodeChecked);
 				GridView.DataGridView.CellEndEdit += new DataGridViewCellEventHandler(OnDGVEndEdit);
@@ -341,7 +343,7 @@ namespace Bentley.APModeling.Info
 		public void LoadUserPrefs()
 		{
 			double scale = APModelingInfoApp.Instance.UserPref.setting.toolPageSplitScale;
-			if (scale < CUtilityGlobal.fc_epsilonP || scale > 1.0 - CUtilityGlobal.fc_epsilonP)
+			if (scale < *Module1.fc_epsilonP || scale > 1.0 - *Module1.fc_epsilonP)
 			{
 				scale = 0.3;
 			}
@@ -393,7 +395,7 @@ namespace Bentley.APModeling.Info
 			//setting page splitter distance
 			double total = Width - SplitterWidth;
 			double scale = SplitterDistance / total;
-			if (scale > CUtilityGlobal.fc_epsilonP && scale < 1.0f - CUtilityGlobal.fc_epsilonP)
+			if (scale > *Module1.fc_epsilonP && scale < 1.0f - *Module1.fc_epsilonP)
 			{
 				APModelingInfoApp.Instance.UserPref.setting.toolPageSplitScale = scale;
 			}
@@ -634,7 +636,7 @@ namespace Bentley.APModeling.Info
 		{
 			get
 			{
-				return m_rbtnDirectory.Checked ? DataSearchMode.Folder : DataSearchMode.CurrentFile;
+				return m_rbtnDirectory.Checked ? DataSearchMode.SpecialDirectory : DataSearchMode.CurrentFile;
 			}
 			set
 			{
@@ -653,7 +655,7 @@ namespace Bentley.APModeling.Info
 		{
 			set
 			{
-				m_chbRecursive.Checked = false;
+				m_chbRecursive.Checked = value;
 			}
 			get
 			{

@@ -30,6 +30,7 @@ namespace Bentley.APModeling.Info
                 Name = DisplayDimension.GetName(dimension);
                 m_currentId = DisplayDimension.GetParameterIndex(dimension);
                 m_monikerType = (MonikerType)DisplayDimension.GetMonikerKind(dimension);
+                m_dataOption = ToolSettingDoc.Instance.GetDataOption(parent.ToolName, Name, DisplayDimension.GetValue(dimension), ModelRef);
             }
         }
 

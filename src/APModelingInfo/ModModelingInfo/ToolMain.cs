@@ -157,6 +157,33 @@ namespace Bentley.APModeling.Info
 
 		#endregion implement event
 
+        #region native exports
+		// the expression interpreters of the host: with no buffer, their number; else their prefix characters
+		internal static unsafe uint APModelingInfoApp_getMagCnt(uint* magics, uint capacity)
+		{
+			uint count = (uint)Bentley.Ustn.Relationship.ExpressionInterpreter.GetCount();
+			for (uint i = 0; null != magics && i < capacity && i < count; ++i)
+				magics[i] = Bentley.Ustn.Relationship.ExpressionInterpreter.GetMagic((int)i);
+			return count;
+		}
+
+		// the interpreter with the prefix character loads the library by default; it copies the path
+		internal static unsafe void APModelingInfoApp_setDefaultLibForMagnic(uint magic, char* library)
+		{
+			Bentley.Ustn.Relationship.ExpressionInterpreter.SetDefaultLibrary(magic, library);
+		}
+
+		internal static unsafe void* APModelingInfoApp_malloc(uint size)
+		{
+			return Module1.@new(size);
+		}
+
+		internal static unsafe void APModelingInfoApp_free(void* memory)
+		{
+			Module1.delete(memory);
+		}
+		#endregion native exports
+
         #region Dispose
 		private unsafe void ReleaseManagedResources()
 		{

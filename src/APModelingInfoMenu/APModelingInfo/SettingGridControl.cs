@@ -100,6 +100,7 @@ namespace Bentley.APModeling.Info
             this.m_separator.HeaderText = "";
             this.m_separator.Name = "Separator";
             this.m_separator.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
+            this.m_separator.MinimumWidth = 2;
             this.m_separator.Width = 2;
             this.m_separator.Resizable = System.Windows.Forms.DataGridViewTriState.False;
             // 

@@ -97,6 +97,34 @@ namespace Bentley.APModeling.Info
             this.Nodes.Clear();
         }
 
+        /// <summary>
+        /// a node for each tool of the setting document; the node selected last is selected again
+        /// </summary>
+        public void     Reload()
+        {
+            BeginUpdate();
+            Nodes.Clear();
+            foreach(SettingNodeTag tag in ToolSettingDoc.Instance.Children)
+            {
+                TreeNode node = new TreeNode(tag.Name);
+                node.Name = tag.Name;
+                node.Tag = tag;
+                ToolNodeTag toolTag = tag as ToolNodeTag;
+                if(null != toolTag)
+                {
+                    toolTag.Node = node;
+                    SetNodeEnabled(node, !toolTag.OnlyContainInActive());
+                }
+                Nodes.Add(node);
+                SetNodeModified(node, tag.IsModified);
+            }
+            EndUpdate();
+            if(0 <= m_lastSelected && m_lastSelected < Nodes.Count)
+            {
+                SelectedNode = Nodes[m_lastSelected];
+            }
+        }
+
         public void     RefreshNode()
         {
             if(m_lastSelected>=0)
@@ -138,6 +166,7 @@ namespace Bentley.APModeling.Info
             {
                 node.Text = node.Name + this.m_modifiedFlag;
             }
+            else node.Text = node.Name;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

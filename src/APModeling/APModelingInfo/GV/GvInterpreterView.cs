@@ -196,11 +196,36 @@ namespace Bentley.APModeling.Info
         }
         #endregion
         #region Method
+        /// <summary>
+        /// the expression interpreters of the host, each with the default library it loads; the libraries
+        /// kept in the user's file go to the host first
+        /// </summary>
+        public void LoadInterpreteres()
+        {
+            if (null == m_savePath)
+            {
+                String userPref = Bentley.Internal.MicroStation.Environment.ExpandVariable("MS_USERPREF");
+                if (!String.IsNullOrEmpty(userPref))
+                {
+                    SavePath = Path.Combine(Path.GetDirectoryName(userPref), "ApmInterpreters.xml");
+                }
+            }
+            GetAllDefaultLibForMagicFromFile();
+            Rows.Clear();
+            foreach (Char magic in new List<Char>(m_magicDefLibMap.Keys))
+            {
+                String defLib = Bentley.Ustn.Relationship.ExpressionInterpreter.GetDefaultLibrary(magic);
+                m_magicDefLibMap[magic] = defLib;
+                Rows.Add(Bentley.Ustn.Relationship.ExpressionInterpreter.GetName(magic), magic.ToString(),
+                    Bentley.Ustn.Relationship.ExpressionInterpreter.GetModule(magic), defLib);
+            }
+        }
+
         void SaveDefaultLibrary()
         {
             XmlDocument doc = new XmlDocument();
             //1生成xml头声明
-            string head = String.Format("version=\"{0:N1}\" encoding=\"UTF-8\"", s_version);
+            string head = String.Format(System.Globalization.CultureInfo.InvariantCulture, "version=\"{0:N1}\" encoding=\"UTF-8\"", s_version);
             doc.AppendChild(doc.CreateProcessingInstruction("xml", head));
             //2添加根节点
             XmlElement rootElem = doc.CreateElement(APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_XmlMagicTitle"));

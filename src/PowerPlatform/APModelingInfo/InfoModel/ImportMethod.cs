@@ -150,7 +150,7 @@ namespace Bentley.APModeling.Info
 
                 m_nodeTags[index] = tag;
 
-                node.Tag = m_nodeTags[index];
+                tag.Node = node; if (null != node) node.Tag = m_nodeTags[index];
             }
             else
             {
@@ -215,7 +215,7 @@ namespace Bentley.APModeling.Info
                     System.Windows.Forms.TreeNode node = oldTag.Node;
 
                     m_nodeTags[index] = tag;
-                    node.Tag = tag;
+                    tag.Node = node; if (null != node) node.Tag = tag;
                 }
                 else
                 {

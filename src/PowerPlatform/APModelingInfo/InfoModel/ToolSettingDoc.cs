@@ -63,7 +63,7 @@ namespace Bentley.APModeling.Info
             string localTemp = Bentley.Internal.MicroStation.Environment.ExpandVariable("MS_USERPREF");
             if (!string.IsNullOrEmpty(localTemp))
             {
-                m_savePath = System.IO.Path.GetDirectoryName(localTemp) + "\\APMSettings.xml";
+                m_savePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(localTemp), "APMSettings.xml");
             }
             else
             {
@@ -179,6 +179,15 @@ namespace Bentley.APModeling.Info
         public void SortByLocalName()
         {
             m_children.Sort(CompareByLocalName);
+        }
+
+        /// <summary>
+        ///  Compare the names of two nodes as the current culture sorts them
+        /// </summary>
+        /// <since>CONNECT Edition</since>
+        private static int CompareByLocalName(SettingNodeTag x, SettingNodeTag y)
+        {
+            return string.Compare(x.Name, y.Name, StringComparison.CurrentCulture);
         }
 
         /// <summary>
@@ -348,6 +357,20 @@ namespace Bentley.APModeling.Info
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        ///  Whether the document can be saved to its save path: the folder exists and a file there
+        ///  is not read-only
+        /// </summary>
+        /// <since>CONNECT Edition</since>
+        public bool ValidateSavePath()
+        {
+            if (string.IsNullOrEmpty(m_savePath) || !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(m_savePath)))
+            {
+                return false;
+            }
+            return !System.IO.File.Exists(m_savePath) || 0 == (System.IO.File.GetAttributes(m_savePath) & System.IO.FileAttributes.ReadOnly);
         }
 
         /// <summary>

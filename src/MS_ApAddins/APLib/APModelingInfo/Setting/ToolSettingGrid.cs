@@ -37,6 +37,31 @@ namespace Bentley.APModeling.Info
 
         #endregion
 
+        #region - Constructor -
+
+        public ToolSettingGrid()
+        {
+            m_currentModelRef = ModelReference.Active;
+            Localize();
+            this.DataGridView.CellMouseDown += new DataGridViewCellMouseEventHandler(OnCellMouseDown);
+            this.DataGridView.CellBeginEdit += new DataGridViewCellCancelEventHandler(OnCellBeginEditCheck);
+            this.DataGridView.CellBeginEdit += new DataGridViewCellCancelEventHandler(OnCellBeginEdit);
+            this.DataGridView.CellEndEdit += new DataGridViewCellEventHandler(OnCellEndEdit);
+            this.DataGridView.UserDeletingRow += new DataGridViewRowCancelEventHandler(OnUserDeletingRow);
+
+            //the menu of a row that a right click selects
+            m_contextMenuStrip = new ContextMenuStrip();
+            m_menuItemDelete = new ToolStripMenuItem();
+            m_menuItemDelete.Name = "toolStripMenuItemDelete";
+            m_menuItemDelete.Text = APModelingInfoApp.Instance.GetLocalizedString("CMENU_Delete");
+            m_menuItemDelete.Click += new EventHandler(OnMenuItemDeleteClick);
+            m_contextMenuStrip.Items.Add(m_menuItemDelete);
+            m_contextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(OnContextMenuOpening);
+            this.DataGridView.ContextMenuStrip = m_contextMenuStrip;
+        }
+
+        #endregion
+
         #region - Destructor -
 
         private void ReleaseResources()
@@ -71,7 +96,7 @@ namespace Bentley.APModeling.Info
         {
             for (int i = 0; i < DataGridView.Columns.Count; i++)
             {
-                if (name == DataGridView.Columns[i].Name)
+                if (name == DataGridView.Columns[i].HeaderText)
                 {
                     colNo = i;
                     return true;
@@ -104,6 +129,12 @@ namespace Bentley.APModeling.Info
         {
             SetEnabled(row.Cells[m_noColumnNo], false);
             row.Cells[m_noColumnNo].Value = row.Cells[m_noColumnNo].RowIndex + 1;
+        }
+
+        private void LoadName(ItemNodeTag tag, DataGridViewRow row)
+        {
+            SetEnabled(row.Cells[m_itemColumnNo], false);
+            row.Cells[m_itemColumnNo].Value = tag.Name;
         }
 
         private void LoadPropertyType(ItemNodeTag tag, DataGridViewRow row)
@@ -470,6 +501,30 @@ namespace Bentley.APModeling.Info
                 e.Cancel = true;
             }
         }
+        //no edit in a read-only cell, nor in a row still being loaded (EditOnEnter starts one as the row is added)
+        private void OnCellBeginEditCheck(object sender, DataGridViewCellCancelEventArgs e)
+        {
+            e.Cancel = null == DataGridView.Rows[e.RowIndex].Tag || DataGridView[e.ColumnIndex, e.RowIndex].ReadOnly;
+        }
+
+        private void OnContextMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = !m_fullRowSelecMode || 0 == DataGridView.SelectedRows.Count;
+        }
+
+        //Delete: the selected row goes as with the Del key, after the same question
+        private void OnMenuItemDeleteClick(object sender, EventArgs e)
+        {
+            if (m_fullRowSelecMode && 0 < DataGridView.SelectedRows.Count)
+            {
+                DataGridViewRowCancelEventArgs args = new DataGridViewRowCancelEventArgs(DataGridView.SelectedRows[0]);
+                OnUserDeletingRow(this, args);
+                if (!args.Cancel)
+                {
+                    DataGridView.Rows.Remove(args.Row);
+                }
+            }
+        }
         #endregion
 
         #region - Control (Tree & Grid) event handlers -
@@ -535,7 +590,7 @@ namespace Bentley.APModeling.Info
             ToolNodeTag toolTag = m_workingToolTag;
             if (null != toolTag)
             {
-                toolTag.IsModified = isModified;
+                toolTag.IsModified |= isModified;
             }
 
             if (m_currentModelRef.IsActive)
@@ -581,7 +636,7 @@ namespace Bentley.APModeling.Info
 
             for (int i = 0; i < m_workingToolTag.Children.Count; i++)
             {
-                ItemNodeTag itemTag = m_workingToolTag.Children[i];
+                ItemNodeTag itemTag = (ItemNodeTag)m_workingToolTag.Children[i];
                 DataGridView.Rows.Add(new DataGridViewRow());
                 DataGridView.Rows[i].Tag = itemTag;
 

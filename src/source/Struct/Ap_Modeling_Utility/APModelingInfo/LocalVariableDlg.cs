@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Bentley.Internal.MicroStation.Interop;
 using Bentley.MicroStation.WinForms;
 using Bentley.Windowing;
-using ElementInfo;
 
 namespace Bentley.APModeling.Info
 {
