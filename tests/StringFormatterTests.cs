@@ -18,8 +18,9 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal(12.5, value);
                 Assert.True(StringFormatter.DistanceFromString(ref value, "250mm", model));
                 Assert.Equal(0.25, value, 10);
-                Assert.True(StringFormatter.DistanceFromString(ref value, "G_Height*2", model));
+                Assert.True(StringFormatter.DistanceFromString(ref value, "8*2", model));
                 Assert.Equal(16, value);
+                Assert.False(StringFormatter.DistanceFromString(ref value, "G_Height*2", model));
                 Assert.False(StringFormatter.DistanceFromString(ref value, "12 parsecs", model));
                 Assert.True(StringFormatter.DistanceFromString(ref value, StringFormatter.DisconnectString, model));
                 Assert.True(StringFormatter.IsDisconnect(value));

@@ -1,6 +1,5 @@
 // Stand-in for MicroStation's formatting and expression services (Bentley.Internal.MicroStation.Interop):
-// coordinates relative to the global origin, angles in degrees, and the evaluation of an expression with the
-// design file's global variables.
+// coordinates relative to the global origin, angles in degrees, and the evaluation of arithmetic.
 using System.Globalization;
 using Ustation;
 
@@ -36,11 +35,11 @@ namespace Bentley.Internal.MicroStation.Interop
 
     public static class ExpressionEvaluator
     {
-        // the value of the expression, with the global variables of the design file
+        // the value of arithmetic on numbers; an expression with variables has no value here
         public static bool Evaluate(out string result, string expression)
         {
             double value;
-            bool done = Expressions.Success == Expressions.Evaluate(expression, null, out value);
+            bool done = Expressions.Success == Expressions.EvaluateArithmetic(expression, out value);
             result = done ? value.ToString("R", CultureInfo.InvariantCulture) : string.Empty;
             return done;
         }

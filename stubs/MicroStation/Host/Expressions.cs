@@ -63,11 +63,13 @@ namespace Ustation
             return Success;
         }
 
-        public static int Evaluate(string expression, List<DgnVariable> locals, out double value)
+        // arithmetic on numbers only: a name is an unknown variable
+        public static int EvaluateArithmetic(string expression, out double value)
         {
-            return Evaluate(expression, locals, new HashSet<string>(), out value);
+            return Evaluate(expression, null, null, out value);
         }
 
+        // visiting null: no variables at all
         static int Evaluate(string expression, List<DgnVariable> locals, HashSet<string> visiting, out double value)
         {
             value = 0;
@@ -80,7 +82,7 @@ namespace Ustation
                     return "1";
                 if (string.Equals(match.Value, "false", StringComparison.OrdinalIgnoreCase))
                     return "0";
-                DgnVariable variable = Find(locals, match.Value) ?? Find(GlobalVariables, match.Value);
+                DgnVariable variable = null == visiting ? null : Find(locals, match.Value) ?? Find(GlobalVariables, match.Value);
                 if (null == variable)
                 {
                     status = UnknownVariable;
