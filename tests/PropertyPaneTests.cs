@@ -19,35 +19,6 @@ namespace Bentley.APModeling.Info.Tests
             return pane;
         }
 
-        static GridItem Row(ECPropertyPane pane, string category, string label)
-        {
-            GridItem root = pane.SelectedGridItem;
-            while (null != root.Parent)
-                root = root.Parent;
-            return Rows(root.GridItems.Cast<GridItem>().First(c => c.Label == category)).First(item => item.Label == label);
-        }
-
-        static System.Collections.Generic.IEnumerable<GridItem> Rows(GridItem item)
-        {
-            foreach (GridItem child in item.GridItems)
-            {
-                yield return child;
-                foreach (GridItem grandChild in Rows(child))
-                    yield return grandChild;
-            }
-        }
-
-        static string Text(GridItem row)
-        {
-            return row.PropertyDescriptor.Converter.ConvertToString((ITypeDescriptorContext)row, row.Value);
-        }
-
-        static void Type(GridItem row, string text)
-        {
-            ITypeDescriptorContext context = (ITypeDescriptorContext)row;
-            row.PropertyDescriptor.SetValue(null, row.PropertyDescriptor.Converter.ConvertFromString(context, text));
-        }
-
         [Fact]
         public void TheElementPropertiesOfAnApmElementShowItsRowsAndWriteThem()
         {
@@ -58,18 +29,18 @@ namespace Bentley.APModeling.Info.Tests
                 ECPropertyPane pane = Pane(1001);
                 form.Controls.Add(pane);
                 form.Show();
-                Assert.Equal("10.0000", Text(Row(pane, "Input", "Length")));
-                Assert.Equal("W", Text(Row(pane, "Input", "Width")));
-                Assert.Equal("30.0000", Text(Row(pane, "Input", "Angle")));
-                Assert.Equal("0.0000", Text(Row(pane, "Locator", "Angle")));
-                Assert.Equal("1.00000", Text(Row(pane, "Locator", "Scale")).Trim());
-                Assert.Equal("WCS", Text(Row(pane, "Locator", "Base CS")));
+                Assert.Equal("10.0000", Ui.Text(Ui.Row(pane, "Input", "Length")));
+                Assert.Equal("W", Ui.Text(Ui.Row(pane, "Input", "Width")));
+                Assert.Equal("30.0000", Ui.Text(Ui.Row(pane, "Input", "Angle")));
+                Assert.Equal("0.0000", Ui.Text(Ui.Row(pane, "Locator", "Angle")));
+                Assert.Equal("1.00000", Ui.Text(Ui.Row(pane, "Locator", "Scale")).Trim());
+                Assert.Equal("WCS", Ui.Text(Ui.Row(pane, "Locator", "Base CS")));
 
-                Type(Row(pane, "Input", "Length"), "12.5");
+                Ui.Type(Ui.Row(pane, "Input", "Length"), "12.5");
                 Assert.Equal("12.5", host.Session.File.FindElement(1001).Apm.Features[0].Parameters[0].Value);
-                Type(Row(pane, "Input", "Height"), "W*3");
+                Ui.Type(Ui.Row(pane, "Input", "Height"), "W*3");
                 Assert.Equal("W*3", host.Session.File.FindElement(1001).Apm.Features[0].Parameters[2].Expression);
-                Type(Row(pane, "Locator", "Scale"), "2");
+                Ui.Type(Ui.Row(pane, "Locator", "Scale"), "2");
                 Assert.Equal("2", host.Session.File.FindElement(1001).Apm.Locator.Scale.Value);
             }
         }
@@ -86,25 +57,25 @@ namespace Bentley.APModeling.Info.Tests
                 form.Show();
                 DgnApmView element = new DgnApmView(host, 1001);
 
-                Type(Row(pane, "Input", "Angle"), "pi/4");
+                Ui.Type(Ui.Row(pane, "Input", "Angle"), "pi/4");
                 Assert.Equal("45", element.Parameter(1, 0).Value);
-                Type(Row(pane, "Locator", "Origin"), "1,2,G_Height");
+                Ui.Type(Ui.Row(pane, "Locator", "Origin"), "1,2,G_Height");
                 Assert.Equal("1,2,G_Height", element.Apm.Locator.Origin.Expression);
-                Type(Row(pane, "Input", "Length"), "250mm");
+                Ui.Type(Ui.Row(pane, "Input", "Length"), "250mm");
                 Assert.Equal("0.25", element.Parameter(0, 0).Value);
 
-                Type(Row(pane, "Input", "Length"), "12 parsecs");
+                Ui.Type(Ui.Row(pane, "Input", "Length"), "12 parsecs");
                 Assert.Equal("0.25", element.Parameter(0, 0).Value);
                 Assert.Contains(host.Session.Messages, m => m.StartsWith("Error: Invalid value: Length = 12 parsecs"));
 
-                GridItem width = Row(pane, "Input", "Width");
+                GridItem width = Ui.Row(pane, "Input", "Width");
                 Bentley.ECObjects.Schema.IECProperty property = ((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue.Property;
                 StandardUITypeEditor.SetStandardValues(property, false, new[] { "1.0000", "2.0000" }, new object[] { 1.0, 2.0 });
                 Assert.False(width.PropertyDescriptor.Converter.GetStandardValuesExclusive((ITypeDescriptorContext)width));
                 StandardUITypeEditor.SetStandardValues(property, true, new[] { "1.0000", "2.0000" }, new object[] { 1.0, 2.0 });
                 Assert.True(width.PropertyDescriptor.Converter.GetStandardValuesExclusive((ITypeDescriptorContext)width));
                 Assert.Equal(2.0, StandardUITypeEditor.GetStandardNativeValue(((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue, "2.0000"));
-                Assert.ThrowsAny<System.Exception>(() => Type(width, "3"));
+                Assert.ThrowsAny<System.Exception>(() => Ui.Type(width, "3"));
             }
         }
 
@@ -128,7 +99,7 @@ namespace Bentley.APModeling.Info.Tests
                 ECPropertyPane pane = Pane(1001);
                 form.Controls.Add(pane);
                 form.Show();
-                GridItem width = Row(pane, "Input", "Width");
+                GridItem width = Ui.Row(pane, "Input", "Width");
                 Timer answer = new Timer { Interval = 100 };
                 answer.Tick += (sender, e) =>
                 {

@@ -24,7 +24,7 @@ namespace Bentley.APModeling.Info.Tests
             host.Keyin("mdl load APModelingInfo");
             ToolSettingDoc.Instance.SavePath = Path.Combine(host.Folder, "APMSettings.xml");
             ToolSettingDoc.Instance.Clear();
-            SettingDlg.BuildAndShowDlg(true);
+            host.Keyin("APModelingInfo setting open");
             return SettingDlg.Instance;
         }
 
@@ -34,29 +34,6 @@ namespace Bentley.APModeling.Info.Tests
             grid.BeginEdit(false);
             grid.EditingControl.Text = value;
             grid.EndEdit();
-        }
-
-        // a click on a tool strip button, as the strip hears it (Mono's PerformClick does not tell the strip)
-        static void Click(ToolStripItem item)
-        {
-            typeof(ToolStrip).GetMethod("OnItemClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
-        }
-
-        // acts on the dialog of the type once it shows (a modal dialog blocks the test until it closes)
-        static void WhenOpen<T>(System.Action<T> act) where T : Form
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
-                if (null != form)
-                {
-                    timer.Dispose();
-                    act(form);
-                }
-            };
-            timer.Start();
         }
 
         static string Settings(params string[] tools)
@@ -101,7 +78,7 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal(new[] { "G_Height", "G_Count", "G_Scale" }, view.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["Name"].Value));
                 Assert.Equal("G_Height/4", Row(view, "G_Scale").Cells["Value"].Value);
                 Assert.NotNull(Row(view, "G_Height").Cells["Status"].Value);
-                Assert.Equal("Cylinder B, Block E", Row(view, "G_Height").Cells["Status"].ToolTipText);
+                Assert.Equal("Cylinder B, Block E, Spacing E A", Row(view, "G_Height").Cells["Status"].ToolTipText);
                 Assert.False(dialog.VarPageToolBar.BtnSave.Enabled);
 
                 view.AddGlobalVariable();
@@ -114,7 +91,7 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal("0.0000", added.Cells["Value"].Value);
                 Edit(view, added, "Value", "G_Height*2");
                 Assert.True(dialog.VarPageToolBar.BtnSave.Enabled);
-                Click(dialog.VarPageToolBar.BtnSave);
+                Ui.Click(dialog.VarPageToolBar.BtnSave);
                 Assert.False(dialog.VarPageToolBar.BtnSave.Enabled);
                 host.Keyin("save");
                 DgnVariable saved = DgnFile.Load(host.Session.File.FileName).GlobalVariables.Single(v => v.Name == "G_Width");
@@ -137,11 +114,11 @@ namespace Bentley.APModeling.Info.Tests
                 host.Keyin("mdl load APModelingInfo");
                 string[] shown = null;
                 string refused = null;
-                WhenOpen<LocalVariableDlg>(dialog =>
+                Ui.WhenOpen<LocalVariableDlg>(dialog =>
                 {
                     LocalVariableView view = dialog.LocVarView;
                     shown = view.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Name"].Value + "=" + r.Cells["Value"].Value).ToArray();
-                    Click(dialog.LocaVarToolStrip.Items[0]);
+                    Ui.Click(dialog.LocaVarToolStrip.Items[0]);
                     DataGridViewRow added = view.Rows[2];
                     Edit(view, added, "Name", "D");
                     Edit(view, added, "Type", "Distance");
@@ -179,10 +156,10 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.EndsWith("Rotate:Angle=2 Attach:", Tools());
 
                 string newer = Settings(Tool("Block", 3, "Length=9"));
-                WhenOpen<VersionConflictDlg>(dialog => ((Button)dialog.Controls["button_No"]).PerformClick());
+                Ui.WhenOpen<VersionConflictDlg>(dialog => ((Button)dialog.Controls["button_No"]).PerformClick());
                 Import(DataImportMode.Cover, newer);
                 Assert.StartsWith("Block:Length=5,", Tools());
-                WhenOpen<VersionConflictDlg>(dialog => ((Button)dialog.Controls["button_Yes"]).PerformClick());
+                Ui.WhenOpen<VersionConflictDlg>(dialog => ((Button)dialog.Controls["button_Yes"]).PerformClick());
                 Import(DataImportMode.Cover, newer);
                 Assert.StartsWith("Block:Length=9 ", Tools());
                 Assert.Equal("Block *", SettingDlg.Instance.ToolSetView.TreeView.Nodes[0].Text);
@@ -204,17 +181,17 @@ namespace Bentley.APModeling.Info.Tests
                 ToolStripItem search = ((ToolStrip)dialog.ToolSetView.Panel1.Controls[0]).Items[0];
                 SearchMethodFactory.Instance.Mode = DataSearchMode.CurrentFile;
                 SearchMethodFactory.Instance.Append = false;
-                WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
+                Ui.WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
                 search.PerformClick();
-                Assert.Equal("Block:Length=,Width=,Height=,Corner= Rotate:Angle=,Axis= Cylinder:Radius=,Height= Pattern:Count=,Spacing=,Target= Fillet:Radius= Attach:Target=", Tools());
+                Assert.Equal("Block:Length=,Width=,Height=,Corner= Rotate:Angle=,Axis= Cylinder:Radius=,Height= Pattern:Count=,Spacing=,Target= Fillet:Radius= Attach:Target= Align:Source=,Target=,Offset=", Tools());
                 Assert.Equal(2u, ((ToolNodeTag)ToolSettingDoc.Instance.Children[0]).Version);
                 Assert.Equal("Block *", dialog.ToolSetView.TreeView.Nodes[0].Text);
 
                 host.Session.File.Tools.Add(new DgnTool { Name = "Shell", Items = { new DgnToolItem { Name = "Thickness", Type = "Distance" } } });
                 SearchMethodFactory.Instance.Append = true;
-                WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
+                Ui.WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
                 search.PerformClick();
-                Assert.EndsWith("Attach:Target= Shell:Thickness=", Tools());
+                Assert.EndsWith("Align:Source=,Target=,Offset= Shell:Thickness=", Tools());
 
                 string deep = Path.Combine(host.Folder, "lib", "deep");
                 Directory.CreateDirectory(deep);
@@ -227,7 +204,7 @@ namespace Bentley.APModeling.Info.Tests
                 foreach (bool recursive in new[] { false, true })
                 {
                     SearchMethodFactory.Instance.Recursive = recursive;
-                    WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
+                    Ui.WhenOpen<SearchDlg>(d => ((Button)d.AcceptButton).PerformClick());
                     search.PerformClick();
                     Assert.Equal(recursive, SearchMethodFactory.Instance.Recursive);
                     Assert.Equal(recursive, Tools().Contains("Chamfer:Length=,Width=,Height=,Corner="));

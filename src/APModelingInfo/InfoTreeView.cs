@@ -76,8 +76,8 @@ namespace Bentley.APModeling.Info
         node.Element.GetElemHandle(&eh);
         imageKey = APModelingInfoApp.Instance.ImageList.GetImageKey(ElemHandle.GetElement(&eh));
       }
-      TreeNode treeNode = NewTreeNode(node, imageKey);
       node.FillChildren();
+      TreeNode treeNode = NewTreeNode(node, imageKey);
       foreach (IDataNode child in node.Children)
       {
         if (child is ElementNode)
