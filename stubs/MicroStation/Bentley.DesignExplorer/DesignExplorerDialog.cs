@@ -117,8 +117,7 @@ namespace Bentley.DesignExplorer
             return null;
         }
 
-        // the node's actions: its own, the registered generators', and Delete if it has a delete handler;
-        // the first action of each name
+        // the node's actions: its own, the registered generators', and Delete if it has a delete handler
         public List<Action> GetActions(NavigatorNode node)
         {
             List<Action> actions = new List<Action>();
@@ -130,11 +129,7 @@ namespace Bentley.DesignExplorer
             if (null != deleter)
                 actions.Add(new Action("Delete", "Delete", null, ActionType.None, ActionItemType.ContextMenu, nodes => Delete(deleter, node),
                                        (uint)DesignExplorerOrigin.NodeContextMenu, 0, null, null, null, this) { IsEnabled = deleter.CanBeDeleted(node) });
-            List<Action> distinct = new List<Action>();
-            foreach (Action action in actions)
-                if (!distinct.Exists(a => a.Name == action.Name))
-                    distinct.Add(action);
-            return distinct;
+            return actions;
         }
 
         // runs the selected node's enabled action of that label, as its context-menu item does; the action's status
