@@ -11,11 +11,14 @@ namespace Bentley.APModeling.Info.Tests
 {
     public class PropertyPaneTests
     {
-        // the element properties of an element, in the host's property pane
-        static ECPropertyPane Pane(long id)
+        // the add-in loaded, and the element properties of an element in the host's property pane, shown in the form
+        static ECPropertyPane Pane(TestHost host, Form form, long id)
         {
+            host.Keyin("mdl load APModelingInfo");
             ECPropertyPane pane = new ECPropertyPane();
             pane.Instances = Bentley.Properties.PropertyManager.Instance.GetElementProperties(Element.FromId(id, ModelReference.Active), (ECPropertyPane.PropertyCategory)(-1), false);
+            form.Controls.Add(pane);
+            form.Show();
             return pane;
         }
 
@@ -25,10 +28,7 @@ namespace Bentley.APModeling.Info.Tests
             using (TestHost host = new TestHost())
             using (Form form = new Form())
             {
-                host.Keyin("mdl load APModelingInfo");
-                ECPropertyPane pane = Pane(1001);
-                form.Controls.Add(pane);
-                form.Show();
+                ECPropertyPane pane = Pane(host, form, 1001);
                 Assert.Equal("10.0000", Ui.Text(Ui.Row(pane, "Input", "Length")));
                 Assert.Equal("W", Ui.Text(Ui.Row(pane, "Input", "Width")));
                 Assert.Equal("30.0000", Ui.Text(Ui.Row(pane, "Input", "Angle")));
@@ -51,10 +51,7 @@ namespace Bentley.APModeling.Info.Tests
             using (TestHost host = new TestHost())
             using (Form form = new Form())
             {
-                host.Keyin("mdl load APModelingInfo");
-                ECPropertyPane pane = Pane(1001);
-                form.Controls.Add(pane);
-                form.Show();
+                ECPropertyPane pane = Pane(host, form, 1001);
                 DgnApmView element = new DgnApmView(host, 1001);
 
                 Ui.Type(Ui.Row(pane, "Input", "Angle"), "pi/4");
@@ -85,7 +82,7 @@ namespace Bentley.APModeling.Info.Tests
             using (TestHost host = new TestHost())
             using (Form form = new Form())
             {
-                host.Keyin("mdl load APModelingInfo");
+                ECPropertyPane pane = Pane(host, form, 1001);
                 using (ExpDlg dialog = new ExpDlg())
                 {
                     dialog.ConverterType = Bentley.Ustn.Relationship.MSVariant.VARTYPE.Distance;
@@ -96,22 +93,13 @@ namespace Bentley.APModeling.Info.Tests
                     Assert.True(dialog.VerifyExpression());
                 }
 
-                ECPropertyPane pane = Pane(1001);
-                form.Controls.Add(pane);
-                form.Show();
                 GridItem width = Ui.Row(pane, "Input", "Width");
-                Timer answer = new Timer { Interval = 100 };
-                answer.Tick += (sender, e) =>
+                Ui.WhenOpen<ExpDlg>(open =>
                 {
-                    foreach (ExpDlg open in Application.OpenForms.OfType<ExpDlg>().ToArray())
-                    {
-                        answer.Stop();
-                        Assert.Equal("W", open.Expression);
-                        open.Expression = "W+G_Height";
-                        ((Button)open.AcceptButton).PerformClick();
-                    }
-                };
-                answer.Start();
+                    Assert.Equal("W", open.Expression);
+                    open.Expression = "W+G_Height";
+                    ((Button)open.AcceptButton).PerformClick();
+                });
                 EditorFactory.GetMethod(((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue).Execute();
                 Assert.Equal("W+G_Height", new DgnApmView(host, 1001).Parameter(0, 1).Expression);
                 Assert.Equal("13.0000", Item(host, 1001, "Width").ValueString);

@@ -412,34 +412,23 @@ internal partial class Module1 {
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool vx(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.DoubleEx value, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
-        if (value is null) {
-            return false;
-        }
-        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
-        if (MSVariantExIsExpression(self, value.StringValue)) {
-            return MSVariantExSetExpression(self, value.StringValue, outputErrorMsg);
-        }
-        if (!Bentley.APModeling.Info.DataOptionUtil.IsValidValue(value.NativeValue, MSVariantExGetDataOption(self))) {
-            vq(self, value.StringValue, MSVariantExOutOfRange, outputErrorMsg);
-            return false;
-        }
-        var->SetDouble(value.NativeValue);
-        return true;
+        return !(value is null) && MSVariantExSetNumber(self, value.StringValue, value.NativeValue, outputErrorMsg);
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool vz(Bentley.APModeling.Info.MSVariantEx* self, Bentley.APModeling.Info.Int32Ex value, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
-        if (value is null) {
+        return !(value is null) && MSVariantExSetNumber(self, value.StringValue, value.NativeValue, outputErrorMsg);
+    }
+    // the text as an expression, or else the number within the option's range
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool MSVariantExSetNumber(Bentley.APModeling.Info.MSVariantEx* self, string text, double number, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        if (MSVariantExIsExpression(self, text)) {
+            return MSVariantExSetExpression(self, text, outputErrorMsg);
+        }
+        if (!Bentley.APModeling.Info.DataOptionUtil.IsValidValue(number, MSVariantExGetDataOption(self))) {
+            vq(self, text, MSVariantExOutOfRange, outputErrorMsg);
             return false;
         }
-        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)self;
-        if (MSVariantExIsExpression(self, value.StringValue)) {
-            return MSVariantExSetExpression(self, value.StringValue, outputErrorMsg);
-        }
-        if (!Bentley.APModeling.Info.DataOptionUtil.IsValidValue(value.NativeValue, MSVariantExGetDataOption(self))) {
-            vq(self, value.StringValue, MSVariantExOutOfRange, outputErrorMsg);
-            return false;
-        }
-        var->SetInt(value.NativeValue);
+        ((Bentley.Ustn.Relationship.MSVariant*)self)->SetDouble(number);
         return true;
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -464,6 +453,31 @@ internal partial class Module1 {
     }
     // the status of a value outside the data option's range
     internal const int MSVariantExOutOfRange = 0x100;
+    // one component of a point, vector or rotation
+    internal static unsafe Bentley.APModeling.Info.DoubleEx MSVariantExGetComponent(Bentley.APModeling.Info.MSVariantEx* self, int index) {
+        Bentley.APModeling.Info.Double3d value = new Bentley.APModeling.Info.Double3d();
+        MSVariantExGetDouble3d(self, value, false);
+        return value[index];
+    }
+    // one component of a point, vector or rotation changed, or the whole given as one expression
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool MSVariantExSetComponent(Bentley.APModeling.Info.MSVariantEx* self, int index, Bentley.APModeling.Info.DoubleEx component, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool outputErrorMsg) {
+        Bentley.APModeling.Info.Double3d value = new Bentley.APModeling.Info.Double3d();
+        MSVariantExGetDouble3d(self, value, false);
+        value.StringFor3d = component.StringFor3d;
+        value.NativeValue[index] = component.NativeValue;
+        value.StringValue[index] = component.StringValue;
+        return wb(self, value, outputErrorMsg);
+    }
+    // the text of the value of the property data, or of its expression (empty when it has none)
+    internal static unsafe string MSVariantExGetDataText(Bentley.APModeling.Info.IPropertyData data, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool expression) {
+        Bentley.APModeling.Info.MSVariantEx variant;
+        MSVariantExConstruct(&variant, data);
+        Bentley.Ustn.Relationship.MSVariant* var = (Bentley.Ustn.Relationship.MSVariant*)&variant;
+        string text = !expression ? we(&variant) : azq(var) ? new string(azr(var)) : string.Empty;
+        MSVariantExDestruct(&variant);
+        return text;
+    }
     // a text that is not a value of the variant's type
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool MSVariantExIsExpression(Bentley.APModeling.Info.MSVariantEx* self, string text) {

@@ -38,14 +38,7 @@ namespace Bentley.APModeling.Info
         public unsafe ApmElemNode(ElementEx element)
                : base(element)
         {
-            ElemHandle eh;
-            if (element.GetElemHandle(&eh))
-            {
-                ApmWrapper wrapper;
-                Module1.ApmWrapperConstruct(&wrapper, &eh);
-                m_isEnabled = APModelingWrapper.IsEnabled((APModelingWrapper*)&wrapper);
-                Module1.ApmWrapperDestruct(&wrapper);
-            }
+            ReadElement((APModelingWrapper* wrapper) => m_isEnabled = APModelingWrapper.IsEnabled(wrapper));
         }
 
         // the locator of the element, read once
@@ -55,15 +48,9 @@ namespace Bentley.APModeling.Info
             {
                 if (m_pLocator == null)
                 {
-                    m_pLocator = (LocatorEx*)Module1.@new((uint)sizeof(LocatorEx));
-                    ElemHandle eh;
-                    if (Element.GetElemHandle(&eh))
-                    {
-                        ApmWrapper wrapper;
-                        Module1.ApmWrapperConstruct(&wrapper, &eh);
-                        Module1.LocatorExLoad(m_pLocator, &wrapper);
-                        Module1.ApmWrapperDestruct(&wrapper);
-                    }
+                    LocatorEx* locator = (LocatorEx*)Module1.@new((uint)sizeof(LocatorEx));
+                    ReadElement((APModelingWrapper* wrapper) => Module1.LocatorExLoad(locator, (ApmWrapper*)wrapper));
+                    m_pLocator = locator;
                 }
                 return m_pLocator;
             }
@@ -76,15 +63,9 @@ namespace Bentley.APModeling.Info
             {
                 if (m_pVariable == null)
                 {
-                    m_pVariable = (VariableVector*)Module1.@new((uint)sizeof(VariableVector));
-                    ElemHandle eh;
-                    if (Element.GetElemHandle(&eh))
-                    {
-                        ApmWrapper wrapper;
-                        Module1.ApmWrapperConstruct(&wrapper, &eh);
-                        APModelingWrapper.GetVariables((APModelingWrapper*)&wrapper, m_pVariable);
-                        Module1.ApmWrapperDestruct(&wrapper);
-                    }
+                    VariableVector* variables = (VariableVector*)Module1.@new((uint)sizeof(VariableVector));
+                    ReadElement((APModelingWrapper* wrapper) => APModelingWrapper.GetVariables(wrapper, variables));
+                    m_pVariable = variables;
                 }
                 return m_pVariable;
             }
@@ -97,15 +78,8 @@ namespace Bentley.APModeling.Info
             {
                 return;
             }
-            ElemHandle eh;
-            if (!Element.GetElemHandle(&eh))
-            {
-                return;
-            }
-            ApmWrapper wrapper;
-            Module1.ApmWrapperConstruct(&wrapper, &eh);
-            int count = APModelingWrapper.GetHistoryCount((APModelingWrapper*)&wrapper);
-            Module1.ApmWrapperDestruct(&wrapper);
+            int count = 0;
+            ReadElement((APModelingWrapper* wrapper) => count = APModelingWrapper.GetHistoryCount(wrapper));
             ApmElemNodeTag tag = this as ApmElemNodeTag;
             for (int i = 0; i < count; i++)
             {
@@ -157,6 +131,22 @@ namespace Bentley.APModeling.Info
                 }
                 return 0;
             });
+        }
+
+        internal unsafe delegate void WrapperRead(APModelingWrapper* wrapper);
+
+        // a look at the element's APM data
+        private unsafe void ReadElement(WrapperRead read)
+        {
+            ElemHandle eh;
+            if (!Element.GetElemHandle(&eh))
+            {
+                return;
+            }
+            ApmWrapper wrapper;
+            Module1.ApmWrapperConstruct(&wrapper, &eh);
+            read((APModelingWrapper*)&wrapper);
+            Module1.ApmWrapperDestruct(&wrapper);
         }
 
         internal unsafe delegate int WrapperEdit(APModelingWrapper* wrapper);

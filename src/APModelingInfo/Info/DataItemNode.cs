@@ -106,15 +106,11 @@ namespace Bentley.APModeling.Info
         }
 
         // the text of the value
-        public unsafe string ValueString
+        public string ValueString
         {
             get
             {
-                MSVariantEx variant;
-                Module1.MSVariantExConstruct(&variant, this);
-                string text = Module1.we(&variant);
-                Module1.MSVariantExDestruct(&variant);
-                return text;
+                return Module1.MSVariantExGetDataText(this, false);
             }
         }
 

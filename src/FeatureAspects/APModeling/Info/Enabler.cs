@@ -358,25 +358,24 @@ namespace Bentley.APModeling.Info
 		// one component (IndexOf3d) of a point, vector or rotation
 		private static unsafe DoubleEx GetComponent (object propData)
 		{
-			IPropertyData data = propData as IPropertyData;
-			Double3d value = new Double3d ();
-			UseVariant (propData, variant => Module1.MSVariantExGetDouble3d (variant, value, false), false);
-			return value[null == data ? 0 : Math.Max (0, data.IndexOf3d)];
+			DoubleEx value = null;
+			UseVariant (propData, variant => 
+			{
+				value = Module1.MSVariantExGetComponent (variant, IndexOf3d (propData));
+				return true;
+			}, false);
+			return value;
 		}
 
 		private static unsafe void SetComponent (object propData, DoubleEx component)
 		{
+			UseVariant (propData, variant => Module1.MSVariantExSetComponent (variant, IndexOf3d (propData), component, true), true);
+		}
+
+		internal static int IndexOf3d (object propData)
+		{
 			IPropertyData data = propData as IPropertyData;
-			int index = null == data ? 0 : Math.Max (0, data.IndexOf3d);
-			UseVariant (propData, variant => 
-			{
-				Double3d value = new Double3d ();
-				Module1.MSVariantExGetDouble3d (variant, value, false);
-				value.StringFor3d = component.StringFor3d;
-				value.NativeValue[index] = component.NativeValue;
-				value.StringValue[index] = component.StringValue;
-				return Module1.wb (variant, value, true);
-			}, true);
+			return null == data ? 0 : Math.Max (0, data.IndexOf3d);
 		}
 
 		private DoubleEx GetVectorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
@@ -678,26 +677,19 @@ namespace Bentley.APModeling.Info
 		private unsafe DoubleEx GetOriginDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue)
 		{
-			IPropertyData data = propData as IPropertyData;
-			Double3d value = new Double3d ();
-			UseLocator (propData, variant => Module1.MSVariantExGetDouble3d (variant, value, false), false);
-			return value[null == data ? 0 : Math.Max (0, data.IndexOf3d)];
+			DoubleEx value = null;
+			UseLocator (propData, variant => 
+			{
+				value = Module1.MSVariantExGetComponent (variant, DataItemEnabler.IndexOf3d (propData));
+				return true;
+			}, false);
+			return value;
 		}
 
 		private unsafe void SetOriginDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, DoubleEx component)
 		{
-			IPropertyData data = propData as IPropertyData;
-			int index = null == data ? 0 : Math.Max (0, data.IndexOf3d);
-			UseLocator (propData, variant => 
-			{
-				Double3d value = new Double3d ();
-				Module1.MSVariantExGetDouble3d (variant, value, false);
-				value.StringFor3d = component.StringFor3d;
-				value.NativeValue[index] = component.NativeValue;
-				value.StringValue[index] = component.StringValue;
-				return Module1.wb (variant, value, true);
-			}, true);
+			UseLocator (propData, variant => Module1.MSVariantExSetComponent (variant, DataItemEnabler.IndexOf3d (propData), component, true), true);
 		}
 
 		private unsafe DoubleEx GetAngleDelegate (object instanceData, object propData, 

@@ -208,46 +208,25 @@ namespace Bentley.APModeling.Info
         /// <summary>
         /// IsExpression is the value an expression.
         /// </summary>
-        public virtual unsafe bool IsExpression
+        public virtual bool IsExpression
         {
-            get
-            {
-                MSVariantEx variant;
-                Module1.MSVariantExConstruct(&variant, this);
-                bool isExpression = ((MSVariant*)&variant)->IsExpression();
-                Module1.MSVariantExDestruct(&variant);
-                return isExpression;
-            }
+            get { return 0 != Expression.Length; }
         }
 
         /// <summary>
         /// Expression the expression of the value, or empty.
         /// </summary>
-        public virtual unsafe string Expression
+        public virtual string Expression
         {
-            get
-            {
-                MSVariantEx variant;
-                Module1.MSVariantExConstruct(&variant, this);
-                string expression = ((MSVariant*)&variant)->IsExpression() ? new string(((MSVariant*)&variant)->GetExpression()) : string.Empty;
-                Module1.MSVariantExDestruct(&variant);
-                return expression;
-            }
+            get { return Module1.MSVariantExGetDataText(this, true); }
         }
 
         /// <summary>
         /// ValueString the text of the value.
         /// </summary>
-        public virtual unsafe string ValueString
+        public virtual string ValueString
         {
-            get
-            {
-                MSVariantEx variant;
-                Module1.MSVariantExConstruct(&variant, this);
-                string text = Module1.we(&variant);
-                Module1.MSVariantExDestruct(&variant);
-                return text;
-            }
+            get { return Module1.MSVariantExGetDataText(this, false); }
         }
     }
 }
