@@ -31,9 +31,10 @@ namespace Bentley.Properties
         PropertyStatus GetProperties(ECInstanceList instances, Element element, ECPropertyPane.PropertyCategory category);
     }
 
-    public abstract class BaseObjectPropertyEnabler : IObjectPropertyEnabler
+    // what the two base enablers share: a name, a label and the schema of their classes
+    public abstract class BasePropertyEnabler : IPropertyEnabler
     {
-        protected BaseObjectPropertyEnabler(string name, string displayLabel)
+        protected BasePropertyEnabler(string name, string displayLabel)
         {
             Name = name;
             DisplayLabel = displayLabel;
@@ -42,20 +43,25 @@ namespace Bentley.Properties
         public string Name { get; private set; }
         public string DisplayLabel { get; private set; }
         public abstract IECSchema Schema { get; }
+    }
+
+    public abstract class BaseObjectPropertyEnabler : BasePropertyEnabler, IObjectPropertyEnabler
+    {
+        protected BaseObjectPropertyEnabler(string name, string displayLabel)
+            : base(name, displayLabel)
+        {
+        }
+
         public abstract PropertyStatus GetProperties(ECInstanceList instances, object obj);
     }
 
-    public abstract class BaseElementPropertyEnabler : IElementPropertyEnabler
+    public abstract class BaseElementPropertyEnabler : BasePropertyEnabler, IElementPropertyEnabler
     {
         protected BaseElementPropertyEnabler(string name, string displayLabel)
+            : base(name, displayLabel)
         {
-            Name = name;
-            DisplayLabel = displayLabel;
         }
 
-        public string Name { get; private set; }
-        public string DisplayLabel { get; private set; }
-        public abstract IECSchema Schema { get; }
         public abstract PropertyStatus GetProperties(ECInstanceList instances, Element element, ECPropertyPane.PropertyCategory category);
     }
 
