@@ -69,25 +69,6 @@ namespace Bentley.APModeling.Info.Tests
         }
 
         [Fact]
-        public unsafe void TheLockToolLocksThePickedElementAndItsChildren()
-        {
-            using (TestHost host = new TestHost())
-            {
-                host.Keyin("mdl load APModelingInfo");
-                APModelingInfoApp.Instance.UserPref.lockApm.isSelectedChecked = true;
-                Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), true));
-                host.Keyin("point 1001");
-                Assert.False(host.Session.File.FindElement(1001).Apm.Enabled);
-                Assert.False(host.Session.File.FindElement(1005).Apm.Enabled);
-                Assert.True(host.Session.File.FindElement(1002).Apm.Enabled);
-                Assert.True(Node(host, 1005).IsLocked);
-
-                host.Keyin("point 1007");
-                Assert.Contains("Element 1007 not accepted ", host.Session.Messages);
-            }
-        }
-
-        [Fact]
         public void LoadingAnApmToolReachesTheAddIn()
         {
             using (TestHost host = new TestHost())

@@ -115,8 +115,14 @@ namespace Bentley.APModeling.Info.Tests
                 Button("Dimensions").PerformClick();
                 Assert.True(host.Session.HasActiveTool);
                 host.Keyin("point 1001 10 0 0");
-                host.Keyin("point 1001 13 0 0");
+                host.Keyin("point 1001 13 0.3 0");
                 Assert.Equal("13", Apm(host, 1001).Features[0].Parameters[0].Value);
+                Assert.Equal("13,0,0", Apm(host, 1001).Features[0].Parameters[0].End);
+
+                host.Keyin("point 1001 0 5 0");
+                host.Keyin("reset");
+                host.Keyin("point 1001 0 7 0");
+                Assert.Equal("W", Apm(host, 1001).Features[0].Parameters[1].Expression);
                 Button("Dimensions").PerformClick();
                 Assert.False(host.Session.HasActiveTool);
             }
@@ -146,7 +152,7 @@ namespace Bentley.APModeling.Info.Tests
         }
 
         [Fact]
-        public void TheViewToolKeyinsLockClearAndFixTheElementsPicked()
+        public void TheLockToolLocksAsItsOptionsSay()
         {
             using (TestHost host = new TestHost())
             {
@@ -156,13 +162,16 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.True(Apm(host, 1001).Enabled);
                 Assert.False(Apm(host, 1005).Enabled);
 
-                host.Keyin("APModelingInfo apm clear");
-                host.Keyin("point 1003");
-                Assert.Null(Apm(host, 1003));
-
-                host.Keyin("APModelingInfo apm fixmoniker");
+                LockApmForm options = Application.OpenForms.OfType<LockApmForm>().Single();
+                options.Controls.OfType<CheckBox>().First(c => c.Text == "Selected").Checked = true;
                 host.Keyin("point 1002");
-                Assert.Equal("1003", Apm(host, 1002).Features[1].Parameters[2].Value);
+                Assert.False(Apm(host, 1002).Enabled);
+                host.Keyin("point 1007");
+                Assert.Contains("Element 1007 not accepted ", host.Session.Messages);
+
+                host.Keyin("APModelingInfo apm unlock");
+                host.Keyin("point 1001");
+                Assert.True(Apm(host, 1005).Enabled);
             }
         }
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Bentley.ECObjects.UI;
@@ -22,27 +21,20 @@ namespace Bentley.APModeling.Info.Tests
             return host.Session.File.FindElement(id).Apm.Features[feature].Parameters[index];
         }
 
-        static IEnumerable<GridItem> Rows(GridItem item)
-        {
-            foreach (GridItem child in item.GridItems)
-                foreach (GridItem row in new[] { child }.Concat(Rows(child)))
-                    yield return row;
-        }
-
         [Fact]
         public void ClearAndFixMonikerChangeThePickedElement()
         {
             using (TestHost host = new TestHost())
             {
                 host.Keyin("mdl load APModelingInfo");
-                unsafe { Module1.yf(null); }
+                host.Keyin("APModelingInfo apm clear");
                 host.Keyin("point 1007");
                 Assert.Contains("Element 1007 not accepted ", host.Session.Messages);
                 host.Keyin("point 1001");
                 Assert.Null(host.Session.File.FindElement(1001).Apm);
                 Assert.True(host.Session.HasActiveTool);
 
-                unsafe { Module1.ym(null); }
+                host.Keyin("APModelingInfo apm fixmoniker");
                 host.Keyin("point 1005");
                 Assert.Contains("Element 1005 not modified", host.Session.Messages);
                 Assert.False(Feature(1002, "Pattern").IsResolved);
@@ -50,28 +42,6 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal("Element", Parameter(host, 1002, 1, 2).Moniker);
                 Assert.Equal("1003", Parameter(host, 1002, 1, 2).Value);
                 Assert.True(Feature(1002, "Pattern").IsResolved);
-            }
-        }
-
-        [Fact]
-        public void ALineDimensionDraggedByTwoPointsGetsTheNewLength()
-        {
-            using (TestHost host = new TestHost())
-            {
-                host.Keyin("mdl load APModelingInfo");
-                Module1.DimensionToolStart(Feature(1001, "Block"));
-                host.Keyin("point 1001 10 0 0");
-                host.Keyin("point 1001 12 0.3 0");
-                Assert.Equal("12", Parameter(host, 1001, 0, 0).Value);
-                Assert.Equal("12,0,0", Parameter(host, 1001, 0, 0).End);
-
-                host.Keyin("point 1001 0 5 0");
-                host.Keyin("reset");
-                host.Keyin("point 1001 0 7 0");
-                Assert.Equal("W", Parameter(host, 1001, 0, 1).Expression);
-                Assert.True(host.Session.HasActiveTool);
-                host.Keyin("reset");
-                Assert.False(host.Session.HasActiveTool);
             }
         }
 
@@ -86,10 +56,7 @@ namespace Bentley.APModeling.Info.Tests
                 pane.Instances = Bentley.Properties.PropertyManager.Instance.GetElementProperties(Element.FromId(1005, ModelReference.Active), (ECPropertyPane.PropertyCategory)(-1), false);
                 form.Controls.Add(pane);
                 form.Show();
-                GridItem root = pane.SelectedGridItem;
-                while (null != root.Parent)
-                    root = root.Parent;
-                GridItem baseCS = Rows(root).First(row => row.Label == "Base CS");
+                GridItem baseCS = Ui.Row(pane, "Locator", "Base CS");
                 baseCS.PropertyDescriptor.SetValue(null, new BaseCS(BaseCS.CSType.Apm, "Select APM...", null));
 
                 host.Keyin("point");
