@@ -40,7 +40,6 @@ namespace Bentley.ECObjects.Schema
 
     public interface IECSchema
     {
-        string Name { get; }
         IECClass this[string className] { get; }
         void AddClass(IECClass ecClass);
     }

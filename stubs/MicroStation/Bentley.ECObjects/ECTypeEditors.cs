@@ -219,8 +219,6 @@ namespace Bentley.ECObjects.UI
 
     public interface IECContextMenuEntry
     {
-        string Name { get; }
-        void Activated();
     }
 
     // an entry of a row's context menu; Activated runs when it is picked

@@ -35,13 +35,6 @@ namespace Bentley.MicroStation.PropertyManager
     }
 }
 
-namespace Bentley.Internal.MicroStation.ECObjects
-{
-    internal static class Placeholder
-    {
-    }
-}
-
 namespace Bentley.Internal.MicroStation.ECObjects.Schema
 {
     internal static class Placeholder
@@ -64,13 +57,6 @@ namespace Bentley.Internal.MicroStation.ECObjects.Instance.Query
 }
 
 namespace Bentley.Internal.MicroStation.Collections
-{
-    internal static class Placeholder
-    {
-    }
-}
-
-namespace Bentley.Collections
 {
     internal static class Placeholder
     {

@@ -47,7 +47,6 @@ namespace Bentley.Internal.MicroStation
         }
 
         public string[] NamedACSs { get { return Model.Acs.ConvertAll(a => a.Name).ToArray(); } }
-        public string Name { get { return Model.Name; } }
 
         public DPoint3d GlobalOrigin
         {

@@ -33,7 +33,6 @@ namespace Ustation
 
         public static Session Current { get; private set; }
         public DgnFile File { get; private set; }
-        public IList<LoadedAddIn> AddIns { get { return m_addIns.AsReadOnly(); } }
         public Exception LastError { get; private set; }
         public bool HasExited { get; private set; }
 

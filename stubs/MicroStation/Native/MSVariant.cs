@@ -100,7 +100,6 @@ namespace Bentley.Ustn.Relationship
 
         public void SetType(VARTYPE type) { m_type = type; }
         public void SetDouble(double value) { m_value[0] = value; m_isExpression = 0; SetText(null); }
-        public void SetInt(int value) { SetDouble(value); }
         public void SetBoolean(bool value) { SetDouble(value ? 1.0 : 0.0); }
         public void SetString(string value) { m_isExpression = 0; SetText(value); }
 

@@ -88,8 +88,8 @@ namespace Bentley.Ustn.Element
         }
 
         // the control point nearest the button, from start on, if it is within the locate tolerance; the mode
-        // (SelectionMode) says whether it becomes the only selected one, is added or is removed. In dynamics the
-        // flags stay as they are. selectedCount: how many are selected.
+        // (SelectionMode) says whether it becomes the only selected one or is added (another mode removes it). In
+        // dynamics the flags stay as they are. selectedCount: how many are selected.
         public static bool SelectControls(int* selectedCount, int* flags, _dPoint3d* points, int count, int start, MstnButtonEvent* ev, int mode, bool isDynamics)
         {
             double tolerance = MstnButtonEvent.GetLocateTolerance(ev);

@@ -122,7 +122,6 @@ namespace Bentley.Ustn.Relationship
         public static IAPModeling* GetTool(HistoryNode* history) { return null == history->Feature ? null : IAPModeling.Find(history->Feature.Tool); }
         public static string GetName(HistoryNode* history) { return null == history->Feature ? string.Empty : history->Feature.Name ?? history->Feature.Tool; }
         public static string GetToolName(HistoryNode* history) { return null == history->Feature ? string.Empty : history->Feature.Tool; }
-        public static int GetVersion(HistoryNode* history) { return null == history->Feature ? 0 : history->Feature.Version; }
 
         // every element moniker of the feature names an element of the model
         public static bool IsResolved(HistoryNode* history)
@@ -319,11 +318,6 @@ namespace Bentley.Ustn.Relationship
 
         internal DgnLocator Data { get { return Handles.Get<DgnLocator>(m_data); } }
 
-        public static void Construct(Locator* locator)
-        {
-            *locator = default(Locator);
-        }
-
         public static void Destruct(Locator* locator)
         {
             Handles.Release(locator->m_data);
@@ -413,7 +407,6 @@ namespace Bentley.Ustn.Relationship
             wrapper->m_element = 0;
         }
 
-        public static bool IsValid(APModelingWrapper* wrapper) { return null != wrapper->Apm; }
         public static bool IsEnabled(APModelingWrapper* wrapper) { return null != wrapper->Apm && wrapper->Apm.Enabled; }
         public static int GetHistoryCount(APModelingWrapper* wrapper) { return null == wrapper->Apm ? 0 : wrapper->Apm.Features.Count; }
 
@@ -619,12 +612,6 @@ public unsafe struct VariableVector
     public static void GetValue(VariableVector* variables, int index, Bentley.Ustn.Relationship.MSVariant* value)
     {
         Bentley.Ustn.Relationship.MSVariant.Load(value, variables->Data[index], null);
-    }
-
-    public static void SetValue(VariableVector* variables, int index, Bentley.Ustn.Relationship.MSVariant* value)
-    {
-        Bentley.Ustn.Relationship.MSVariant.Store(value, variables->Data[index]);
-        variables->m_changed = 1;
     }
 
     public static void Add(VariableVector* variables, string name, Bentley.Ustn.Relationship.MSVariant* value)

@@ -56,8 +56,8 @@ namespace Bentley.Ustn
     [StructLayout(LayoutKind.Sequential, Size = 256)]
     public unsafe struct MstnElementSetTool
     {
-        public enum UsesSelection { USES_SS_None, USES_SS_Check, USES_SS_Required }
-        public enum UsesDragSelect { USES_DRAGSELECT_None, USES_DRAGSELECT_Box }
+        public enum UsesSelection { USES_SS_None, USES_SS_Required }
+        public enum UsesDragSelect { USES_DRAGSELECT_None }
 
         internal MstnTool m_base;
 

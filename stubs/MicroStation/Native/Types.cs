@@ -45,7 +45,6 @@ public enum SelectionMode
 {
     New,
     Add,
-    Subtract,
 }
 
 namespace Bentley.Ustn
