@@ -30,16 +30,14 @@ namespace Bentley.ECObjects.UI
 
         // names of the custom-attribute classes of the settings; their values are kept as given
         internal const string ExtendedTypeClass = "ExtendedType";
-        internal const string MemberExtendedTypeClass = "MemberExtendedType";
         internal const string PriorityClass = "Priority";
         internal const string CategoryClass = "Category";
         internal const string BooleanDisplayClass = "BooleanDisplay";
         internal const string FilePickerClass = "FilePicker";
 
-        static readonly ECClass s_extendedType = AttributeClass(ExtendedTypeClass, "Name", "TypeConverter", "WinFormUIEditor", "PropertyValueUIHandler");
-        static readonly ECClass s_memberExtendedType = AttributeClass(MemberExtendedTypeClass, "ExtendedType");
+        static readonly ECClass s_extendedType = AttributeClass(ExtendedTypeClass, "TypeConverter", "WinFormUIEditor", "PropertyValueUIHandler");
         static readonly ECClass s_priority = AttributeClass(PriorityClass, "Priority");
-        static readonly ECClass s_category = AttributeClass(CategoryClass, "Name", "DisplayLabel", "Description", "Priority", "Expand");
+        static readonly ECClass s_category = AttributeClass(CategoryClass, "DisplayLabel", "Expand");
         static readonly ECClass s_booleanDisplay = AttributeClass(BooleanDisplayClass, "True", "False", "UseInExpressions");
         static readonly ECClass s_filePicker = AttributeClass(FilePickerClass, "Title", "Filters", "FilterIndex", "InitialDirectory");
 
@@ -135,7 +133,7 @@ namespace Bentley.ECObjects.UI
 
         public static IECInstance CreateExtendedType(string name)
         {
-            return NewAttribute(s_extendedType, name);
+            return NewAttribute(s_extendedType);
         }
 
         public static void SetExtendedTypeTypeConverter(IECInstance extendedType, Type typeConverter)
@@ -158,10 +156,9 @@ namespace Bentley.ECObjects.UI
             property.SetCustomAttribute(extendedType);
         }
 
-        // the extended type of the items of an array property (the pane shows no array items)
+        // the extended type of the items of an array property: the pane shows no array items, so it is not kept
         public static void SetMemberExtendedType(IECProperty property, IECInstance extendedType)
         {
-            property.SetCustomAttribute(NewAttribute(s_memberExtendedType, extendedType));
         }
 
         public static void SetPriority(IECProperty property, int priority)
@@ -171,7 +168,7 @@ namespace Bentley.ECObjects.UI
 
         public static IECInstance CreateCategory(string name, string displayLabel, string description, int priority, bool expand)
         {
-            return NewAttribute(s_category, name, displayLabel, description, priority, expand);
+            return NewAttribute(s_category, displayLabel, expand);
         }
 
         public static void SetCategory(IECProperty property, IECInstance category)

@@ -228,20 +228,10 @@ namespace Bentley.ECObjects.UI
         {
             Name = name;
             DisplayLabel = displayLabel;
-            Priority = priority;
-            Enabled = enabled;
-            BreakBefore = breakBefore;
-            BreakAfter = breakAfter;
-            ParentEntry = parentEntry;
         }
 
         public string Name { get; private set; }
         public string DisplayLabel { get; private set; }
-        public int Priority { get; private set; }
-        public bool Enabled { get; private set; }
-        public bool BreakBefore { get; private set; }
-        public bool BreakAfter { get; private set; }
-        public IECContextMenuEntry ParentEntry { get; private set; }
 
         public virtual void Activated()
         {

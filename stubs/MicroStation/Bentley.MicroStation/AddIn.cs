@@ -30,8 +30,7 @@ namespace Bentley.MicroStation
 
         public sealed class UnloadAnyAppEventArgs : EventArgs
         {
-            internal UnloadAnyAppEventArgs(string name, UnloadKind kind) { Name = name; UnloadKind = kind; }
-            public string Name { get; private set; }
+            internal UnloadAnyAppEventArgs(UnloadKind kind) { UnloadKind = kind; }
             public UnloadKind UnloadKind { get; private set; }
         }
 
@@ -48,8 +47,7 @@ namespace Bentley.MicroStation
                 AfterDesignFileOpen,
             }
 
-            internal NewDesignFileEventArgs(string name, When when) { Name = name; WhenCode = when; }
-            public string Name { get; private set; }
+            internal NewDesignFileEventArgs(When when) { WhenCode = when; }
             public When WhenCode { get; private set; }
         }
 
@@ -70,8 +68,6 @@ namespace Bentley.MicroStation
 
         public sealed class ElementChangedEventArgs : EventArgs
         {
-            internal ElementChangedEventArgs(long id) { ElementId = id; }
-            public long ElementId { get; private set; }
         }
 
         public delegate void NewDesignFileEventHandler(AddIn sender, NewDesignFileEventArgs eventArgs);
@@ -92,10 +88,7 @@ namespace Bentley.MicroStation
 
         protected AddIn(IntPtr mdlDesc)
         {
-            MdlDesc = mdlDesc;
         }
-
-        public IntPtr MdlDesc { get; private set; }
 
         protected abstract int Run(string[] commandLine);
 
@@ -116,12 +109,12 @@ namespace Bentley.MicroStation
 
         internal int InvokeRun(string[] commandLine) { return Run(commandLine); }
         internal void InvokeOnUnloaded() { OnUnloaded(new UnloadedEventArgs()); }
-        internal void RaiseNewDesignFile(string name, NewDesignFileEventArgs.When when) { NewDesignFileEvent?.Invoke(this, new NewDesignFileEventArgs(name, when)); }
+        internal void RaiseNewDesignFile(NewDesignFileEventArgs.When when) { NewDesignFileEvent?.Invoke(this, new NewDesignFileEventArgs(when)); }
         internal void RaiseModelChanged() { ModelChangedEvent?.Invoke(this, new ModelChangedEventArgs(ModelChangedEventArgs.ChangeType.Active)); }
         internal void RaiseSelectionChanged() { SelectionChangedEvent?.Invoke(this, new SelectionChangedEventArgs()); }
-        internal void RaiseElementChanged(long id) { ElementChangedEvent?.Invoke(this, new ElementChangedEventArgs(id)); }
+        internal void RaiseElementChanged() { ElementChangedEvent?.Invoke(this, new ElementChangedEventArgs()); }
         internal void RaiseUnloading() { UnloadingEvent?.Invoke(this, new UnloadingEventArgs()); }
-        internal void RaiseUnloadAnyApp(string name, UnloadKind kind) { UnloadAnyAppEvent?.Invoke(this, new UnloadAnyAppEventArgs(name, kind)); }
+        internal void RaiseUnloadAnyApp(UnloadKind kind) { UnloadAnyAppEvent?.Invoke(this, new UnloadAnyAppEventArgs(kind)); }
     }
 }
 

@@ -10,16 +10,12 @@ namespace Bentley.MicroStation.WinForms
 
     public sealed class Icon
     {
-        readonly string m_name;
-
         public Icon(string name, IconType type, IconStyle style, ColorIndex color, ref Size size)
         {
-            m_name = name;
         }
 
         public Icon(string name, IconStyle style)
         {
-            m_name = name;
         }
 
         // no icon resource of that name

@@ -9,7 +9,6 @@ namespace Bentley.MicroStation.WinForms.Controls
     public class PopupPanel : Control
     {
         public event EventHandler ItemSelected;
-        public event EventHandler SelectedValueChanged;
         public event EventHandler EnterPressed;
         public event EventHandler EscapePressed;
 
@@ -24,9 +23,9 @@ namespace Bentley.MicroStation.WinForms.Controls
             ItemSelected?.Invoke(this, e);
         }
 
+        // nothing here listens to the value changes
         protected virtual void OnSelectedValueChanged(EventArgs e)
         {
-            SelectedValueChanged?.Invoke(this, e);
         }
 
         // fits the height to the content of DefaultFocusControl (all items of a list box) and the paddings

@@ -31,24 +31,22 @@ namespace Bentley.Properties
         PropertyStatus GetProperties(ECInstanceList instances, Element element, ECPropertyPane.PropertyCategory category);
     }
 
-    // what the two base enablers share: a name, a label and the schema of their classes
+    // what the two base enablers share: a name and the schema of their classes
     public abstract class BasePropertyEnabler : IPropertyEnabler
     {
-        protected BasePropertyEnabler(string name, string displayLabel)
+        protected BasePropertyEnabler(string name)
         {
             Name = name;
-            DisplayLabel = displayLabel;
         }
 
         public string Name { get; private set; }
-        public string DisplayLabel { get; private set; }
         public abstract IECSchema Schema { get; }
     }
 
     public abstract class BaseObjectPropertyEnabler : BasePropertyEnabler, IObjectPropertyEnabler
     {
         protected BaseObjectPropertyEnabler(string name, string displayLabel)
-            : base(name, displayLabel)
+            : base(name)
         {
         }
 
@@ -58,7 +56,7 @@ namespace Bentley.Properties
     public abstract class BaseElementPropertyEnabler : BasePropertyEnabler, IElementPropertyEnabler
     {
         protected BaseElementPropertyEnabler(string name, string displayLabel)
-            : base(name, displayLabel)
+            : base(name)
         {
         }
 

@@ -91,8 +91,6 @@ namespace Ustation
     public class DgnAcs
     {
         [XmlAttribute] public string Name;
-        [XmlAttribute] public string Origin = "0,0,0";
-        [XmlAttribute] public double Angle;
     }
 
     public class DgnElement

@@ -66,11 +66,11 @@ namespace Ustation
         {
             if (null != File)
                 foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                    addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose);
+                    addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose);
             File = DgnFile.Load(fileName);
             Message("Opened " + File.FileName);
             foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
+                addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
         }
 
         // runs one key-in; false when it is unknown or failed (the message list says why)
@@ -209,7 +209,7 @@ namespace Ustation
         {
             Bentley.DesignExplorer.PowerPlatformIntegration.ChangeHandlerManager.OnElementChanged(element);
             foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                addIn.AddIn.RaiseElementChanged(element.Id);
+                addIn.AddIn.RaiseElementChanged();
         }
 
         // the active tool, and the data and reset buttons that drive it
@@ -459,7 +459,7 @@ namespace Ustation
             addIn.AddIn.RaiseUnloading();
             m_addIns.Remove(addIn);
             foreach (LoadedAddIn other in m_addIns.ToArray())
-                other.AddIn.RaiseUnloadAnyApp(addIn.Name, kind);
+                other.AddIn.RaiseUnloadAnyApp(kind);
             addIn.AddIn.InvokeOnUnloaded();
             foreach (IDisposable instance in addIn.Instances.OfType<IDisposable>())
                 instance.Dispose();
@@ -477,7 +477,7 @@ namespace Ustation
             if (null != File)
                 foreach (LoadedAddIn addIn in m_addIns.ToArray())
                 {
-                    try { addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
+                    try { addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
                     catch (Exception e) { Fail(e); }
                 }
             foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
