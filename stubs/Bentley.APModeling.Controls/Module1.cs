@@ -7,7 +7,7 @@ namespace Bentley.APModeling.Controls
         public static bool isApmEnabled()
         {
             Ustation.Session session = Ustation.Session.Current;
-            return null != session && null != session.File && session.File.ApmEnabled;
+            return null != session && session.File.ApmEnabled;
         }
     }
 }

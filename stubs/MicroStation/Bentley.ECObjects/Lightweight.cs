@@ -47,9 +47,7 @@ namespace Bentley.ECObjects.Lightweight
         {
             if (null == m_set)
                 throw new InvalidOperationException(propertyValue.Property.Name + " is read-only");
-            T typed = FromObject(value);
-            CheckRange(propertyValue.Property as LightweightProperty, ToPrimitive(typed));
-            m_set(instanceData, propertyData, arrayIndex, propertyValue, typed);
+            m_set(instanceData, propertyData, arrayIndex, propertyValue, FromObject(value));
         }
 
         // the T of a value given to SetValue (e.g. a standard value of the NativeCLRType); override to wrap
@@ -58,27 +56,6 @@ namespace Bentley.ECObjects.Lightweight
             if (null != value && !(value is T) && value is IConvertible && typeof(IConvertible).IsAssignableFrom(typeof(T)))
                 return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
             return (T)value;
-        }
-
-        // the NativeCLRType value a T stands for, to check the property's bounds; override when T wraps it
-        protected virtual object ToPrimitive(T value)
-        {
-            return value;
-        }
-
-        static void CheckRange(LightweightProperty property, object value)
-        {
-            if (null == property || !IsNumber(value))
-                return;
-            double number = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            if ((IsNumber(property.MinimumValue) && number < Convert.ToDouble(property.MinimumValue, CultureInfo.InvariantCulture))
-                || (IsNumber(property.MaximumValue) && number > Convert.ToDouble(property.MaximumValue, CultureInfo.InvariantCulture)))
-                throw new ArgumentOutOfRangeException(property.DisplayLabel, value, property.DisplayLabel + ": " + value + " is out of range");
-        }
-
-        static bool IsNumber(object value)
-        {
-            return value is IConvertible && !(value is string) && !(value is bool) && !(value is char) && !(value is DateTime);
         }
     }
 
@@ -145,7 +122,7 @@ namespace Bentley.ECObjects.Lightweight
 
         // the object the type's delegates get for this property
         public object PropertyData { get; private set; }
-        // bounds a new value must keep, when both are numbers
+        // the bounds the add-in gives; it checks new values against them itself
         public object MinimumValue { get; set; }
         public object MaximumValue { get; set; }
     }

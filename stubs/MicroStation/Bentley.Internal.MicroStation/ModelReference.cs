@@ -33,7 +33,7 @@ namespace Bentley.Internal.MicroStation
             get
             {
                 Session session = Session.Current;
-                return null == session || null == session.File ? null : Of(session.File.ActiveModel);
+                return null == session ? null : Of(session.File.ActiveModel);
             }
         }
 

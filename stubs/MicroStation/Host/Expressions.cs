@@ -119,7 +119,7 @@ namespace Ustation
             get
             {
                 Session session = Session.Current;
-                return null == session || null == session.File ? null : session.File.GlobalVariables;
+                return null == session ? null : session.File.GlobalVariables;
             }
         }
 

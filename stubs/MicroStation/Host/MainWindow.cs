@@ -14,7 +14,7 @@ namespace Ustation
         public MainWindow(Session session)
         {
             m_session = session;
-            Text = "MicroStation stand-in - " + (null == session.File ? string.Empty : session.File.FileName);
+            Text = "MicroStation stand-in - " + session.File.FileName;
             Size = new Size(720, 420);
             Controls.Add(m_messages);
             Controls.Add(m_keyin);

@@ -51,8 +51,8 @@ namespace Ustation
             m_commands["model"] = ModelKeyin;
             m_commands["point"] = PointKeyin;
             m_commands["reset"] = args => ResetKeyin();
-            if (!string.IsNullOrEmpty(designFile))
-                Open(designFile);
+            File = DgnFile.Load(designFile);
+            Message("Opened " + File.FileName);
         }
 
         public void Message(string text)
@@ -60,17 +60,6 @@ namespace Ustation
             Messages.Add(text);
             Console.WriteLine(text);
             MessageAdded?.Invoke(text);
-        }
-
-        public void Open(string fileName)
-        {
-            if (null != File)
-                foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                    addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose);
-            File = DgnFile.Load(fileName);
-            Message("Opened " + File.FileName);
-            foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
         }
 
         // runs one key-in; false when it is unknown or failed (the message list says why)
@@ -474,12 +463,11 @@ namespace Ustation
             HasExited = true;
             StartDefaultCommand();
             // the design file closes before the add-ins unload
-            if (null != File)
-                foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                {
-                    try { addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
-                    catch (Exception e) { Fail(e); }
-                }
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+            {
+                try { addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
+                catch (Exception e) { Fail(e); }
+            }
             foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
             {
                 try { UnloadAddIn(addIn, UnloadKind.UnloadedByExit); }

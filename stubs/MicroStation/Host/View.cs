@@ -2,8 +2,6 @@
 // here and no renderer: nothing is drawn, there are no snaps and no solid bodies with faces; a transient
 // highlight is kept as its element in Session.Hilited. What is kept in 4-byte slots (transients, face lists)
 // is a host handle.
-using System.Collections.Generic;
-
 namespace Ustation
 {
     public static unsafe partial class Mdl
@@ -56,11 +54,9 @@ namespace Ustation
             *(int*)list = 0;
         }
 
+        // there are no faces here to add (see GetFaceAtPoint)
         public static void mdlSolid_listAdd(int list, uint face)
         {
-            List<uint> faces = Handles.Get<List<uint>>(list);
-            if (null != faces)
-                faces.Add(face);
         }
 
         // the face of a solid body at a point: the host has no solid bodies, so there is none
