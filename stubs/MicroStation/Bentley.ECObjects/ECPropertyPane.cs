@@ -108,7 +108,7 @@ namespace Bentley.ECObjects.UI
 
         static ECClass AttributeClass(string name, params string[] propertyNames)
         {
-            ECClass attributeClass = new ECClass(name, false) { IsCustomAttribute = true, IsDomainClass = false };
+            ECClass attributeClass = new ECClass(name, false);
             foreach (string propertyName in propertyNames)
                 attributeClass.Add(new ECProperty(propertyName, ECObjects.BinaryType));
             return attributeClass;

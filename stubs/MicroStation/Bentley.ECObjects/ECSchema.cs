@@ -83,10 +83,10 @@ namespace Bentley.ECObjects.Schema
         public ECClass(string name, bool isStruct)
         {
             Name = name;
-            IsDomainClass = !isStruct;
         }
 
         public string Name { get; private set; }
+        // the add-in sets them; nothing here reads them
         public bool IsDomainClass { get; set; }
         public bool IsCustomAttribute { get; set; }
         public IECSchema Schema { get; internal set; }

@@ -1,6 +1,6 @@
 // Stand-in for MicroStation's native tool framework (Bentley.Ustn): MstnTool and MstnElementSetTool, which the
 // add-in's native tools derive from, and the button events. The tool's constructor hands its callbacks to
-// the host; the host runs the active tool on the key-ins point, reset and select (see Host/Session.cs).
+// the host; the host runs the active tool on the key-ins point and reset (see Host/Session.cs).
 using System;
 using System.Runtime.InteropServices;
 using Bentley.Geometry;
