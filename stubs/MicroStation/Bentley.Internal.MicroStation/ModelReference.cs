@@ -33,7 +33,7 @@ namespace Bentley.Internal.MicroStation
             get
             {
                 Session session = Session.Current;
-                return null == session || null == session.File ? null : Of(session.File.ActiveModel);
+                return null == session ? null : Of(session.File.ActiveModel);
             }
         }
 
@@ -47,7 +47,6 @@ namespace Bentley.Internal.MicroStation
         }
 
         public string[] NamedACSs { get { return Model.Acs.ConvertAll(a => a.Name).ToArray(); } }
-        public string Name { get { return Model.Name; } }
 
         public DPoint3d GlobalOrigin
         {

@@ -33,7 +33,6 @@ namespace Ustation
 
         public static Session Current { get; private set; }
         public DgnFile File { get; private set; }
-        public IList<LoadedAddIn> AddIns { get { return m_addIns.AsReadOnly(); } }
         public Exception LastError { get; private set; }
         public bool HasExited { get; private set; }
 
@@ -52,8 +51,8 @@ namespace Ustation
             m_commands["model"] = ModelKeyin;
             m_commands["point"] = PointKeyin;
             m_commands["reset"] = args => ResetKeyin();
-            if (!string.IsNullOrEmpty(designFile))
-                Open(designFile);
+            File = DgnFile.Load(designFile);
+            Message("Opened " + File.FileName);
         }
 
         public void Message(string text)
@@ -61,17 +60,6 @@ namespace Ustation
             Messages.Add(text);
             Console.WriteLine(text);
             MessageAdded?.Invoke(text);
-        }
-
-        public void Open(string fileName)
-        {
-            if (null != File)
-                foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                    addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose);
-            File = DgnFile.Load(fileName);
-            Message("Opened " + File.FileName);
-            foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
         }
 
         // runs one key-in; false when it is unknown or failed (the message list says why)
@@ -210,7 +198,7 @@ namespace Ustation
         {
             Bentley.DesignExplorer.PowerPlatformIntegration.ChangeHandlerManager.OnElementChanged(element);
             foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                addIn.AddIn.RaiseElementChanged(element.Id);
+                addIn.AddIn.RaiseElementChanged();
         }
 
         // the active tool, and the data and reset buttons that drive it
@@ -460,7 +448,7 @@ namespace Ustation
             addIn.AddIn.RaiseUnloading();
             m_addIns.Remove(addIn);
             foreach (LoadedAddIn other in m_addIns.ToArray())
-                other.AddIn.RaiseUnloadAnyApp(addIn.Name, kind);
+                other.AddIn.RaiseUnloadAnyApp(kind);
             addIn.AddIn.InvokeOnUnloaded();
             foreach (IDisposable instance in addIn.Instances.OfType<IDisposable>())
                 instance.Dispose();
@@ -475,12 +463,11 @@ namespace Ustation
             HasExited = true;
             StartDefaultCommand();
             // the design file closes before the add-ins unload
-            if (null != File)
-                foreach (LoadedAddIn addIn in m_addIns.ToArray())
-                {
-                    try { addIn.AddIn.RaiseNewDesignFile(File.FileName, AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
-                    catch (Exception e) { Fail(e); }
-                }
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+            {
+                try { addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.BeforeDesignFileClose); }
+                catch (Exception e) { Fail(e); }
+            }
             foreach (LoadedAddIn addIn in Enumerable.Reverse(m_addIns.ToArray()))
             {
                 try { UnloadAddIn(addIn, UnloadKind.UnloadedByExit); }
