@@ -21,10 +21,15 @@ namespace Bentley.APModeling.Info.Tests
                 Directory.CreateDirectory(prefs);
                 File.Copy(Path.Combine(host.Folder, "ApmUserPref.xml"), Path.Combine(prefs, "ApmUserPref.xml"));
             }
-            using (TestHost host = new TestHost(prefs))
+            System.Environment.SetEnvironmentVariable("MS_DGNAPPS", "APModelingInfo");
+            try
             {
-                host.Keyin("mdl load APModelingInfo");
-                Assert.Equal(0.6, APModelingInfoApp.Instance.UserPref.infoDlg.splitScale);
+                using (TestHost host = new TestHost(prefs))
+                    Assert.Equal(0.6, APModelingInfoApp.Instance.UserPref.infoDlg.splitScale);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("MS_DGNAPPS", null);
             }
             Directory.Delete(prefs, true);
         }

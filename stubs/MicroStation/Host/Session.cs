@@ -53,6 +53,17 @@ namespace Ustation
             m_commands["reset"] = args => ResetKeyin();
             File = DgnFile.Load(designFile);
             Message("Opened " + File.FileName);
+            LoadDesignFileApps();
+        }
+
+        // the applications of MS_DGNAPPS load with the design file, and hear that it opened
+        void LoadDesignFileApps()
+        {
+            string apps = System.Environment.GetEnvironmentVariable("MS_DGNAPPS");
+            foreach (string app in (apps ?? string.Empty).Split(new[] { ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                LoadAddIn(app, new string[0], true);
+            foreach (LoadedAddIn addIn in m_addIns.ToArray())
+                addIn.AddIn.RaiseNewDesignFile(AddIn.NewDesignFileEventArgs.When.AfterDesignFileOpen);
         }
 
         public void Message(string text)
