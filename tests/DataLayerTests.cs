@@ -10,39 +10,25 @@ namespace Bentley.APModeling.Info.Tests
 {
     public class DataLayerTests
     {
-        static ApmElemNode Node(TestHost host, long id)
-        {
-            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
-            node.FillChildren();
-            return node;
-        }
-
-        static DataItemNode Item(ApmElemNode node, string feature, string item)
-        {
-            FeatureNode featureNode = node.Children.OfType<FeatureNode>().First(f => f.Name == feature);
-            featureNode.FillChildren();
-            return featureNode.Children.OfType<DataItemNode>().First(d => d.Name == item);
-        }
-
         [Fact]
         public void TheNodeTreeHoldsTheFeaturesAndTheirEvaluatedItems()
         {
             using (TestHost host = new TestHost())
             {
                 host.Keyin("mdl load APModelingInfo");
-                ApmElemNode block = Node(host, 1001);
+                ApmElemNode block = TestHost.ApmNode(1001);
                 Assert.Equal(new[] { "Block", "Rotate" }, block.Children.Select(c => c.Name));
-                Assert.Equal("10.0000", Item(block, "Block", "Length").ValueString);
-                DataItemNode width = Item(block, "Block", "Width");
+                Assert.Equal("10.0000", TestHost.Item(block, "Block", "Length").ValueString);
+                DataItemNode width = TestHost.Item(block, "Block", "Width");
                 Assert.True(width.IsExpression);
                 Assert.Equal("W", width.Expression);
                 Assert.Equal("5.0000", width.ValueString);
-                Assert.Equal("10.0000", Item(block, "Block", "Height").ValueString);
-                Assert.Equal("30.0000", Item(block, "Rotate", "Angle").ValueString);
+                Assert.Equal("10.0000", TestHost.Item(block, "Block", "Height").ValueString);
+                Assert.Equal("30.0000", TestHost.Item(block, "Rotate", "Angle").ValueString);
                 Assert.False(block.IsLocked);
 
-                Assert.Equal("2.0000", Item(Node(host, 1005), "Block", "Height").ValueString);
-                Assert.True(Node(host, 1003).IsLocked);
+                Assert.Equal("2.0000", TestHost.Item(TestHost.ApmNode(1005), "Block", "Height").ValueString);
+                Assert.True(TestHost.ApmNode(1003).IsLocked);
             }
         }
 
@@ -52,7 +38,7 @@ namespace Bentley.APModeling.Info.Tests
             using (TestHost host = new TestHost())
             {
                 host.Keyin("mdl load APModelingInfo");
-                DataItemNode length = Item(Node(host, 1001), "Block", "Length");
+                DataItemNode length = TestHost.Item(TestHost.ApmNode(1001), "Block", "Length");
                 MSVariantEx variant;
                 Module1.MSVariantExConstruct(&variant, length);
                 Assert.True(Module1.MSVariantExSetFromString(&variant, "W*3", true));
@@ -64,7 +50,7 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.False(length.IsModified);
                 DgnParameter stored = host.Session.File.FindElement(1001).Apm.Features[0].Parameters[0];
                 Assert.Equal("W*3", stored.Expression);
-                Assert.Equal("15.0000", Item(Node(host, 1001), "Block", "Length").ValueString);
+                Assert.Equal("15.0000", TestHost.Item(TestHost.ApmNode(1001), "Block", "Length").ValueString);
             }
         }
 
@@ -79,7 +65,7 @@ namespace Bentley.APModeling.Info.Tests
                 host.Keyin("mdl load Fillet");
                 Assert.Equal("Fillet", heard.ToolName);
                 Assert.Equal(ToolAction.Loaded, heard.Action);
-                Assert.False(Node(host, 1003).IsLocked);
+                Assert.False(TestHost.ApmNode(1003).IsLocked);
             }
         }
     }

@@ -102,17 +102,8 @@ namespace Bentley.APModeling.Info.Tests
                 });
                 EditorFactory.GetMethod(((ECEnumerablePropertyDescriptor)width.PropertyDescriptor).PropertyValue).Execute();
                 Assert.Equal("W+G_Height", new DgnApmView(host, 1001).Parameter(0, 1).Expression);
-                Assert.Equal("13.0000", Item(host, 1001, "Width").ValueString);
+                Assert.Equal("13.0000", TestHost.Item(TestHost.ApmNode(1001), "Block", "Width").ValueString);
             }
-        }
-
-        static DataItemNode Item(TestHost host, long id, string name)
-        {
-            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
-            node.FillChildren();
-            FeatureNode feature = (FeatureNode)node.Children[0];
-            feature.FillChildren();
-            return feature.Children.OfType<DataItemNode>().First(d => d.Name == name);
         }
 
         // the stored APM data of an element

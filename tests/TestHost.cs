@@ -24,6 +24,22 @@ namespace Bentley.APModeling.Info.Tests
             Session = new Session(sample);
         }
 
+        // the node of an APM element of the active model, its features filled
+        public static ApmElemNode ApmNode(long id)
+        {
+            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Bentley.Internal.MicroStation.Elements.Element.FromId(id, Bentley.Internal.MicroStation.ModelReference.Active)));
+            node.FillChildren();
+            return node;
+        }
+
+        // a data item of a feature of that node
+        public static DataItemNode Item(ApmElemNode node, string feature, string item)
+        {
+            FeatureNode featureNode = node.Children.OfType<FeatureNode>().First(f => f.Name == feature);
+            featureNode.FillChildren();
+            return featureNode.Children.OfType<DataItemNode>().First(d => d.Name == item);
+        }
+
         public void Keyin(string text)
         {
             bool done = Session.Keyin(text);

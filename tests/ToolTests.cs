@@ -11,9 +11,7 @@ namespace Bentley.APModeling.Info.Tests
     {
         static FeatureNode Feature(long id, string name)
         {
-            ApmElemNode node = (ApmElemNode)ElementNode.CreateNode(new ElementEx(Element.FromId(id, ModelReference.Active)));
-            node.FillChildren();
-            return node.Children.OfType<FeatureNode>().First(f => f.Name == name);
+            return TestHost.ApmNode(id).Children.OfType<FeatureNode>().First(f => f.Name == name);
         }
 
         static Ustation.DgnParameter Parameter(TestHost host, long id, int feature, int index)

@@ -103,14 +103,14 @@ namespace Bentley.DesignExplorer
         public TreeNode FindNode(string name)
         {
             RunScheduledReloads();
-            return FindNode(m_tree.Nodes, name);
+            return FindNode(m_tree.Nodes, node => node.Text == name);
         }
 
-        static TreeNode FindNode(TreeNodeCollection nodes, string name)
+        static TreeNode FindNode(TreeNodeCollection nodes, Predicate<TreeNode> match)
         {
             foreach (TreeNode node in nodes)
             {
-                TreeNode found = node.Text == name ? node : FindNode(node.Nodes, name);
+                TreeNode found = match(node) ? node : FindNode(node.Nodes, match);
                 if (null != found)
                     return found;
             }
@@ -162,18 +162,7 @@ namespace Bentley.DesignExplorer
             m_tree.ExpandAll();
             m_tree.EndUpdate();
             if (null != selected)
-                m_tree.SelectedNode = FindPath(m_tree.Nodes, selected);
-        }
-
-        static TreeNode FindPath(TreeNodeCollection nodes, string path)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                TreeNode found = node.FullPath == path ? node : FindPath(node.Nodes, path);
-                if (null != found)
-                    return found;
-            }
-            return null;
+                m_tree.SelectedNode = FindNode(m_tree.Nodes, node => node.FullPath == selected);
         }
 
         void AddTreeNodes(TreeNodeCollection items, NavigatorNode parent)
