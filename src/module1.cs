@@ -462,6 +462,20 @@ internal static unsafe Bentley.Ustn.Element.ManipulatorCallbacks BaseDimManipula
 	return callbacks;
 }
 
+// a handle of one item's dimension: the item stays rooted at itemOffset until the handle is released
+internal static unsafe void DimManipulatorConstruct(BaseDimManipulator* self, Bentley.Ustn.Element.ManipulatorCallbacks callbacks, int itemOffset, DataItemNode item)
+{
+	nint manipulator = (nint)self;
+	System.Action release = callbacks.Release;
+	callbacks.Release = () =>
+	{
+		GCRootSet((int*)(manipulator + itemOffset), null);
+		release();
+	};
+	BaseDimManipulatorConstruct(self, callbacks);
+	GCRootSet((int*)(manipulator + itemOffset), item);
+}
+
 // the handle's callbacks go to the host; no control is active yet
 internal static unsafe void BaseDimManipulatorConstruct(BaseDimManipulator* self, Bentley.Ustn.Element.ManipulatorCallbacks callbacks)
 {
@@ -643,15 +657,8 @@ internal static unsafe LineDimManipulator* LineDimManipulatorConstruct(LineDimMa
 	callbacks.HasSelectedControls = eh => aax((LineDimManipulator*)manipulator, eh);
 	callbacks.Drag = (eeh, ev) => aas((LineDimManipulator*)manipulator, eeh, ev);
 	callbacks.ModifyAccept = (eeh, ev) => aat((LineDimManipulator*)manipulator, eeh, ev);
-	System.Action release = callbacks.Release;
-	callbacks.Release = () =>
-	{
-		GCRootSet((int*)(manipulator + 180), null);
-		release();
-	};
-	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 180, item);
 	aaq(self, null);
-	GCRootSet((int*)((nint)self + 180), item);
 	return self;
 }
 
@@ -807,15 +814,8 @@ internal static unsafe ArcDimManipulator* ArcDimManipulatorConstruct(ArcDimManip
 	callbacks.HasSelectedControls = eh => abq((ArcDimManipulator*)manipulator, eh);
 	callbacks.Drag = (eeh, ev) => ArcDimManipulatorDrag((ArcDimManipulator*)manipulator, eeh, ev);
 	callbacks.ModifyAccept = (eeh, ev) => abm((ArcDimManipulator*)manipulator, eeh, ev);
-	System.Action release = callbacks.Release;
-	callbacks.Release = () =>
-	{
-		GCRootSet((int*)(manipulator + 188), null);
-		release();
-	};
-	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 188, item);
 	abi(self, null);
-	GCRootSet((int*)((nint)self + 188), item);
 	return self;
 }
 
@@ -907,14 +907,7 @@ internal static unsafe PointDimManipulator* PointDimManipulatorConstruct(PointDi
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
 	callbacks.CreateControls = eh => PointDimManipulatorCreateControls((PointDimManipulator*)manipulator, eh);
 	callbacks.HasSelectedControls = eh => acg((PointDimManipulator*)manipulator, eh);
-	System.Action release = callbacks.Release;
-	callbacks.Release = () =>
-	{
-		GCRootSet((int*)(manipulator + 112), null);
-		release();
-	};
-	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
-	GCRootSet((int*)((nint)self + 112), item);
+	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 112, item);
 	return self;
 }
 
@@ -990,15 +983,8 @@ internal static unsafe VectorDimManipulator* VectorDimManipulatorConstruct(Vecto
 	callbacks.SelectControl = (eh, ev) => acr((VectorDimManipulator*)manipulator, eh, ev);
 	callbacks.HasSelectedControls = eh => act((VectorDimManipulator*)manipulator, eh);
 	callbacks.Drag = (eeh, ev) => acw((VectorDimManipulator*)manipulator, eeh, ev);
-	System.Action release = callbacks.Release;
-	callbacks.Release = () =>
-	{
-		GCRootSet((int*)(manipulator + 108), null);
-		release();
-	};
-	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
+	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 108, item);
 	acq(self, null);
-	GCRootSet((int*)((nint)self + 108), item);
 	return self;
 }
 
