@@ -54,7 +54,6 @@ namespace Bentley.DesignExplorer
             m_tree.ImageList = m_selection.NavigatorTree.NamedImageList.ImageList;
             m_tree.ContextMenuStrip = new ContextMenuStrip();
             m_tree.ContextMenuStrip.Opening += OnContextMenuOpening;
-            m_tree.NodeMouseClick += (sender, e) => { if (MouseButtons.Right == e.Button) m_tree.SelectedNode = e.Node; };
             m_tree.AfterSelect += (sender, e) => OnNodeSelected();
             m_selection.ReloadScheduled += (sender, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)RunScheduledReloads); };
             if (null != m_session)
@@ -117,18 +116,11 @@ namespace Bentley.DesignExplorer
             return null;
         }
 
-        // the node's actions: its own, the registered generators', and Delete if it has a delete handler
+        // the node's actions, as the selection's registered action generators give them
         public List<Action> GetActions(NavigatorNode node)
         {
             List<Action> actions = new List<Action>();
-            IActionGenerator generator = node.DomainAdapter as IActionGenerator;
-            if (null != generator)
-                generator.GetActionList(node, actions);
             m_selection.ActionGeneratorManager.GetActionList(node, actions);
-            IDeleteHandler deleter = node.DomainAdapter as IDeleteHandler;
-            if (null != deleter)
-                actions.Add(new Action("Delete", "Delete", null, ActionType.None, ActionItemType.ContextMenu, nodes => Delete(deleter, node),
-                                       (uint)DesignExplorerOrigin.NodeContextMenu, 0, null, null, null, this) { IsEnabled = deleter.CanBeDeleted(node) });
             return actions;
         }
 
@@ -140,14 +132,6 @@ namespace Bentley.DesignExplorer
             if (null == action)
                 throw new InvalidOperationException("The selected node has no enabled action " + label);
             return action.Invoke(new List<NavigatorNode> { node });
-        }
-
-        static int Delete(IDeleteHandler deleter, NavigatorNode node)
-        {
-            int status = deleter.Delete(node);
-            if (0 == status)
-                node.Provider.ScheduleReload();
-            return status;
         }
 
         void Reload()
@@ -220,6 +204,10 @@ namespace Bentley.DesignExplorer
         {
             ContextMenuStrip menu = m_tree.ContextMenuStrip;
             menu.Items.Clear();
+            // the node under the mouse (Mono opens the menu before the click would select it)
+            TreeNode clicked = m_tree.GetNodeAt(m_tree.PointToClient(Cursor.Position));
+            if (null != clicked)
+                m_tree.SelectedNode = clicked;
             NavigatorNode node = SelectedNavigatorNode;
             foreach (Action action in null == node ? new List<Action>() : GetActions(node))
             {

@@ -44,6 +44,7 @@ namespace Ustation
             Current = this;
             m_commands["mdl"] = MdlKeyin;
             m_commands["elementinfo"] = args => Bentley.DesignExplorer.DesignExplorerDialog.ElementInformation.Open();
+            m_commands["properties"] = args => PropertiesWindow.Current.Open();
             m_commands["save"] = args => { File.Save(args.Length > 0 ? args : File.FileName); Message("Saved " + (args.Length > 0 ? args : File.FileName)); };
             m_commands["print"] = PrintKeyin;
             m_commands["exit"] = args => Exit();
@@ -277,11 +278,12 @@ namespace Ustation
         }
 
         // the element under the button, if the tool takes it, is changed on a copy and written back; then the tool restarts.
-        // A tool that uses the selection set works on the selected elements instead: the button accepts them.
+        // A tool that uses the selection set (by default, when there is one) works on the selected elements instead:
+        // the button accepts them.
         public unsafe bool ModifyElement(Bentley.Ustn.MstnTool* tool, Bentley.Ustn.MstnButtonEvent* ev)
         {
             Bentley.Ustn.ToolCallbacks callbacks = tool->Callbacks;
-            Bentley.Ustn.MstnElementSetTool.UsesSelection uses = null == callbacks.AllowSelection ? Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_None : callbacks.AllowSelection();
+            Bentley.Ustn.MstnElementSetTool.UsesSelection uses = null == callbacks.AllowSelection ? Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_Check : callbacks.AllowSelection();
             if (Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_None != uses && SelectionSet.Count > 0)
                 return AcceptSelectionSet(tool, ev);
             if (Bentley.Ustn.MstnElementSetTool.UsesSelection.USES_SS_Required == uses)
@@ -460,9 +462,10 @@ namespace Ustation
             m_addIns.Remove(addIn);
             foreach (LoadedAddIn other in m_addIns.ToArray())
                 other.AddIn.RaiseUnloadAnyApp(kind);
-            addIn.AddIn.InvokeOnUnloaded();
+            // the instances go while the add-in is still there: one that asks for it must not load it again
             foreach (IDisposable instance in addIn.Instances.OfType<IDisposable>())
                 instance.Dispose();
+            addIn.AddIn.InvokeOnUnloaded();
             addIn.AddIn.Dispose();
             Message("Unloaded " + addIn.Name);
         }

@@ -56,7 +56,7 @@ namespace Bentley.Ustn
     [StructLayout(LayoutKind.Sequential, Size = 256)]
     public unsafe struct MstnElementSetTool
     {
-        public enum UsesSelection { USES_SS_None, USES_SS_Required }
+        public enum UsesSelection { USES_SS_None, USES_SS_Required, USES_SS_Check }
         public enum UsesDragSelect { USES_DRAGSELECT_None }
 
         internal MstnTool m_base;

@@ -464,8 +464,10 @@ namespace Bentley.APModeling.Info
         #region IActionGenerator
         public override int GetActionList(DE.NavigatorNode nodeIn, List<DE.Action> actionsOut)
         {
-            // the APM actions come through ElementInfo, the action generator of the selection
-            return base.GetActionList(nodeIn, actionsOut);
+            int result = base.GetActionList(nodeIn, actionsOut);
+            if ((int)BentleyStatus.SUCCESS != result)
+                return result;
+            return this.GetApmActionList(nodeIn, actionsOut);
         }
         public virtual int GetApmActionList(DE.NavigatorNode nodeIn, List<DE.Action> actionsOut)
         {

@@ -159,7 +159,7 @@ namespace Bentley.APModeling.Info
 
         public virtual int Delete (Bentley.DesignExplorer.NavigatorNode nodeIn)
         {
-            return RemoveAction (null);
+            return (int) BentleyStatus.ERROR;
         }
 
 
