@@ -97,6 +97,7 @@ namespace Bentley.APModeling.Info.Tests
                 Ui.WhenOpen<ExpDlg>(open =>
                 {
                     Assert.Equal("W", open.Expression);
+                    Assert.Equal(new[] { "W", "H", "G_Height", "G_Count", "G_Scale" }, ((ListView)open.Controls["m_lvVariables"]).Items.Cast<ListViewItem>().Select(i => i.Text));
                     open.Expression = "W+G_Height";
                     ((Button)open.AcceptButton).PerformClick();
                 });

@@ -232,6 +232,8 @@ namespace Bentley.APModeling.Info
       node.IsEnabled = !locked;
       if (reevaluate && (int)BentleyStatus.SUCCESS == node.EditElement((APModelingWrapper* wrapper) => APModelingWrapper.Evaluate(wrapper)))
         this.Reload();
+      else if (InfoDialog.HasInstance)
+        InfoDialog.Instance.PropPane.Reload();
       this.RefreshToolStrip();
     }
 

@@ -89,12 +89,12 @@ internal partial class ExpDlg : Adapter
         try
         {
             this.InitializeComponent();
-            this.InitializeVariables();
 
             this.m_isVectorEditor = true;
             this.m_var = MSVariant.Create();
             IPropertyData propData = PropertyUtil.GetPropertyData(propValue);
             this.m_propData = propData;
+            this.InitializeVariables();
             this.m_propValue = propValue;
             this.m_converter = converter;
             this.m_lastFocusTextBox = null;
