@@ -1107,7 +1107,7 @@ internal static unsafe int ads(MonikerDimManipulator* self, void** ppFace, _dPoi
 	{
 		return 32768;
 	}
-	if (0 != adt(self, ppFace, hitPoint, (_dPoint3d*)((nint)self + 384), (_dPoint3d*)((nint)self + 408), pBody, view, invTransform, modelRef, IsDynamic))
+	if (0 == adt(self, ppFace, hitPoint, (_dPoint3d*)((nint)self + 384), (_dPoint3d*)((nint)self + 408), pBody, view, invTransform, modelRef, IsDynamic))
 	{
 		adz(self, ppFace, hitPoint, pBody, invTransform, modelRef, testPoint, view, IsDynamic);
 	}

@@ -36,6 +36,11 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal("1.00000", Ui.Text(Ui.Row(pane, "Locator", "Scale")).Trim());
                 Assert.Equal("WCS", Ui.Text(Ui.Row(pane, "Locator", "Base CS")));
 
+                // the rows of another element with the same tool, asked for next, leave this element's instances as they were
+                Bentley.Properties.PropertyManager.Instance.GetElementProperties(Element.FromId(1005, ModelReference.Active), (ECPropertyPane.PropertyCategory)(-1), false);
+                Assert.All(pane.Instances.SelectMany(i => i.ClassDefinition.Properties), p => Assert.Equal(1001, ((IPropertyData)((Bentley.ECObjects.Lightweight.LightweightProperty)p).PropertyData).Element.Element.ElementID));
+                Assert.Equal(4, pane.Instances.First(i => i.ClassDefinition.Name == "Block").ClassDefinition.Properties.Count());
+
                 Ui.Type(Ui.Row(pane, "Input", "Length"), "12.5");
                 Assert.Equal("12.5", host.Session.File.FindElement(1001).Apm.Features[0].Parameters[0].Value);
                 Ui.Type(Ui.Row(pane, "Input", "Height"), "W*3");
@@ -60,6 +65,18 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.Equal("1,2,G_Height", element.Apm.Locator.Origin.Expression);
                 Ui.Type(Ui.Row(pane, "Input", "Length"), "250mm");
                 Assert.Equal("0.25", element.Parameter(0, 0).Value);
+
+                // a culture with a decimal comma: numbers still show with the point they are read back with
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    Assert.Equal("1.00000", Ui.Text(Ui.Row(pane, "Locator", "Scale")).Trim());
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
 
                 Ui.Type(Ui.Row(pane, "Input", "Length"), "12 parsecs");
                 Assert.Equal("0.25", element.Parameter(0, 0).Value);

@@ -25,6 +25,10 @@ namespace Bentley.APModeling.Info.Tests
                 Assert.True(StringFormatter.DistanceFromString(ref value, StringFormatter.DisconnectString, model));
                 Assert.True(StringFormatter.IsDisconnect(value));
                 Assert.Equal(StringFormatter.DisconnectString, StringFormatter.DistanceToString(value, model));
+                host.Session.File.ActiveModel.GlobalOrigin = "100,200,300";
+                Assert.True(StringFormatter.CoordinateFromString(ref value, StringFormatter.DisconnectString, model, 1, true));
+                Assert.True(StringFormatter.IsDisconnect(value));
+                Assert.Equal(250, StringFormatter.CoordinateFromString("50", model, 1, true));
 
                 Assert.True(StringFormatter.AngleFromString(ref value, "30d", model));
                 Assert.Equal(30, value);

@@ -114,7 +114,7 @@ namespace Bentley.APModeling.Info
 			{
 				if(false == releaseOnException)
 				{
-					base.Dispose(true);
+					Dispose(true);
 				}
 			}
 		}

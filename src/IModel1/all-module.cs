@@ -225,9 +225,9 @@ internal partial class Module1 {
         if (!xIsExpression && !yIsExpression && !zIsExpression) {
             return string.Empty;
         }
-        string x = xIsExpression ? value.StringValue[0] : value.NativeValue[0].ToString();
-        string y = yIsExpression ? value.StringValue[1] : value.NativeValue[1].ToString();
-        string z = zIsExpression ? value.StringValue[2] : value.NativeValue[2].ToString();
+        string x = xIsExpression ? value.StringValue[0] : value.NativeValue[0].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        string y = yIsExpression ? value.StringValue[1] : value.NativeValue[1].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        string z = zIsExpression ? value.StringValue[2] : value.NativeValue[2].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
         string separator = ",";
         return x + separator + y + separator + z;
     }
@@ -583,6 +583,7 @@ internal partial class Module1 {
             }
             formHandle.Target = null;
         }
+        formHandle.Free();
         alq((Bentley.Ustn.MstnTool*)self);
     }
     internal static unsafe void LockApmToolOnRestartTool(LockApmTool* self) {

@@ -598,18 +598,6 @@ internal partial class ExpDlg : Adapter
     private bool VerifyLocation (ref System.Drawing.Point pt)
     {
         Boolean moved = false;
-        if (pt.X < 0)
-        {
-            pt.X = 0;
-            moved = true;
-        }
-
-        if (pt.Y < 0)
-        {
-            pt.Y = 0;
-            moved = true;
-        }
-
 	    System.Windows.Forms.Screen screenObj = System.Windows.Forms.Screen.FromHandle( Process.GetCurrentProcess().MainWindowHandle );
 		System.Drawing.Rectangle rect =  new System.Drawing.Rectangle();
 		if (null != screenObj)
@@ -617,15 +605,27 @@ internal partial class ExpDlg : Adapter
 		else
 			rect = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
 
-        if (this.Width + pt.X > rect.Width)
+        if (pt.X < rect.Left)
         {
-            pt.X = rect.Width - this.Width;
+            pt.X = rect.Left;
             moved = true;
         }
 
-        if (this.Height + pt.Y > rect.Height)
+        if (pt.Y < rect.Top)
         {
-            pt.Y = rect.Height - this.Height;
+            pt.Y = rect.Top;
+            moved = true;
+        }
+
+        if (this.Width + pt.X > rect.Right)
+        {
+            pt.X = rect.Right - this.Width;
+            moved = true;
+        }
+
+        if (this.Height + pt.Y > rect.Bottom)
+        {
+            pt.Y = rect.Bottom - this.Height;
             moved = true;
         }
 

@@ -150,7 +150,8 @@ namespace Bentley.APModeling.Info
 				LightweightClass lwClass = GetFeatureClass(Schema, node);
 				if (null != node && null != lwClass)
 				{
-					lwClass.Clear();
+					// a class of its own for each instance: another request must not change this one's rows
+					lwClass = new LightweightClass (lwClass.Name);
 					node.FillChildren();
 					bool some = false;
 
@@ -597,7 +598,8 @@ namespace Bentley.APModeling.Info
 				LightweightClass lwClass = GetLocatorClass(Schema, node);
 				if (null != node && null != lwClass)
 				{
-					lwClass.Clear();
+					// a class of its own for each instance: another request must not change this one's rows
+					lwClass = new LightweightClass (lwClass.Name);
 					node.FillChildren();
 					ApmElemNode elemNode = node as ApmElemNode;
 
@@ -619,7 +621,7 @@ namespace Bentley.APModeling.Info
 							if (Bentley.Ustn.APM.LocatorOption.OnlyLocked
 								 == GetOptionF())
 							{
-								locked = (featureNode.CurrentId > 0 
+								locked = locked || (featureNode.CurrentId > 0 
 								|| !featureNode.IsPrimitive);
 							}
 						}

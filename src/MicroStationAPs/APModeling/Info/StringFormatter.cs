@@ -73,7 +73,7 @@ namespace Bentley.APModeling.Info
         {
             if (DistanceFromString(ref result, value, modelRef))
             {
-                if (useGlobalOrigin)
+                if (useGlobalOrigin && !IsDisconnect(result))
                 {
                     DPoint3d origin = modelRef.GlobalOrigin;
                     if (0 == coordinate)
@@ -219,7 +219,7 @@ namespace Bentley.APModeling.Info
 
         public static string DoubleToString(double value)
         {
-            return String.Format("{0,-5:f5}", value);
+            return String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0,-5:f5}", value);
         }
 
         public static double DoubleFromString(string value)

@@ -21,8 +21,7 @@ namespace Bentley.APModeling.Info
             m_listBox.IntegralHeight = false;
             foreach (IECStructValue map in valueMap)
             {
-                if (null != map)
-                    m_listBox.Items.Add(map["DisplayString"].StringValue);
+                m_listBox.Items.Add(null == map ? string.Empty : map["DisplayString"].StringValue);
             }
             m_listBox.MouseClick += OnListMouseClick;
             Controls.Add(m_listBox);
@@ -47,7 +46,7 @@ namespace Bentley.APModeling.Info
             get
             {
                 int index = m_listBox.SelectedIndex;
-                return index < 0 ? null : m_valueMap[index]["Value"].NativeValue;
+                return index < 0 || null == m_valueMap[index] ? null : m_valueMap[index]["Value"].NativeValue;
             }
             set
             {

@@ -207,6 +207,7 @@ namespace Bentley.APModeling.Info
                             newListItem.ImageIndex = (0 <= apmIndex) ? apmIndex : 0;
                             newListItem.UserData = new BaseCS (BaseCS.CSType.Apm, apmName, value.Element);
                             newListItem.Indent = false;
+                            m_listBox.SelectedItem = newListItem;
                             // call size-changed to broadcast the change in my item count
                             ChangeSize ();
                             }

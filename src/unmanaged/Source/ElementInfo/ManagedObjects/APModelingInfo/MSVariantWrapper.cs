@@ -35,6 +35,7 @@ namespace Bentley.APModeling.Info
 
             if (null != var)
                 MSVariant.Free(var);
+            m_var = null;
             if (null != m_display)
                 {
                 Module1.MSVariantExDestruct (m_display);

@@ -52,7 +52,7 @@ namespace Bentley.APModeling.Info
             finally
                 {
                 if (false == succeeded)
-                    base.Dispose (true);
+                    Dispose (true);
                 }
         }
 
