@@ -241,6 +241,10 @@ namespace Bentley.APModeling.Info.Tests
 
                 ItemNodeTag length = (ItemNodeTag)ToolSettingDoc.Instance.Children[0].Children[0];
                 Assert.Equal(new object[] { 2.0, 0.0, 12.0 }, new[] { length.Modulus, length.MinValue, length.MaxValue });
+                ItemNodeTag noIncrement = (ItemNodeTag)length.Clone();
+                noIncrement.Modulus = null;
+                Assert.False(length.Equals(noIncrement));
+                Assert.False(noIncrement.Equals(length));
                 ApmElemNode node = new ApmElemNode(new ElementEx(Element.FromId(1001, ModelReference.Active)));
                 node.FillChildren();
                 FeatureNode block = (FeatureNode)node.Children[0];

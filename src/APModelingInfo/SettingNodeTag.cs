@@ -311,12 +311,12 @@ namespace Bentley.APModeling.Info
       if (!tt.Equals(obj.GetType()))
         return false;
 
-      // can't both be null
-      if (null == m_values && null != ((ItemNodeTag)obj).m_values ||
-        null == Name && null != ((ItemNodeTag)obj).Name ||
-        null == Modulus && null != ((ItemNodeTag)obj).Modulus||
-        null == MinValue && null != ((ItemNodeTag)obj).MinValue ||
-        null == MaxValue && null != ((ItemNodeTag)obj).MaxValue)
+      // null in one and not in the other: they differ
+      if ((null == m_values) != (null == ((ItemNodeTag)obj).m_values) ||
+        (null == Name) != (null == ((ItemNodeTag)obj).Name) ||
+        (null == Modulus) != (null == ((ItemNodeTag)obj).Modulus) ||
+        (null == MinValue) != (null == ((ItemNodeTag)obj).MinValue) ||
+        (null == MaxValue) != (null == ((ItemNodeTag)obj).MaxValue))
         return false;
 
       if (null != m_values)

@@ -137,9 +137,9 @@ namespace Bentley.APModeling.Info
 					//enable tool button
 					RenewToolEnable();
 				}
-				catch (System.Exception)
+				catch (System.Exception ex)
 				{
-
+					MessageBox.Show(this, ex.Message, APModelingInfoApp.Instance.GetLocalizedString("FORM_Search"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 			if (null != dlg)
@@ -195,6 +195,7 @@ namespace Bentley.APModeling.Info
 				//export
 				ToolSettingDoc.Instance.Export(dlg.FileName, inputList);
 			}
+			dlg.Dispose();
 		}
 
 		private void OnCheckClick(Object sender, EventArgs e)

@@ -161,7 +161,10 @@ namespace Bentley.APModeling.Info
 
         public  void    SetNodeModified(TreeNode node, [MarshalAs(UnmanagedType.U1)] bool   m)
         {
+            Font previous = node.NodeFont;
             node.NodeFont = new Font(Font, FontStyle.Bold);
+            if(null != previous)
+                previous.Dispose();
             if(m)
             {
                 node.Text = node.Name + this.m_modifiedFlag;

@@ -82,6 +82,7 @@ namespace Bentley.APModeling.Info
                 itemHeight  = (uint)(item.Margin.Bottom + this.Padding.Top + item.Height + this.Padding.Bottom + item.Margin.Top);
                 height      = itemHeight + height;
             }
+            g.Dispose();
 
             this.Width  = (int)width + (this.Padding.Right + this.Padding.Left) + 2 ;
             // 1(top space) + 1(bottom space) = 2

@@ -185,7 +185,9 @@ namespace Bentley.APModeling.Info
             m_btnColumn.Text = "...";
             m_btnColumn.UseColumnTextForButtonValue = true;
 
-            SizeF strSize = CreateGraphics().MeasureString(m_btnColumn.Text, DefaultFont);
+            SizeF strSize;
+            using (Graphics graphics = CreateGraphics())
+                strSize = graphics.MeasureString(m_btnColumn.Text, DefaultFont);
             m_btnColumn.Width = (int)strSize.Width + 5;
             //初始化完成后加入至GvInterpreterView中
             DataGridViewColumn[] columns = new DataGridViewColumn[] {

@@ -141,7 +141,6 @@ namespace Bentley.APModeling.Info
 
             foreach (SettingNodeTag node in m_children)
             {
-                node.IsModified = false;
                 parentElem.AppendChild(node.Save(doc));
             }
 
@@ -150,6 +149,8 @@ namespace Bentley.APModeling.Info
             try
             {
                 doc.Save(filename);
+                foreach (SettingNodeTag node in m_children)
+                    node.IsModified = false;
             }
             catch (System.Exception)
             {

@@ -46,6 +46,7 @@ namespace Bentley.APModeling.Info
 			{
 				m_txtFilePath.Text = dlg.FileName;
 			}
+			dlg.Dispose();
 		}
 		#endregion
 
