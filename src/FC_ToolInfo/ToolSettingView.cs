@@ -499,6 +499,7 @@ namespace Bentley.APModeling.Info
 			{
 				m_txtFolderPath.Text = dlg.SelectedPath;
 			}
+			dlg.Dispose();
 		}
 
 		private void OnDirectoryChanged(Object sender, EventArgs e)

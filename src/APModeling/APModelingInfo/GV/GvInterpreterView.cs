@@ -118,6 +118,7 @@ namespace Bentley.APModeling.Info
                             m_magicDefLibMap[magic] = libPath;
                             SaveDefaultLibrary();
                         }
+                        theDialog.Dispose();
                     }
                 }
             }
@@ -249,8 +250,9 @@ namespace Bentley.APModeling.Info
             {
                 doc.Save(m_savePath);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show(this, e.Message, APModelingInfoApp.Instance.GetLocalizedString("TXT_GV_InterpreterDefLib"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

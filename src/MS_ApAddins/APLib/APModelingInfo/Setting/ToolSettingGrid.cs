@@ -70,6 +70,7 @@ namespace Bentley.APModeling.Info
             this.DataGridView.CellBeginEdit -= new DataGridViewCellCancelEventHandler(OnCellBeginEdit);
             this.DataGridView.CellEndEdit -= new DataGridViewCellEventHandler(OnCellEndEdit);
             this.DataGridView.UserDeletingRow -= new DataGridViewRowCancelEventHandler(OnUserDeletingRow);
+            m_contextMenuStrip.Dispose();
         }
 
         protected override void Dispose(bool bb)
