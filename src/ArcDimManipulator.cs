@@ -14,6 +14,6 @@ namespace Bentley.APModeling.Info
         [FieldOffset(152)] private double m_radius;
         [FieldOffset(160)] private _dPoint3d m_hitPoint;
         [FieldOffset(184)] private byte m_hit;
-        [FieldOffset(188)] private cb m_item;
+        [FieldOffset(188)] private DataItemRoot m_item;
     }
 }

@@ -8,8 +8,8 @@ namespace Bentley.APModeling.Info
     internal struct BaseDimManipulator
     {
         [FieldOffset(0)] private Bentley.Ustn.Element.IDragManipulator m_manipulator;
-        [FieldOffset(8)] private std.ax m_points;
-        [FieldOffset(24)] private std.ay m_flags;
+        [FieldOffset(8)] private std.PointVector m_points;
+        [FieldOffset(24)] private std.IntVector m_flags;
         [FieldOffset(40)] private int m_selected;
         [FieldOffset(97)] private byte m_shift;
         [FieldOffset(100)] private int m_active;

@@ -9,6 +9,6 @@ namespace Bentley.APModeling.Info
     {
         [FieldOffset(0)] private Bentley.Ustn.MstnElementSetTool m_tool;
         [FieldOffset(256)] private int m_feature;
-        [FieldOffset(264)] private std.bo m_manipulators;
+        [FieldOffset(264)] private std.PointerVector m_manipulators;
     }
 }

@@ -153,7 +153,7 @@ namespace Bentley.APModeling.Info
             Module1.ApmWrapperDestruct(&wrapper);
             if (done && EditElemHandle.ReplaceInModel(m_pElEvaluate) == 0)
             {
-                Module1.up(m_pDimensions);
+                Module1.DimensionsExClearModified(m_pDimensions);
                 return true;
             }
             return false;

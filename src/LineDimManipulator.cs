@@ -12,6 +12,6 @@ namespace Bentley.APModeling.Info
         [FieldOffset(128)] private _dPoint3d m_start;
         [FieldOffset(152)] private _dPoint3d m_hitPoint;
         [FieldOffset(176)] private byte m_hit;
-        [FieldOffset(180)] private cb m_item;
+        [FieldOffset(180)] private DataItemRoot m_item;
     }
 }

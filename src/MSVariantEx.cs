@@ -7,6 +7,6 @@ namespace Bentley.APModeling.Info
     public struct MSVariantEx
     {
         private Bentley.Ustn.Relationship.MSVariant m_variant;
-        private bz m_data;
+        private PropertyDataRoot m_data;
     }
 }

@@ -3,7 +3,7 @@ using Bentley.APModeling.Info;
 internal partial class Module1
 {
 
-internal static unsafe void yf(ClearApmTool* self)
+internal static unsafe void ClearApmToolStart(ClearApmTool* self)
 {
 	bool constructed = false;
 	ClearApmTool* memory = (ClearApmTool*)@new(256u);
@@ -12,7 +12,7 @@ internal static unsafe void yf(ClearApmTool* self)
 	{
 		if (memory != null)
 		{
-			tool = yi(memory);
+			tool = ClearApmToolConstruct(memory);
 		}
 		else
 		{
@@ -27,27 +27,27 @@ internal static unsafe void yf(ClearApmTool* self)
 			delete((void*)memory);
 		}
 	}
-	alr((Bentley.Ustn.MstnTool*)tool);
+	MstnTool_Install((Bentley.Ustn.MstnTool*)tool);
 }
 
-internal static unsafe bool yh(ClearApmTool* self, Bentley.Ustn.Element.ElemHandle* eh, sbyte* cantAcceptReason)
+internal static unsafe bool ClearApmToolIsElementValid(ClearApmTool* self, Bentley.Ustn.Element.ElemHandle* eh, sbyte* cantAcceptReason)
 {
-	return akn(eh) && bcn(eh);
+	return ElemHandle_IsValid(eh) && ElemHandle_IsApm(eh);
 }
 
-internal static unsafe void yk(ClearApmTool* self)
+internal static unsafe void ClearApmToolDestruct(ClearApmTool* self)
 {
-	axw((Bentley.Ustn.MstnElementSetTool*)self);
+	MstnElementSetTool_Destruct((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
-internal static unsafe ClearApmTool* yi(ClearApmTool* self)
+internal static unsafe ClearApmTool* ClearApmToolConstruct(ClearApmTool* self)
 {
 	nint tool = (nint)self;
 	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
-	callbacks.IsElementValid = (eh, cantAcceptReason) => yh((ClearApmTool*)tool, eh, cantAcceptReason);
+	callbacks.IsElementValid = (eh, cantAcceptReason) => ClearApmToolIsElementValid((ClearApmTool*)tool, eh, cantAcceptReason);
 	callbacks.OnElementModify = eeh => ClearApmToolOnElementModify((ClearApmTool*)tool, eeh);
-	callbacks.OnCleanup = () => yk((ClearApmTool*)tool);
-	callbacks.OnRestartTool = () => yf((ClearApmTool*)tool);
+	callbacks.OnCleanup = () => ClearApmToolDestruct((ClearApmTool*)tool);
+	callbacks.OnRestartTool = () => ClearApmToolStart((ClearApmTool*)tool);
 	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
 	return self;
 }
@@ -62,7 +62,7 @@ internal static unsafe int ClearApmToolOnElementModify(ClearApmTool* self, Bentl
 	return (int)(status == 0 ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
 }
 
-internal static unsafe void ym(FixMonikerTool* self)
+internal static unsafe void FixMonikerToolStart(FixMonikerTool* self)
 {
 	bool constructed = false;
 	FixMonikerTool* memory = (FixMonikerTool*)@new(256u);
@@ -71,7 +71,7 @@ internal static unsafe void ym(FixMonikerTool* self)
 	{
 		if (memory != null)
 		{
-			tool = yp(memory);
+			tool = FixMonikerToolConstruct(memory);
 		}
 		else
 		{
@@ -86,27 +86,27 @@ internal static unsafe void ym(FixMonikerTool* self)
 			delete((void*)memory);
 		}
 	}
-	alr((Bentley.Ustn.MstnTool*)tool);
+	MstnTool_Install((Bentley.Ustn.MstnTool*)tool);
 }
 
-internal static unsafe bool yo(FixMonikerTool* self, Bentley.Ustn.Element.ElemHandle* eh, sbyte* cantAcceptReason)
+internal static unsafe bool FixMonikerToolIsElementValid(FixMonikerTool* self, Bentley.Ustn.Element.ElemHandle* eh, sbyte* cantAcceptReason)
 {
-	return akn(eh) && bcn(eh);
+	return ElemHandle_IsValid(eh) && ElemHandle_IsApm(eh);
 }
 
-internal static unsafe void yr(FixMonikerTool* self)
+internal static unsafe void FixMonikerToolDestruct(FixMonikerTool* self)
 {
-	axw((Bentley.Ustn.MstnElementSetTool*)self);
+	MstnElementSetTool_Destruct((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
-internal static unsafe FixMonikerTool* yp(FixMonikerTool* self)
+internal static unsafe FixMonikerTool* FixMonikerToolConstruct(FixMonikerTool* self)
 {
 	nint tool = (nint)self;
 	Bentley.Ustn.ToolCallbacks callbacks = new Bentley.Ustn.ToolCallbacks();
-	callbacks.IsElementValid = (eh, cantAcceptReason) => yo((FixMonikerTool*)tool, eh, cantAcceptReason);
+	callbacks.IsElementValid = (eh, cantAcceptReason) => FixMonikerToolIsElementValid((FixMonikerTool*)tool, eh, cantAcceptReason);
 	callbacks.OnElementModify = eeh => FixMonikerToolOnElementModify((FixMonikerTool*)tool, eeh);
-	callbacks.OnCleanup = () => yr((FixMonikerTool*)tool);
-	callbacks.OnRestartTool = () => ym((FixMonikerTool*)tool);
+	callbacks.OnCleanup = () => FixMonikerToolDestruct((FixMonikerTool*)tool);
+	callbacks.OnRestartTool = () => FixMonikerToolStart((FixMonikerTool*)tool);
 	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
 	return self;
 }
@@ -131,17 +131,17 @@ internal static unsafe int FixMonikerToolOnElementModify(FixMonikerTool* self, B
 	return (int)(fixedAny ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
 }
 
-internal static unsafe void yu(ReplicationTool* self)
+internal static unsafe void ReplicationToolDestruct(ReplicationTool* self)
 {
-	axw((Bentley.Ustn.MstnElementSetTool*)self);
+	MstnElementSetTool_Destruct((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
-internal static unsafe void yx(BaseCSSelectTool* self)
+internal static unsafe void BaseCSSelectToolDestruct(BaseCSSelectTool* self)
 {
-	axw((Bentley.Ustn.MstnElementSetTool*)self);
+	MstnElementSetTool_Destruct((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
-internal static unsafe int yy(int* mayContinueP, uint filePos, msElementDescr* edP, void* userDataP)
+internal static unsafe int AddSelectedToAgenda(int* mayContinueP, uint filePos, msElementDescr* edP, void* userDataP)
 {
 	if (mayContinueP != null)
 	{
@@ -149,26 +149,26 @@ internal static unsafe int yy(int* mayContinueP, uint filePos, msElementDescr* e
 	}
 	if (edP != null)
 	{
-		awx((Bentley.Ustn.Element.ElementAgenda*)userDataP, *(int*)((nint)edP + 20), *(int*)((nint)edP + 16), false);
+		ElementAgenda_Insert((Bentley.Ustn.Element.ElementAgenda*)userDataP, *(int*)((nint)edP + 20), *(int*)((nint)edP + 16), false);
 	}
 	return 0;
 }
 
-internal static unsafe void yz(BaseCSSelectTool* self)
+internal static unsafe void BaseCSSelectToolOnRestartTool(BaseCSSelectTool* self)
 {
 	mdlState_startDefaultCommand();
 }
 
-internal static unsafe bool za(BaseCSSelectTool* self)
+internal static unsafe bool BaseCSSelectToolOnPostInstall(BaseCSSelectTool* self)
 {
-	return axk((Bentley.Ustn.MstnElementSetTool*)self);
+	return MstnElementSetTool_OnPostInstall((Bentley.Ustn.MstnElementSetTool*)self);
 }
 
 // starts the tool that picks an APM element as the base CS of the locator (the base CS drop-down's "select APM")
 internal static unsafe void BaseCSSelectToolStart(LocatorComponent locator)
 {
 	BaseCSSelectTool* memory = (BaseCSSelectTool*)@new(264u);
-	alr((Bentley.Ustn.MstnTool*)BaseCSSelectToolConstruct(memory, locator));
+	MstnTool_Install((Bentley.Ustn.MstnTool*)BaseCSSelectToolConstruct(memory, locator));
 }
 
 internal static unsafe BaseCSSelectTool* BaseCSSelectToolConstruct(BaseCSSelectTool* self, LocatorComponent locator)
@@ -179,18 +179,18 @@ internal static unsafe BaseCSSelectTool* BaseCSSelectToolConstruct(BaseCSSelectT
 	callbacks.OnElementModify = eeh => BaseCSSelectToolOnElementModify((BaseCSSelectTool*)tool, eeh);
 	callbacks.BuildAgenda = agenda => BaseCSSelectToolBuildAgenda((BaseCSSelectTool*)tool, agenda);
 	callbacks.ProcessAgenda = (agenda, ev) => BaseCSSelectToolProcessAgenda((BaseCSSelectTool*)tool, agenda, ev);
-	callbacks.OnRestartTool = () => yz((BaseCSSelectTool*)tool);
-	callbacks.OnPostInstall = () => za((BaseCSSelectTool*)tool);
+	callbacks.OnRestartTool = () => BaseCSSelectToolOnRestartTool((BaseCSSelectTool*)tool);
+	callbacks.OnPostInstall = () => BaseCSSelectToolOnPostInstall((BaseCSSelectTool*)tool);
 	callbacks.OnCleanup = () => BaseCSSelectToolOnCleanup((BaseCSSelectTool*)tool);
 	Bentley.Ustn.MstnElementSetTool.Construct((Bentley.Ustn.MstnElementSetTool*)self, callbacks);
 	GCRootSet((int*)((nint)self + 256), locator);
 	return self;
 }
 
-// the agenda: the selected elements, through yy
+// the agenda: the selected elements, through AddSelectedToAgenda
 internal static unsafe void BaseCSSelectToolBuildAgenda(BaseCSSelectTool* self, Bentley.Ustn.Element.ElementAgenda* agenda)
 {
-	SelectionSet_Scan(yy, agenda);
+	SelectionSet_Scan(AddSelectedToAgenda, agenda);
 }
 
 // the first APM element of the agenda becomes the base CS of the locator, which its element is written with;
@@ -202,7 +202,7 @@ internal static unsafe int BaseCSSelectToolProcessAgenda(BaseCSSelectTool* self,
 	{
 		Bentley.Ustn.Element.ElemHandle eh;
 		Bentley.Ustn.Element.ElementAgenda.GetEntry(agenda, index, &eh);
-		if (akn(&eh) && bcn(&eh))
+		if (ElemHandle_IsValid(&eh) && ElemHandle_IsApm(&eh))
 		{
 			LocatorExSetPath(locator.Locator, Bentley.Ustn.Element.PersistentElementPath.Create("APM:" + elementRef_getElemID(ElemHandle_GetElementRef(&eh))));
 			return (int)(locator.ElementNode.SynchrToElement() ? BentleyStatus.SUCCESS : BentleyStatus.ERROR);
@@ -214,7 +214,7 @@ internal static unsafe int BaseCSSelectToolProcessAgenda(BaseCSSelectTool* self,
 internal static unsafe void BaseCSSelectToolOnCleanup(BaseCSSelectTool* self)
 {
 	GCRootSet((int*)((nint)self + 256), null);
-	yx(self);
+	BaseCSSelectToolDestruct(self);
 }
 
 // starts the dimension handles of the feature in the view: a handle for each visible dimension (the info dialog's
@@ -222,7 +222,7 @@ internal static unsafe void BaseCSSelectToolOnCleanup(BaseCSSelectTool* self)
 internal static unsafe void DimensionToolStart(FeatureNode feature)
 {
 	DimensionTool* memory = (DimensionTool*)@new(280u);
-	alr((Bentley.Ustn.MstnTool*)DimensionToolConstruct(memory, feature));
+	MstnTool_Install((Bentley.Ustn.MstnTool*)DimensionToolConstruct(memory, feature));
 }
 
 internal static unsafe DimensionTool* DimensionToolConstruct(DimensionTool* self, FeatureNode feature)
@@ -257,7 +257,7 @@ internal static unsafe DimensionTool* DimensionToolConstruct(DimensionTool* self
 // the handle of the item's kind of dimension, or none
 internal static unsafe BaseDimManipulator* DimensionToolNewManipulator(DataItemNode item)
 {
-	switch (bat(item.Dimension))
+	switch (DisplayDimension_GetDimType(item.Dimension))
 	{
 		case Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine:
 			return (BaseDimManipulator*)LineDimManipulatorConstruct((LineDimManipulator*)@new(184u), item);
@@ -277,7 +277,7 @@ internal static unsafe BaseDimManipulator* DimensionToolNewManipulator(DataItemN
 // the host handle of the tool's manipulator at index, or 0
 internal static unsafe int DimensionToolManipulator(DimensionTool* self, int index)
 {
-	std.bo* manipulators = (std.bo*)((nint)self + 264);
+	std.PointerVector* manipulators = (std.PointerVector*)((nint)self + 264);
 	if (index < 0 || index >= (int)((BaseDimManipulator**)manipulators->_Mylast - (BaseDimManipulator**)manipulators->_Myfirst))
 	{
 		return 0;
@@ -339,7 +339,7 @@ internal static unsafe bool DimensionToolOnResetButton(DimensionTool* self, Bent
 			}
 		}
 	}
-	return axu((Bentley.Ustn.MstnElementSetTool*)self, ev);
+	return MstnElementSetTool_OnResetButton((Bentley.Ustn.MstnElementSetTool*)self, ev);
 }
 
 internal static unsafe void DimensionToolOnCleanup(DimensionTool* self)
@@ -353,94 +353,94 @@ internal static unsafe void DimensionToolOnCleanup(DimensionTool* self)
 	}
 	StdVectorFree((void*)((nint)self + 264));
 	GCRootSet((int*)((nint)self + 256), null);
-	alq((Bentley.Ustn.MstnTool*)self);
+	MstnTool_Cleanup((Bentley.Ustn.MstnTool*)self);
 }
 
-internal static unsafe int zz(BaseDimManipulator* self)
+internal static unsafe int BaseDimManipulatorGetSelectedIndex(BaseDimManipulator* self)
 {
-	BaseDimManipulator* flagList = (BaseDimManipulator*)((nint)self + 24);
-	if (aqg((std.ay*)flagList))
+	std.IntVector* flagList = (std.IntVector*)((nint)self + 24);
+	if (IntVectorIsEmpty(flagList))
 	{
 		return -1;
 	}
-	return awl(aqh((std.ay*)flagList, 0u), (int)aqf((std.ay*)flagList));
+	return IDragManipulator_GetFirstSelected(IntVectorAt(flagList, 0u), (int)IntVectorSize(flagList));
 }
 
-internal static unsafe bool aaa(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool BaseDimManipulatorCreateControls(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	return !aoo((std.ax*)((nint)self + 8));
+	return !PointVectorIsEmpty((std.PointVector*)((nint)self + 8));
 }
 
-internal static unsafe void aab(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void BaseDimManipulatorCleanupControls(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	aor((std.ax*)((nint)self + 8));
-	aqj((std.ay*)((nint)self + 24));
+	PointVectorClear((std.PointVector*)((nint)self + 8));
+	IntVectorClear((std.IntVector*)((nint)self + 24));
 	*(int*)((nint)self + 40) = 0;
 	*(int*)((nint)self + 100) = -1;
 }
 
-internal static unsafe void aad(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, bool wentDown, int key)
+internal static unsafe void BaseDimManipulatorOnKeyTransition(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, bool wentDown, int key)
 {
 	if (wentDown)
 	{
-		if (16 == key)
+		if ((int)System.Windows.Forms.Keys.ShiftKey == key)
 		{
 			*(sbyte*)((nint)self + 97) = *(byte*)((nint)self + 97) == 0 ? (sbyte)1 : (sbyte)0;
 		}
 	}
 }
 
-internal static unsafe bool tj(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool BaseDimManipulatorSelectControl(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	BaseDimManipulator* pointList = (BaseDimManipulator*)((nint)self + 8);
-	if (!aoo((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (!PointVectorIsEmpty(pointList))
 	{
-		BaseDimManipulator* flagList = (BaseDimManipulator*)((nint)self + 24);
-		if (!aqg((std.ay*)flagList))
+		std.IntVector* flagList = (std.IntVector*)((nint)self + 24);
+		if (!IntVectorIsEmpty(flagList))
 		{
-			return awn((int*)((nint)self + 40), bit((std.ay*)flagList, 0u), aop((std.ax*)pointList, 0u), (int)aon((std.ax*)pointList), 0, ev, 0, false);
+			return IDragManipulator_SelectControls((int*)((nint)self + 40), IntVectorAt(flagList, 0u), PointVectorAt(pointList, 0u), (int)PointVectorSize(pointList), 0, ev, 0, false);
 		}
 	}
 	return false;
 }
 
-internal static unsafe bool aae(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool BaseDimManipulatorHasSelectedControls(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return 0 != *(int*)((nint)self + 40);
 }
 
-internal static unsafe void aaf(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
+internal static unsafe void BaseDimManipulatorDrawControls(BaseDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
 {
-	BaseDimManipulator* pointList = (BaseDimManipulator*)((nint)self + 8);
-	if (!aoo((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (!PointVectorIsEmpty(pointList))
 	{
-		BaseDimManipulator* flagList = (BaseDimManipulator*)((nint)self + 24);
-		if (!aqg((std.ay*)flagList))
+		std.IntVector* flagList = (std.IntVector*)((nint)self + 24);
+		if (!IntVectorIsEmpty(flagList))
 		{
-			awm(viewport, aop((std.ax*)pointList, 0u), bit((std.ay*)flagList, 0u), (int)aon((std.ax*)pointList), 0, 0, 0);
+			IDragManipulator_DrawControls(viewport, PointVectorAt(pointList, 0u), IntVectorAt(flagList, 0u), (int)PointVectorSize(pointList), 0, 0, 0);
 		}
 	}
 }
 
-internal static unsafe int aai(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+internal static unsafe int BaseDimManipulatorModify(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
 {
 	return 0;
 }
 
-internal static unsafe int aaj(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int BaseDimManipulatorDrag(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	return awp(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+	return IDragManipulator_DefaultModify(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 }
 
-internal static unsafe int aak(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int BaseDimManipulatorModifyAccept(BaseDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	if (*(int*)((nint)self + 100) >= 0 && *(int*)((nint)self + 100) < (int)aon((std.ax*)((nint)self + 8)))
+	if (*(int*)((nint)self + 100) >= 0 && *(int*)((nint)self + 100) < (int)PointVectorSize((std.PointVector*)((nint)self + 8)))
 	{
 		mdlAccuSnap_clear();
-		axi(axg());
-		return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+		mdlView_updateSingle(GetCurrentView());
+		return IDragManipulator_DefaultModifyAccept(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 	}
-	return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+	return IDragManipulator_DefaultModifyAccept(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 }
 
 // the virtual members of a dimension handle as the host calls them: the base's; each kind replaces its own
@@ -448,13 +448,13 @@ internal static unsafe Bentley.Ustn.Element.ManipulatorCallbacks BaseDimManipula
 {
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = new Bentley.Ustn.Element.ManipulatorCallbacks();
-	callbacks.CreateControls = eh => aaa((BaseDimManipulator*)manipulator, eh);
-	callbacks.CleanupControls = eh => aab((BaseDimManipulator*)manipulator, eh);
-	callbacks.SelectControl = (eh, ev) => tj((BaseDimManipulator*)manipulator, eh, ev);
-	callbacks.HasSelectedControls = eh => aae((BaseDimManipulator*)manipulator, eh);
-	callbacks.Modify = (eeh, ev, isDynamics) => aai((BaseDimManipulator*)manipulator, eeh, ev, isDynamics);
-	callbacks.Drag = (eeh, ev) => aaj((BaseDimManipulator*)manipulator, eeh, ev);
-	callbacks.ModifyAccept = (eeh, ev) => aak((BaseDimManipulator*)manipulator, eeh, ev);
+	callbacks.CreateControls = eh => BaseDimManipulatorCreateControls((BaseDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => BaseDimManipulatorCleanupControls((BaseDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => BaseDimManipulatorSelectControl((BaseDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => BaseDimManipulatorHasSelectedControls((BaseDimManipulator*)manipulator, eh);
+	callbacks.Modify = (eeh, ev, isDynamics) => BaseDimManipulatorModify((BaseDimManipulator*)manipulator, eeh, ev, isDynamics);
+	callbacks.Drag = (eeh, ev) => BaseDimManipulatorDrag((BaseDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => BaseDimManipulatorModifyAccept((BaseDimManipulator*)manipulator, eeh, ev);
 	callbacks.ModifyCancel = (eh, ev) => BaseDimManipulatorOnModifyCancel((BaseDimManipulator*)manipulator, eh, ev);
 	callbacks.RightClick = (eh, ev) => BaseDimManipulatorOnRightClick((BaseDimManipulator*)manipulator, eh, ev);
 	callbacks.DoubleClick = (eh, ev) => BaseDimManipulatorOnDoubleClick((BaseDimManipulator*)manipulator, eh, ev);
@@ -492,13 +492,13 @@ internal static unsafe void BaseDimManipulatorDestruct(BaseDimManipulator* self)
 
 // a point of the item's dimension into the view (toView) or back; isVector: a direction. The host keeps the
 // dimensions in design coordinates, which its one view shows as they are (there is no view here): the point stays.
-internal static unsafe void zt(_dPoint3d* point, bool toView, bool isVector, DataItemNode item)
+internal static unsafe void DimensionTransformPoint(_dPoint3d* point, bool toView, bool isVector, DataItemNode item)
 {
 }
 
 // the point of the item's dimension line or arc nearest to the cursor, if it is within the locate tolerance; the
 // mode is 2, or 3 with shift toggled: the host has no snaps, so both locate the nearest point
-internal static unsafe bool zh(_dPoint3d* located, _dPoint3d* cursor, Bentley.Ustn.MstnButtonEvent* ev, uint mode, bool isDynamics, DataItemNode item)
+internal static unsafe bool DimensionLocatePoint(_dPoint3d* located, _dPoint3d* cursor, Bentley.Ustn.MstnButtonEvent* ev, uint mode, bool isDynamics, DataItemNode item)
 {
 	Bentley.Ustn.Relationship.DisplayDimension* dimension = item.Dimension;
 	_dPoint3d nearest;
@@ -507,10 +507,10 @@ internal static unsafe bool zh(_dPoint3d* located, _dPoint3d* cursor, Bentley.Us
 	_dVec3d direction;
 	double radius;
 	double sweep;
-	if (bay(dimension, &start, &end))
+	if (DisplayDimension_GetLine(dimension, &start, &end))
 	{
-		zt(&start, true, false, item);
-		zt(&end, true, false, item);
+		DimensionTransformPoint(&start, true, false, item);
+		DimensionTransformPoint(&end, true, false, item);
 		DimensionSegmentDistance(&start, &end, cursor, &nearest);
 	}
 	else if (DimensionArc(dimension, item, &start, &direction, &radius, &sweep))
@@ -539,106 +539,88 @@ internal static unsafe bool zh(_dPoint3d* located, _dPoint3d* cursor, Bentley.Us
 	return true;
 }
 
-internal static unsafe void aaq(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void LineDimManipulatorCleanupControls(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	aun
-	(
-		(_dVec3d*)((nint)self + 104),
-		1.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
-	aui
-	(
-		(_dPoint3d*)((nint)self + 128),
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
+	DVec3d_Init((_dVec3d*)((nint)self + 104), 1.0, 0.0, 0.0);
+	DPoint3d_Init((_dPoint3d*)((nint)self + 128), 0.0, 0.0, 0.0);
 	*(sbyte*)((nint)self + 176) = 0;
-	aui
-	(
-		(_dPoint3d*)((nint)self + 152),
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
-	aab((BaseDimManipulator*)self, elHandle);
+	DPoint3d_Init((_dPoint3d*)((nint)self + 152), 0.0, 0.0, 0.0);
+	BaseDimManipulatorCleanupControls((BaseDimManipulator*)self, elHandle);
 }
 
-internal static unsafe int aas(LineDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int LineDimManipulatorDrag(LineDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	int index = zz((BaseDimManipulator*)self);
+	int index = BaseDimManipulatorGetSelectedIndex((BaseDimManipulator*)self);
 	*(int*)((nint)self + 100) = index;
-	if (index >= 0 && index < (int)aon((std.ax*)((nint)self + 8)))
+	if (index >= 0 && index < (int)PointVectorSize((std.PointVector*)((nint)self + 8)))
 	{
-		LineDimManipulator* dimension = (LineDimManipulator*)((nint)self + 180);
-		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != bat(aif((cb*)dimension).Dimension))
+		DataItemRoot* item = (DataItemRoot*)((nint)self + 180);
+		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 		{
-			return 32768;
+			return (int)BentleyStatus.ERROR;
 		}
-		aaw(self, aif((cb*)dimension).Dimension, elHandle, ev);
+		LineDimManipulatorMoveEnd(self, DataItemRootGet(item).Dimension, elHandle, ev);
 		return 0;
 	}
-	return 32768;
+	return (int)BentleyStatus.ERROR;
 }
 
-internal static unsafe int aat(LineDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int LineDimManipulatorModifyAccept(LineDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	int index = *(int*)((nint)self + 100);
-	if (index >= 0 && index < (int)aon((std.ax*)((nint)self + 8)))
+	if (index >= 0 && index < (int)PointVectorSize((std.PointVector*)((nint)self + 8)))
 	{
 		mdlAccuSnap_clear();
-		LineDimManipulator* dimension = (LineDimManipulator*)((nint)self + 180);
-		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != bat(aif((cb*)dimension).Dimension))
+		DataItemRoot* item = (DataItemRoot*)((nint)self + 180);
+		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 		{
-			return 32768;
+			return (int)BentleyStatus.ERROR;
 		}
-		if (aaw(self, aif((cb*)dimension).Dimension, elHandle, ev))
+		if (LineDimManipulatorMoveEnd(self, DataItemRootGet(item).Dimension, elHandle, ev))
 		{
-			bau(aif((cb*)dimension).Dimension, true);
-			aif((cb*)dimension).SynchrToElement();
+			DisplayDimension_SetModified(DataItemRootGet(item).Dimension, true);
+			DataItemRootGet(item).SynchrToElement();
 		}
-		axi(axg());
+		mdlView_updateSingle(GetCurrentView());
 		return 0;
 	}
-	return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+	return IDragManipulator_DefaultModifyAccept(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 }
 
-internal static unsafe bool aax(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool LineDimManipulatorHasSelectedControls(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return *(byte*)((nint)self + 97) == 0 && (0 != *(int*)((nint)self + 40) || *(byte*)((nint)self + 176) != 0);
 }
 
-internal static unsafe bool aba(LineDimManipulator* self, _dPoint3d* startPt, _dPoint3d* endPt)
+internal static unsafe bool LineDimManipulatorGetLine(LineDimManipulator* self, _dPoint3d* startPt, _dPoint3d* endPt)
 {
-	LineDimManipulator* dimension = (LineDimManipulator*)((nint)self + 180);
-	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != bat(aif((cb*)dimension).Dimension))
+	DataItemRoot* item = (DataItemRoot*)((nint)self + 180);
+	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine != DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 	{
 		return false;
 	}
-	if (!bay(aif((cb*)dimension).Dimension, startPt, endPt))
+	if (!DisplayDimension_GetLine(DataItemRootGet(item).Dimension, startPt, endPt))
 	{
 		return false;
 	}
-	zt(startPt, true, false, aie((cb*)dimension));
-	zt(endPt, true, false, aie((cb*)dimension));
+	DimensionTransformPoint(startPt, true, false, DataItemRootGet(item));
+	DimensionTransformPoint(endPt, true, false, DataItemRootGet(item));
 	return true;
 }
 
-internal static unsafe bool abb(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool LineDimManipulatorSelectControl(LineDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	*(sbyte*)((nint)self + 176) = 0;
-	bool found = tj((BaseDimManipulator*)self, elHandle, ev);
+	bool found = BaseDimManipulatorSelectControl((BaseDimManipulator*)self, elHandle, ev);
 	if (found)
 	{
 		return found;
 	}
-	LineDimManipulator* dimension = (LineDimManipulator*)((nint)self + 180);
-	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine == bat(aif((cb*)dimension).Dimension))
+	DataItemRoot* item = (DataItemRoot*)((nint)self + 180);
+	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateLine == DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 	{
 		int mode = *(byte*)((nint)self + 97) == 0 ? 2 : 3;
-		if (zh((_dPoint3d*)((nint)self + 152), aln(ev), ev, (uint)mode, false, aie((cb*)dimension)))
+		if (DimensionLocatePoint((_dPoint3d*)((nint)self + 152), MstnButtonEvent_GetPoint(ev), ev, (uint)mode, false, DataItemRootGet(item)))
 		{
 			*(sbyte*)((nint)self + 176) = 1;
 			found = true;
@@ -652,13 +634,13 @@ internal static unsafe LineDimManipulator* LineDimManipulatorConstruct(LineDimMa
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
 	callbacks.CreateControls = eh => LineDimManipulatorCreateControls((LineDimManipulator*)manipulator, eh);
-	callbacks.CleanupControls = eh => aaq((LineDimManipulator*)manipulator, eh);
-	callbacks.SelectControl = (eh, ev) => abb((LineDimManipulator*)manipulator, eh, ev);
-	callbacks.HasSelectedControls = eh => aax((LineDimManipulator*)manipulator, eh);
-	callbacks.Drag = (eeh, ev) => aas((LineDimManipulator*)manipulator, eeh, ev);
-	callbacks.ModifyAccept = (eeh, ev) => aat((LineDimManipulator*)manipulator, eeh, ev);
+	callbacks.CleanupControls = eh => LineDimManipulatorCleanupControls((LineDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => LineDimManipulatorSelectControl((LineDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => LineDimManipulatorHasSelectedControls((LineDimManipulator*)manipulator, eh);
+	callbacks.Drag = (eeh, ev) => LineDimManipulatorDrag((LineDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => LineDimManipulatorModifyAccept((LineDimManipulator*)manipulator, eeh, ev);
 	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 180, item);
-	aaq(self, null);
+	LineDimManipulatorCleanupControls(self, null);
 	return self;
 }
 
@@ -667,14 +649,14 @@ internal static unsafe bool LineDimManipulatorCreateControls(LineDimManipulator*
 {
 	_dPoint3d start;
 	_dPoint3d end;
-	if (!aoo((std.ax*)((nint)self + 8)) || !aba(self, &start, &end))
+	if (!PointVectorIsEmpty((std.PointVector*)((nint)self + 8)) || !LineDimManipulatorGetLine(self, &start, &end))
 	{
-		return aaa((BaseDimManipulator*)self, elHandle);
+		return BaseDimManipulatorCreateControls((BaseDimManipulator*)self, elHandle);
 	}
 	double length = DimensionPointDistance(&start, &end);
 	if (length > 0.0)
 	{
-		aun((_dVec3d*)((nint)self + 104), (end.x - start.x) / length, (end.y - start.y) / length, (end.z - start.z) / length);
+		DVec3d_Init((_dVec3d*)((nint)self + 104), (end.x - start.x) / length, (end.y - start.y) / length, (end.z - start.z) / length);
 	}
 	*(_dPoint3d*)((nint)self + 128) = start;
 	int unselected = 0;
@@ -687,115 +669,97 @@ internal static unsafe bool LineDimManipulatorCreateControls(LineDimManipulator*
 
 // the active end of the line goes where the cursor is along the line: the line keeps its direction, and its value
 // (its length) changes
-internal static unsafe bool aaw(LineDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool LineDimManipulatorMoveEnd(LineDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	_dPoint3d start;
 	_dPoint3d end;
-	if (!aba(self, &start, &end))
+	if (!LineDimManipulatorGetLine(self, &start, &end))
 	{
 		return false;
 	}
 	_dVec3d* direction = (_dVec3d*)((nint)self + 104);
-	_dPoint3d* cursor = aln(ev);
+	_dPoint3d* cursor = MstnButtonEvent_GetPoint(ev);
 	if (0 == *(int*)((nint)self + 100))
 	{
 		double along = (end.x - cursor->x) * direction->x + (end.y - cursor->y) * direction->y + (end.z - cursor->z) * direction->z;
-		aui(&start, end.x - along * direction->x, end.y - along * direction->y, end.z - along * direction->z);
+		DPoint3d_Init(&start, end.x - along * direction->x, end.y - along * direction->y, end.z - along * direction->z);
 	}
 	else
 	{
 		double along = (cursor->x - start.x) * direction->x + (cursor->y - start.y) * direction->y + (cursor->z - start.z) * direction->z;
-		aui(&end, start.x + along * direction->x, start.y + along * direction->y, start.z + along * direction->z);
+		DPoint3d_Init(&end, start.x + along * direction->x, start.y + along * direction->y, start.z + along * direction->z);
 	}
-	zt(&start, false, false, aie((cb*)((nint)self + 180)));
-	zt(&end, false, false, aie((cb*)((nint)self + 180)));
+	DimensionTransformPoint(&start, false, false, DataItemRootGet((DataItemRoot*)((nint)self + 180)));
+	DimensionTransformPoint(&end, false, false, DataItemRootGet((DataItemRoot*)((nint)self + 180)));
 	return Bentley.Ustn.Relationship.DisplayDimension.SetLine(dimension, (double*)&start, (double*)&end);
 }
 
-internal static unsafe void abi(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void ArcDimManipulatorCleanupControls(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	aun
-	(
-		(_dVec3d*)((nint)self + 104),
-		1.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
-	aui
-	(
-		(_dPoint3d*)((nint)self + 128),
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
-	*(double*)((nint)self + 152) = 0.000000000000000000000000000000;
+	DVec3d_Init((_dVec3d*)((nint)self + 104), 1.0, 0.0, 0.0);
+	DPoint3d_Init((_dPoint3d*)((nint)self + 128), 0.0, 0.0, 0.0);
+	*(double*)((nint)self + 152) = 0.0;
 	*(sbyte*)((nint)self + 184) = 0;
-	aui
-	(
-		(_dPoint3d*)((nint)self + 160),
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000,
-		0.000000000000000000000000000000
-	);
-	aab((BaseDimManipulator*)self, elHandle);
+	DPoint3d_Init((_dPoint3d*)((nint)self + 160), 0.0, 0.0, 0.0);
+	BaseDimManipulatorCleanupControls((BaseDimManipulator*)self, elHandle);
 }
 
-internal static unsafe int abl(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int ArcDimManipulatorModify(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	int index = *(int*)((nint)self + 100);
-	if (index >= 0 && index < (int)aon((std.ax*)((nint)self + 8)))
+	if (index >= 0 && index < (int)PointVectorSize((std.PointVector*)((nint)self + 8)))
 	{
-		ArcDimManipulator* dimension = (ArcDimManipulator*)((nint)self + 188);
-		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc != bat(aif((cb*)dimension).Dimension))
+		DataItemRoot* item = (DataItemRoot*)((nint)self + 188);
+		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc != DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 		{
-			return 32768;
+			return (int)BentleyStatus.ERROR;
 		}
-		abp(self, aif((cb*)dimension).Dimension, elHandle, ev);
-		return awp(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+		ArcDimManipulatorMoveEnd(self, DataItemRootGet(item).Dimension, elHandle, ev);
+		return IDragManipulator_DefaultModify(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 	}
-	return 32768;
+	return (int)BentleyStatus.ERROR;
 }
 
-internal static unsafe int abm(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int ArcDimManipulatorModifyAccept(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	int index = *(int*)((nint)self + 100);
-	if (index >= 0 && index < (int)aon((std.ax*)((nint)self + 8)))
+	if (index >= 0 && index < (int)PointVectorSize((std.PointVector*)((nint)self + 8)))
 	{
 		mdlAccuSnap_clear();
-		ArcDimManipulator* dimension = (ArcDimManipulator*)((nint)self + 188);
-		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc != bat(aif((cb*)dimension).Dimension))
+		DataItemRoot* item = (DataItemRoot*)((nint)self + 188);
+		if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc != DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 		{
-			return 32768;
+			return (int)BentleyStatus.ERROR;
 		}
-		if (abp(self, aif((cb*)dimension).Dimension, elHandle, ev))
+		if (ArcDimManipulatorMoveEnd(self, DataItemRootGet(item).Dimension, elHandle, ev))
 		{
-			bau(aif((cb*)dimension).Dimension, true);
-			aif((cb*)dimension).SynchrToElement();
+			DisplayDimension_SetModified(DataItemRootGet(item).Dimension, true);
+			DataItemRootGet(item).SynchrToElement();
 		}
-		axi(axg());
+		mdlView_updateSingle(GetCurrentView());
 		return 0;
 	}
-	return awq(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+	return IDragManipulator_DefaultModifyAccept(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 }
 
-internal static unsafe bool abq(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool ArcDimManipulatorHasSelectedControls(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return *(byte*)((nint)self + 97) == 0 && (0 != *(int*)((nint)self + 40) || *(byte*)((nint)self + 184) != 0);
 }
 
-internal static unsafe bool abu(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool ArcDimManipulatorSelectControl(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	*(sbyte*)((nint)self + 184) = 0;
-	bool found = tj((BaseDimManipulator*)self, elHandle, ev);
+	bool found = BaseDimManipulatorSelectControl((BaseDimManipulator*)self, elHandle, ev);
 	if (found)
 	{
 		return found;
 	}
-	ArcDimManipulator* dimension = (ArcDimManipulator*)((nint)self + 188);
-	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc == bat(aif((cb*)dimension).Dimension))
+	DataItemRoot* item = (DataItemRoot*)((nint)self + 188);
+	if (Bentley.Ustn.Relationship.DisplayDimension.DimType.LocateArc == DisplayDimension_GetDimType(DataItemRootGet(item).Dimension))
 	{
 		int mode = *(byte*)((nint)self + 97) == 0 ? 2 : 3;
-		if (zh((_dPoint3d*)((nint)self + 160), aln(ev), ev, (uint)mode, false, aie((cb*)dimension)))
+		if (DimensionLocatePoint((_dPoint3d*)((nint)self + 160), MstnButtonEvent_GetPoint(ev), ev, (uint)mode, false, DataItemRootGet(item)))
 		{
 			*(sbyte*)((nint)self + 184) = 1;
 			found = true;
@@ -809,24 +773,24 @@ internal static unsafe ArcDimManipulator* ArcDimManipulatorConstruct(ArcDimManip
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
 	callbacks.CreateControls = eh => ArcDimManipulatorCreateControls((ArcDimManipulator*)manipulator, eh);
-	callbacks.CleanupControls = eh => abi((ArcDimManipulator*)manipulator, eh);
-	callbacks.SelectControl = (eh, ev) => abu((ArcDimManipulator*)manipulator, eh, ev);
-	callbacks.HasSelectedControls = eh => abq((ArcDimManipulator*)manipulator, eh);
+	callbacks.CleanupControls = eh => ArcDimManipulatorCleanupControls((ArcDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => ArcDimManipulatorSelectControl((ArcDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => ArcDimManipulatorHasSelectedControls((ArcDimManipulator*)manipulator, eh);
 	callbacks.Drag = (eeh, ev) => ArcDimManipulatorDrag((ArcDimManipulator*)manipulator, eeh, ev);
-	callbacks.ModifyAccept = (eeh, ev) => abm((ArcDimManipulator*)manipulator, eeh, ev);
+	callbacks.ModifyAccept = (eeh, ev) => ArcDimManipulatorModifyAccept((ArcDimManipulator*)manipulator, eeh, ev);
 	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 188, item);
-	abi(self, null);
+	ArcDimManipulatorCleanupControls(self, null);
 	return self;
 }
 
 // the handle is the end of the arc; its centre, start direction and radius are kept for the drag
 internal static unsafe bool ArcDimManipulatorCreateControls(ArcDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	DataItemNode item = aie((cb*)((nint)self + 188));
+	DataItemNode item = DataItemRootGet((DataItemRoot*)((nint)self + 188));
 	double sweep;
-	if (!aoo((std.ax*)((nint)self + 8)) || !DimensionArc(item.Dimension, item, (_dPoint3d*)((nint)self + 128), (_dVec3d*)((nint)self + 104), (double*)((nint)self + 152), &sweep))
+	if (!PointVectorIsEmpty((std.PointVector*)((nint)self + 8)) || !DimensionArc(item.Dimension, item, (_dPoint3d*)((nint)self + 128), (_dVec3d*)((nint)self + 104), (double*)((nint)self + 152), &sweep))
 	{
-		return aaa((BaseDimManipulator*)self, elHandle);
+		return BaseDimManipulatorCreateControls((BaseDimManipulator*)self, elHandle);
 	}
 	_dPoint3d end;
 	DimensionArcPoint(&end, (_dPoint3d*)((nint)self + 128), (_dVec3d*)((nint)self + 104), *(double*)((nint)self + 152), sweep);
@@ -839,15 +803,15 @@ internal static unsafe bool ArcDimManipulatorCreateControls(ArcDimManipulator* s
 // the drag of the arc's selected handle: it becomes the active one, as the line's does
 internal static unsafe int ArcDimManipulatorDrag(ArcDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	*(int*)((nint)self + 100) = zz((BaseDimManipulator*)self);
-	return abl(self, elHandle, ev);
+	*(int*)((nint)self + 100) = BaseDimManipulatorGetSelectedIndex((BaseDimManipulator*)self);
+	return ArcDimManipulatorModify(self, elHandle, ev);
 }
 
 // the end of the arc turns to the cursor's direction from the centre: its value (the sweep, in degrees) changes
-internal static unsafe bool abp(ArcDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool ArcDimManipulatorMoveEnd(ArcDimManipulator* self, Bentley.Ustn.Relationship.DisplayDimension* dimension, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	_dPoint3d* centre = (_dPoint3d*)((nint)self + 128);
-	_dPoint3d* cursor = aln(ev);
+	_dPoint3d* cursor = MstnButtonEvent_GetPoint(ev);
 	if (cursor->x == centre->x && cursor->y == centre->y)
 	{
 		return false;
@@ -856,22 +820,22 @@ internal static unsafe bool abp(ArcDimManipulator* self, Bentley.Ustn.Relationsh
 	return true;
 }
 
-internal static unsafe bool abw(Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool IsNamedGroup(Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	if (!akn(elHandle))
+	if (!ElemHandle_IsValid(elHandle))
 	{
 		return false;
 	}
-	return akp(elHandle) == 110;
+	return ElemHandle_GetElementType(elHandle) == (int)Bentley.Interop.MicroStationDGN.MsdElementType.msdElementTypeNamedGroupHeader;
 }
 
-internal static unsafe void acd(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
+internal static unsafe void PointDimManipulatorDrawControls(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
 {
-	PointDimManipulator* pointList = (PointDimManipulator*)((nint)self + 8);
-	if (!aoo((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (!PointVectorIsEmpty(pointList))
 	{
-		PointDimManipulator* flagList = (PointDimManipulator*)((nint)self + 24);
-		if (!aqg((std.ay*)flagList))
+		std.IntVector* flagList = (std.IntVector*)((nint)self + 24);
+		if (!IntVectorIsEmpty(flagList))
 		{
 			uint secondColor = (uint)(*(int*)((nint)self + 108));
 			if (secondColor != 0u)
@@ -879,26 +843,26 @@ internal static unsafe void acd(PointDimManipulator* self, Bentley.Ustn.Element.
 				uint firstColor = (uint)(*(int*)((nint)self + 104));
 				if (firstColor != 0u)
 				{
-					awm(viewport, aop((std.ax*)pointList, 0u), bit((std.ay*)flagList, 0u), (int)aon((std.ax*)pointList), 0, firstColor, secondColor);
+					IDragManipulator_DrawControls(viewport, PointVectorAt(pointList, 0u), IntVectorAt(flagList, 0u), (int)PointVectorSize(pointList), 0, firstColor, secondColor);
 				}
 			}
 		}
 	}
 }
 
-internal static unsafe bool acg(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool PointDimManipulatorHasSelectedControls(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return 0 < *(int*)((nint)self + 40);
 }
 
-internal static unsafe bool aci(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool PointDimManipulatorUpdateControl(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	PointDimManipulator* pointList = (PointDimManipulator*)((nint)self + 8);
-	if (aoo((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (PointVectorIsEmpty(pointList))
 	{
 		return false;
 	}
-	return ach(self, aop((std.ax*)pointList, 0u));
+	return PointDimManipulatorGetPoint(self, PointVectorAt(pointList, 0u));
 }
 
 internal static unsafe PointDimManipulator* PointDimManipulatorConstruct(PointDimManipulator* self, DataItemNode item)
@@ -906,7 +870,7 @@ internal static unsafe PointDimManipulator* PointDimManipulatorConstruct(PointDi
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
 	callbacks.CreateControls = eh => PointDimManipulatorCreateControls((PointDimManipulator*)manipulator, eh);
-	callbacks.HasSelectedControls = eh => acg((PointDimManipulator*)manipulator, eh);
+	callbacks.HasSelectedControls = eh => PointDimManipulatorHasSelectedControls((PointDimManipulator*)manipulator, eh);
 	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 112, item);
 	return self;
 }
@@ -914,44 +878,44 @@ internal static unsafe PointDimManipulator* PointDimManipulatorConstruct(PointDi
 // the handle is the point itself
 internal static unsafe bool PointDimManipulatorCreateControls(PointDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	if (aoo((std.ax*)((nint)self + 8)))
+	if (PointVectorIsEmpty((std.PointVector*)((nint)self + 8)))
 	{
 		_dPoint3d point = default(_dPoint3d);
 		int unselected = 0;
 		StdVectorPushBack((void*)((nint)self + 8), &point, (uint)sizeof(_dPoint3d));
 		StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
 	}
-	return aci(self, elHandle);
+	return PointDimManipulatorUpdateControl(self, elHandle);
 }
 
 // the point of the point dimension, in the view
-internal static unsafe bool ach(PointDimManipulator* self, _dPoint3d* point)
+internal static unsafe bool PointDimManipulatorGetPoint(PointDimManipulator* self, _dPoint3d* point)
 {
-	DataItemNode item = aif((cb*)((nint)self + 112));
+	DataItemNode item = DataItemRootGet((DataItemRoot*)((nint)self + 112));
 	Bentley.Ustn.Relationship.MSVariant* value = Bentley.Ustn.Relationship.DisplayDimension.GetValue(item.Dimension);
-	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_POINT != aze(value))
+	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_POINT != MSVariant_GetType(value))
 	{
 		return false;
 	}
-	aui(point, value->GetComponent(0), value->GetComponent(1), value->GetComponent(2));
-	zt(point, true, false, item);
+	DPoint3d_Init(point, value->GetComponent(0), value->GetComponent(1), value->GetComponent(2));
+	DimensionTransformPoint(point, true, false, item);
 	return true;
 }
 
-internal static unsafe void acq(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void VectorDimManipulatorCleanupControls(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	*(int*)((nint)self + 104) = -1;
 }
 
-internal static unsafe bool acr(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool VectorDimManipulatorSelectControl(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
 	uint index = 0u;
-	VectorDimManipulator* pointList = (VectorDimManipulator*)((nint)self + 8);
-	if (0u < aon((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (0u < PointVectorSize(pointList))
 	{
 		do
 		{
-			if (aco(self, aln(ev), index, 0u, ev, false))
+			if (VectorDimManipulatorIsOnArrow(self, MstnButtonEvent_GetPoint(ev), index, 0u, ev, false))
 			{
 				*(int*)((nint)self + 104) = (int)index;
 				return true;
@@ -959,19 +923,19 @@ internal static unsafe bool acr(VectorDimManipulator* self, Bentley.Ustn.Element
 			*(int*)((nint)self + 104) = -1;
 			index = index + 2u;
 		}
-		while (index < aon((std.ax*)pointList));
+		while (index < PointVectorSize(pointList));
 	}
 	return -1 != *(int*)((nint)self + 104);
 }
 
-internal static unsafe bool act(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool VectorDimManipulatorHasSelectedControls(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return -1 != *(int*)((nint)self + 104);
 }
 
-internal static unsafe int acw(VectorDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int VectorDimManipulatorDrag(VectorDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	return awp(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
+	return IDragManipulator_DefaultModify(elHandle, ev, (Bentley.Ustn.Element.IDragManipulator*)self);
 }
 
 internal static unsafe VectorDimManipulator* VectorDimManipulatorConstruct(VectorDimManipulator* self, DataItemNode item)
@@ -979,21 +943,21 @@ internal static unsafe VectorDimManipulator* VectorDimManipulatorConstruct(Vecto
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
 	callbacks.CreateControls = eh => VectorDimManipulatorCreateControls((VectorDimManipulator*)manipulator, eh);
-	callbacks.CleanupControls = eh => acq((VectorDimManipulator*)manipulator, eh);
-	callbacks.SelectControl = (eh, ev) => acr((VectorDimManipulator*)manipulator, eh, ev);
-	callbacks.HasSelectedControls = eh => act((VectorDimManipulator*)manipulator, eh);
-	callbacks.Drag = (eeh, ev) => acw((VectorDimManipulator*)manipulator, eeh, ev);
+	callbacks.CleanupControls = eh => VectorDimManipulatorCleanupControls((VectorDimManipulator*)manipulator, eh);
+	callbacks.SelectControl = (eh, ev) => VectorDimManipulatorSelectControl((VectorDimManipulator*)manipulator, eh, ev);
+	callbacks.HasSelectedControls = eh => VectorDimManipulatorHasSelectedControls((VectorDimManipulator*)manipulator, eh);
+	callbacks.Drag = (eeh, ev) => VectorDimManipulatorDrag((VectorDimManipulator*)manipulator, eeh, ev);
 	DimManipulatorConstruct((BaseDimManipulator*)self, callbacks, 108, item);
-	acq(self, null);
+	VectorDimManipulatorCleanupControls(self, null);
 	return self;
 }
 
 // the handle is an arrow of the vector from the element's origin
 internal static unsafe bool VectorDimManipulatorCreateControls(VectorDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	DataItemNode item = aif((cb*)((nint)self + 108));
+	DataItemNode item = DataItemRootGet((DataItemRoot*)((nint)self + 108));
 	Bentley.Ustn.Relationship.MSVariant* value = Bentley.Ustn.Relationship.DisplayDimension.GetValue(item.Dimension);
-	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_VECTOR != aze(value) || item.ElementNode == null)
+	if (Bentley.Ustn.Relationship.MSVariant.VARTYPE.VT_VECTOR != MSVariant_GetType(value) || item.ElementNode == null)
 	{
 		return false;
 	}
@@ -1001,14 +965,14 @@ internal static unsafe bool VectorDimManipulatorCreateControls(VectorDimManipula
 	Locator_QuickGetAndStoreData((Bentley.Ustn.Relationship.Locator*)item.ElementNode.Locator, &origin, null, null);
 	_dPoint3d start;
 	_dPoint3d end;
-	aui(&start, origin.GetComponent(0), origin.GetComponent(1), origin.GetComponent(2));
-	aui(&end, start.x + value->GetComponent(0), start.y + value->GetComponent(1), start.z + value->GetComponent(2));
+	DPoint3d_Init(&start, origin.GetComponent(0), origin.GetComponent(1), origin.GetComponent(2));
+	DPoint3d_Init(&end, start.x + value->GetComponent(0), start.y + value->GetComponent(1), start.z + value->GetComponent(2));
 	Bentley.Ustn.Relationship.MSVariant.Clear(&origin);
-	zt(&start, true, false, item);
-	zt(&end, true, false, item);
+	DimensionTransformPoint(&start, true, false, item);
+	DimensionTransformPoint(&end, true, false, item);
 	int unselected = 0;
-	aor((std.ax*)((nint)self + 8));
-	aqj((std.ay*)((nint)self + 24));
+	PointVectorClear((std.PointVector*)((nint)self + 8));
+	IntVectorClear((std.IntVector*)((nint)self + 24));
 	StdVectorPushBack((void*)((nint)self + 8), &start, (uint)sizeof(_dPoint3d));
 	StdVectorPushBack((void*)((nint)self + 8), &end, (uint)sizeof(_dPoint3d));
 	StdVectorPushBack((void*)((nint)self + 24), &unselected, 4u);
@@ -1017,59 +981,59 @@ internal static unsafe bool VectorDimManipulatorCreateControls(VectorDimManipula
 }
 
 // whether the cursor is on the arrow from the point at index to the next
-internal static unsafe bool aco(VectorDimManipulator* self, _dPoint3d* cursor, uint index, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+internal static unsafe bool VectorDimManipulatorIsOnArrow(VectorDimManipulator* self, _dPoint3d* cursor, uint index, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
 {
-	std.ax* points = (std.ax*)((nint)self + 8);
-	if (index + 1u >= aon(points))
+	std.PointVector* points = (std.PointVector*)((nint)self + 8);
+	if (index + 1u >= PointVectorSize(points))
 	{
 		return false;
 	}
-	return DimensionSegmentDistance(aop(points, index), aop(points, index + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
+	return DimensionSegmentDistance(PointVectorAt(points, index), PointVectorAt(points, index + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
 }
 
-internal static unsafe void ade(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe void MonikerDimManipulatorModifyCancel(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	MonikerDimManipulator* firstTransient = (MonikerDimManipulator*)((nint)self + 376);
-	if (0 != *(int*)firstTransient)
+	int* firstTransient = (int*)((nint)self + 376);
+	if (0 != *firstTransient)
 	{
 		mdlTransient_free((TransElemDescr**)firstTransient, 1);
 	}
-	MonikerDimManipulator* secondTransient = (MonikerDimManipulator*)((nint)self + 380);
-	if (0 != *(int*)secondTransient)
+	int* secondTransient = (int*)((nint)self + 380);
+	if (0 != *secondTransient)
 	{
 		mdlTransient_free((TransElemDescr**)secondTransient, 1);
 	}
-	*(int*)firstTransient = 0;
-	*(int*)secondTransient = 0;
+	*firstTransient = 0;
+	*secondTransient = 0;
 }
 
-internal static unsafe bool adj(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool MonikerDimManipulatorHasSelectedControls(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return 0 != *(int*)((nint)self + 40);
 }
 
-internal static unsafe void adp(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void MonikerDimManipulatorCleanupControls(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
-	aod((std.bf*)((nint)self + 104));
+	PickVectorClear((std.PickVector*)((nint)self + 104));
 	*(long*)((nint)self + 160) = -1L;
-	MonikerDimManipulator* faceList = (MonikerDimManipulator*)((nint)self + 124);
-	if (0 != *(int*)faceList)
+	int* faceList = (int*)((nint)self + 124);
+	if (0 != *faceList)
 	{
 		mdlKISolid_listDelete((void**)faceList);
-		*(int*)faceList = 0;
+		*faceList = 0;
 	}
-	MonikerDimManipulator* firstTransient = (MonikerDimManipulator*)((nint)self + 376);
-	MonikerDimManipulator* secondTransient = (MonikerDimManipulator*)((nint)self + 380);
-	if (0 != *(int*)firstTransient)
+	int* firstTransient = (int*)((nint)self + 376);
+	int* secondTransient = (int*)((nint)self + 380);
+	if (0 != *firstTransient)
 	{
 		mdlTransient_free((TransElemDescr**)firstTransient, 1);
 	}
-	if (0 != *(int*)secondTransient)
+	if (0 != *secondTransient)
 	{
 		mdlTransient_free((TransElemDescr**)secondTransient, 1);
 	}
-	*(int*)firstTransient = 0;
-	*(int*)secondTransient = 0;
+	*firstTransient = 0;
+	*secondTransient = 0;
 	*(int*)((nint)self + 128) = 0;
 	mdlTMatrix_getIdentity((transform*)((nint)self + 168));
 	mdlTMatrix_getIdentity((transform*)((nint)self + 264));
@@ -1077,16 +1041,16 @@ internal static unsafe void adp(MonikerDimManipulator* self, Bentley.Ustn.Elemen
 	*(int*)((nint)self + 364) = 0;
 	*(int*)((nint)self + 368) = 0;
 	*(int*)((nint)self + 372) = 0;
-	aab((BaseDimManipulator*)self, elHandle);
+	BaseDimManipulatorCleanupControls((BaseDimManipulator*)self, elHandle);
 }
 
-internal static unsafe void adq(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
+internal static unsafe void MonikerDimManipulatorDrawControls(MonikerDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.Viewport* viewport)
 {
-	MonikerDimManipulator* pointList = (MonikerDimManipulator*)((nint)self + 8);
-	if (!aoo((std.ax*)pointList))
+	std.PointVector* pointList = (std.PointVector*)((nint)self + 8);
+	if (!PointVectorIsEmpty(pointList))
 	{
-		MonikerDimManipulator* flagList = (MonikerDimManipulator*)((nint)self + 24);
-		if (!aqg((std.ay*)flagList))
+		std.IntVector* flagList = (std.IntVector*)((nint)self + 24);
+		if (!IntVectorIsEmpty(flagList))
 		{
 			uint secondColor = (uint)(*(int*)((nint)self + 436));
 			if (secondColor != 0u)
@@ -1094,33 +1058,33 @@ internal static unsafe void adq(MonikerDimManipulator* self, Bentley.Ustn.Elemen
 				uint firstColor = (uint)(*(int*)((nint)self + 432));
 				if (firstColor != 0u)
 				{
-					awm(viewport, aop((std.ax*)pointList, 0u), bit((std.ay*)flagList, 0u), (int)aon((std.ax*)pointList), 0, firstColor, secondColor);
+					IDragManipulator_DrawControls(viewport, PointVectorAt(pointList, 0u), IntVectorAt(flagList, 0u), (int)PointVectorSize(pointList), 0, firstColor, secondColor);
 				}
 			}
 		}
 	}
 }
 
-internal static unsafe int ads(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, void* pBody, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, _dPoint3d* testPoint, int view, bool IsDynamic)
+internal static unsafe int MonikerDimManipulatorPickFace(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, void* pBody, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, _dPoint3d* testPoint, int view, bool IsDynamic)
 {
 	if (ppFace == null)
 	{
-		return 32768;
+		return (int)BentleyStatus.ERROR;
 	}
-	if (0 == adt(self, ppFace, hitPoint, (_dPoint3d*)((nint)self + 384), (_dPoint3d*)((nint)self + 408), pBody, view, invTransform, modelRef, IsDynamic))
+	if (0 == MonikerDimManipulatorAddFace(self, ppFace, hitPoint, (_dPoint3d*)((nint)self + 384), (_dPoint3d*)((nint)self + 408), pBody, view, invTransform, modelRef, IsDynamic))
 	{
-		adz(self, ppFace, hitPoint, pBody, invTransform, modelRef, testPoint, view, IsDynamic);
+		MonikerDimManipulatorHiliteFace(self, ppFace, hitPoint, pBody, invTransform, modelRef, testPoint, view, IsDynamic);
 	}
-	return 0 == *(int*)ppFace ? 32768 : 0;
+	return 0 == *(int*)ppFace ? (int)BentleyStatus.ERROR : 0;
 }
 
-internal static unsafe int adt(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, _dPoint3d* lastCursorPoint, _dPoint3d* lastTentativePoint, void* pBody, int view, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, bool IsDynamic)
+internal static unsafe int MonikerDimManipulatorAddFace(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, _dPoint3d* lastCursorPoint, _dPoint3d* lastTentativePoint, void* pBody, int view, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, bool IsDynamic)
 {
 	if (ppFace == null || pBody == null)
 	{
-		return 32768;
+		return (int)BentleyStatus.ERROR;
 	}
-	if (0 == adu(self, ppFace, hitPoint, lastCursorPoint, lastTentativePoint, pBody, view, invTransform, modelRef, IsDynamic))
+	if (0 == MonikerDimManipulatorGetFace(self, ppFace, hitPoint, lastCursorPoint, lastTentativePoint, pBody, view, invTransform, modelRef, IsDynamic))
 	{
 		uint face = (uint)(*(int*)ppFace);
 		if (0u != face)
@@ -1132,16 +1096,16 @@ internal static unsafe int adt(MonikerDimManipulator* self, void** ppFace, _dPoi
 			return 0;
 		}
 	}
-	return 32768;
+	return (int)BentleyStatus.ERROR;
 }
 
 internal static unsafe MonikerDimManipulator* MonikerDimManipulatorConstruct(MonikerDimManipulator* self)
 {
 	nint manipulator = (nint)self;
 	Bentley.Ustn.Element.ManipulatorCallbacks callbacks = BaseDimManipulatorCallbacks((BaseDimManipulator*)self);
-	callbacks.CleanupControls = eh => adp((MonikerDimManipulator*)manipulator, eh);
-	callbacks.HasSelectedControls = eh => adj((MonikerDimManipulator*)manipulator, eh);
-	callbacks.ModifyCancel = (eh, ev) => ade((MonikerDimManipulator*)manipulator, eh, ev);
+	callbacks.CleanupControls = eh => MonikerDimManipulatorCleanupControls((MonikerDimManipulator*)manipulator, eh);
+	callbacks.HasSelectedControls = eh => MonikerDimManipulatorHasSelectedControls((MonikerDimManipulator*)manipulator, eh);
+	callbacks.ModifyCancel = (eh, ev) => MonikerDimManipulatorModifyCancel((MonikerDimManipulator*)manipulator, eh, ev);
 	System.Action release = callbacks.Release;
 	callbacks.Release = () =>
 	{
@@ -1149,28 +1113,28 @@ internal static unsafe MonikerDimManipulator* MonikerDimManipulatorConstruct(Mon
 		release();
 	};
 	BaseDimManipulatorConstruct((BaseDimManipulator*)self, callbacks);
-	adp(self, null);
+	MonikerDimManipulatorCleanupControls(self, null);
 	return self;
 }
 
 // the face of the solid under the hit point (in the body's coordinates through invTransform); the point is kept as
 // the last cursor point. 0 = a face was found
-internal static unsafe int adu(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, _dPoint3d* lastCursorPoint, _dPoint3d* lastTentativePoint, void* pBody, int view, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, bool IsDynamic)
+internal static unsafe int MonikerDimManipulatorGetFace(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, _dPoint3d* lastCursorPoint, _dPoint3d* lastTentativePoint, void* pBody, int view, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, bool IsDynamic)
 {
 	*lastCursorPoint = *hitPoint;
 	_dPoint3d point = *hitPoint;
 	if (invTransform != null)
 	{
 		double* form = (double*)invTransform;
-		aui(&point, form[0] * hitPoint->x + form[1] * hitPoint->y + form[2] * hitPoint->z + form[3], form[4] * hitPoint->x + form[5] * hitPoint->y + form[6] * hitPoint->z + form[7], form[8] * hitPoint->x + form[9] * hitPoint->y + form[10] * hitPoint->z + form[11]);
+		DPoint3d_Init(&point, form[0] * hitPoint->x + form[1] * hitPoint->y + form[2] * hitPoint->z + form[3], form[4] * hitPoint->x + form[5] * hitPoint->y + form[6] * hitPoint->z + form[7], form[8] * hitPoint->x + form[9] * hitPoint->y + form[10] * hitPoint->z + form[11]);
 	}
 	*(int*)ppFace = (int)Solid_GetFaceAtPoint(pBody, &point);
-	return 0 != *(int*)ppFace ? 0 : 32768;
+	return 0 != *(int*)ppFace ? 0 : (int)BentleyStatus.ERROR;
 }
 
 // the picked face: its highlight (a transient) replaces the last one, and the test point is kept as the last
 // tentative point; there is no view here to show a transient in
-internal static unsafe void adz(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, void* pBody, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, _dPoint3d* testPoint, int view, bool IsDynamic)
+internal static unsafe void MonikerDimManipulatorHiliteFace(MonikerDimManipulator* self, void** ppFace, _dPoint3d* hitPoint, void* pBody, transform* invTransform, Bentley.Ustn.DgnModelRef* modelRef, _dPoint3d* testPoint, int view, bool IsDynamic)
 {
 	if (0 != *(int*)((nint)self + 380))
 	{
@@ -1179,72 +1143,72 @@ internal static unsafe void adz(MonikerDimManipulator* self, void** ppFace, _dPo
 	*(_dPoint3d*)((nint)self + 408) = *testPoint;
 }
 
-internal static unsafe int aee(HistDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int HistDimManipulatorDrag(HistDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	return avz(*(int*)((nint)self + 124), elHandle, ev);
+	return IDragManipulator_Drag(*(int*)((nint)self + 124), elHandle, ev);
 }
 
-internal static unsafe bool aek(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool HistDimManipulatorRightClick(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	uint histogram = (uint)(*(int*)((nint)self + 124));
-	if (histogram != 0u)
+	int inner = *(int*)((nint)self + 124);
+	if (inner != 0)
 	{
-		zx(histogram, elHandle, ev);
+		IDragManipulator_RightClick(inner, elHandle, ev);
 	}
 	return true;
 }
 
-internal static unsafe bool aem(HistDimManipulator* self, Bentley.Ustn.MstnButtonEvent* ev, Bentley.Ustn.Element.EditElemHandle* elHandle)
+internal static unsafe bool HistDimManipulatorModify(HistDimManipulator* self, Bentley.Ustn.MstnButtonEvent* ev, Bentley.Ustn.Element.EditElemHandle* elHandle)
 {
-	return avv(*(int*)((nint)self + 124), ev, elHandle);
+	return IDragManipulator_Modify(*(int*)((nint)self + 124), ev, elHandle);
 }
 
-internal static unsafe int aen(HistDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe int HistDimManipulatorModifyAccept(HistDimManipulator* self, Bentley.Ustn.Element.EditElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	return avy(*(int*)((nint)self + 124), elHandle, ev);
+	return IDragManipulator_ModifyAccept(*(int*)((nint)self + 124), elHandle, ev);
 }
 
-internal static unsafe void aeq(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe void HistDimManipulatorModifyCancel(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	avw(*(int*)((nint)self + 124), elHandle, ev);
+	IDragManipulator_ModifyCancel(*(int*)((nint)self + 124), elHandle, ev);
 }
 
-internal static unsafe bool aer(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool HistDimManipulatorSelectControl(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	return avu(*(int*)((nint)self + 124), elHandle, ev);
+	return IDragManipulator_SelectControl(*(int*)((nint)self + 124), elHandle, ev);
 }
 
-internal static unsafe void aes(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe void HistDimManipulatorDoubleClick(HistDimManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	avx(*(int*)((nint)self + 124), elHandle, ev);
+	IDragManipulator_DoubleClick(*(int*)((nint)self + 124), elHandle, ev);
 }
 
 // the inner manipulator's right click; the history handle takes the click
-internal static unsafe void zx(uint histogram, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe void IDragManipulator_RightClick(int manipulator, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	Bentley.Ustn.Element.IDragManipulator.RightClick((int)histogram, elHandle, ev);
+	Bentley.Ustn.Element.IDragManipulator.RightClick(manipulator, elHandle, ev);
 }
 
-internal static unsafe void afc(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe void LocatorManipulatorCleanupControls(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	*(int*)((nint)self + 104) = 0;
 }
 
-internal static unsafe bool afd(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
+internal static unsafe bool LocatorManipulatorSelectControl(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle, Bentley.Ustn.MstnButtonEvent* ev)
 {
-	if (aey(self, aln(ev), 0u, ev, false))
+	if (LocatorManipulatorIsOnOrigin(self, MstnButtonEvent_GetPoint(ev), 0u, ev, false))
 	{
 		*(int*)((nint)self + 104) = 1;
 	}
-	else if (afa(self, aln(ev), 0, 0u, ev, false))
+	else if (LocatorManipulatorIsOnAxis(self, MstnButtonEvent_GetPoint(ev), 0, 0u, ev, false))
 	{
 		*(int*)((nint)self + 104) = 2;
 	}
-	else if (afa(self, aln(ev), 1, 0u, ev, false))
+	else if (LocatorManipulatorIsOnAxis(self, MstnButtonEvent_GetPoint(ev), 1, 0u, ev, false))
 	{
 		*(int*)((nint)self + 104) = 3;
 	}
-	else if (afa(self, aln(ev), 2, 0u, ev, false))
+	else if (LocatorManipulatorIsOnAxis(self, MstnButtonEvent_GetPoint(ev), 2, 0u, ev, false))
 	{
 		*(int*)((nint)self + 104) = 4;
 	}
@@ -1255,76 +1219,71 @@ internal static unsafe bool afd(LocatorManipulator* self, Bentley.Ustn.Element.E
 	return 0 != *(int*)((nint)self + 104);
 }
 
-internal static unsafe bool afe(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
+internal static unsafe bool LocatorManipulatorHasSelectedControls(LocatorManipulator* self, Bentley.Ustn.Element.ElemHandle* elHandle)
 {
 	return 0 != *(int*)((nint)self + 104);
 }
 
 // whether the cursor is on the locator's origin, the first control point
-internal static unsafe bool aey(LocatorManipulator* self, _dPoint3d* cursor, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+internal static unsafe bool LocatorManipulatorIsOnOrigin(LocatorManipulator* self, _dPoint3d* cursor, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
 {
-	std.ax* points = (std.ax*)((nint)self + 8);
-	return !aoo(points) && DimensionPointDistance(aop(points, 0u), cursor) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
+	std.PointVector* points = (std.PointVector*)((nint)self + 8);
+	return !PointVectorIsEmpty(points) && DimensionPointDistance(PointVectorAt(points, 0u), cursor) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
 }
 
 // whether the cursor is on an axis of the locator: from the origin to the axis's control point
-internal static unsafe bool afa(LocatorManipulator* self, _dPoint3d* cursor, int axis, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
+internal static unsafe bool LocatorManipulatorIsOnAxis(LocatorManipulator* self, _dPoint3d* cursor, int axis, uint mode, Bentley.Ustn.MstnButtonEvent* ev, bool isDynamics)
 {
-	std.ax* points = (std.ax*)((nint)self + 8);
-	if (axis < 0 || (uint)axis + 1u >= aon(points))
+	std.PointVector* points = (std.PointVector*)((nint)self + 8);
+	if (axis < 0 || (uint)axis + 1u >= PointVectorSize(points))
 	{
 		return false;
 	}
-	return DimensionSegmentDistance(aop(points, 0u), aop(points, (uint)axis + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
+	return DimensionSegmentDistance(PointVectorAt(points, 0u), PointVectorAt(points, (uint)axis + 1u), cursor, null) <= Bentley.Ustn.MstnButtonEvent.GetLocateTolerance(ev);
 }
 
 // the std vectors of the handles: first and last of memory from @new
-internal static unsafe bool aoo(std.ax* vector)
+internal static unsafe bool PointVectorIsEmpty(std.PointVector* vector)
 {
 	return vector->_Myfirst == vector->_Mylast;
 }
 
-internal static unsafe uint aon(std.ax* vector)
+internal static unsafe uint PointVectorSize(std.PointVector* vector)
 {
 	return (uint)(vector->_Mylast - vector->_Myfirst);
 }
 
-internal static unsafe _dPoint3d* aop(std.ax* vector, uint index)
+internal static unsafe _dPoint3d* PointVectorAt(std.PointVector* vector, uint index)
 {
 	return vector->_Myfirst + index;
 }
 
-internal static unsafe void aor(std.ax* vector)
+internal static unsafe void PointVectorClear(std.PointVector* vector)
 {
 	vector->_Mylast = vector->_Myfirst;
 }
 
-internal static unsafe bool aqg(std.ay* vector)
+internal static unsafe bool IntVectorIsEmpty(std.IntVector* vector)
 {
 	return vector->_Myfirst == vector->_Mylast;
 }
 
-internal static unsafe uint aqf(std.ay* vector)
+internal static unsafe uint IntVectorSize(std.IntVector* vector)
 {
 	return (uint)(vector->_Mylast - vector->_Myfirst);
 }
 
-internal static unsafe int* aqh(std.ay* vector, uint index)
+internal static unsafe int* IntVectorAt(std.IntVector* vector, uint index)
 {
 	return vector->_Myfirst + index;
 }
 
-internal static unsafe int* bit(std.ay* vector, uint index)
-{
-	return vector->_Myfirst + index;
-}
-
-internal static unsafe void aqj(std.ay* vector)
+internal static unsafe void IntVectorClear(std.IntVector* vector)
 {
 	vector->_Mylast = vector->_Myfirst;
 }
 
-internal static unsafe void aod(std.bf* vector)
+internal static unsafe void PickVectorClear(std.PickVector* vector)
 {
 	vector->_Mylast = vector->_Myfirst;
 }
@@ -1378,7 +1337,7 @@ internal static unsafe double DimensionSegmentDistance(_dPoint3d* start, _dPoint
 	double t = lengthSquared > 0.0 ? ((point->x - start->x) * dx + (point->y - start->y) * dy + (point->z - start->z) * dz) / lengthSquared : 0.0;
 	t = System.Math.Max(0.0, System.Math.Min(1.0, t));
 	_dPoint3d onSegment;
-	aui(&onSegment, start->x + t * dx, start->y + t * dy, start->z + t * dz);
+	DPoint3d_Init(&onSegment, start->x + t * dx, start->y + t * dy, start->z + t * dz);
 	if (nearest != null)
 	{
 		*nearest = onSegment;
@@ -1394,14 +1353,14 @@ internal static unsafe bool DimensionArc(Bentley.Ustn.Relationship.DisplayDimens
 	{
 		return false;
 	}
-	zt(centre, true, false, item);
-	zt(&from, true, false, item);
+	DimensionTransformPoint(centre, true, false, item);
+	DimensionTransformPoint(&from, true, false, item);
 	*radius = DimensionPointDistance(centre, &from);
 	if (*radius == 0.0)
 	{
 		return false;
 	}
-	aun(direction, (from.x - centre->x) / *radius, (from.y - centre->y) / *radius, (from.z - centre->z) / *radius);
+	DVec3d_Init(direction, (from.x - centre->x) / *radius, (from.y - centre->y) / *radius, (from.z - centre->z) / *radius);
 	*sweep = Bentley.Ustn.Relationship.DisplayDimension.GetValue(dimension)->GetDouble();
 	return true;
 }
@@ -1412,7 +1371,7 @@ internal static unsafe void DimensionArcPoint(_dPoint3d* point, _dPoint3d* centr
 	double angle = degrees * System.Math.PI / 180.0;
 	double cos = System.Math.Cos(angle);
 	double sin = System.Math.Sin(angle);
-	aui(point, centre->x + radius * (cos * direction->x - sin * direction->y), centre->y + radius * (sin * direction->x + cos * direction->y), centre->z + radius * direction->z);
+	DPoint3d_Init(point, centre->x + radius * (cos * direction->x - sin * direction->y), centre->y + radius * (sin * direction->x + cos * direction->y), centre->z + radius * direction->z);
 }
 
 // how far a point is turned about centre from direction, counter-clockwise in the XY plane: 0 to 360 degrees

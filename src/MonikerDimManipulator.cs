@@ -9,7 +9,7 @@ namespace Bentley.APModeling.Info
     internal struct MonikerDimManipulator
     {
         [FieldOffset(0)] private BaseDimManipulator m_base;
-        [FieldOffset(104)] private std.bf m_picks;
+        [FieldOffset(104)] private std.PickVector m_picks;
         [FieldOffset(124)] private int m_faces;
         [FieldOffset(160)] private long m_elementId;
         [FieldOffset(168)] private transform m_transform;

@@ -1,19 +1,19 @@
 // native: gcroot slots, each the 4-byte handle of a managed object
 
 // a string
-internal struct bv
+internal struct StringRoot
 {
     private int m_handle;
 }
 
 // the property data of a variant
-internal struct bz
+internal struct PropertyDataRoot
 {
     private int m_handle;
 }
 
 // a data item node
-internal struct cb
+internal struct DataItemRoot
 {
     private int m_handle;
 }
@@ -21,28 +21,28 @@ internal struct cb
 namespace std
 {
     // a vector: first, last
-    internal unsafe struct bo
+    internal unsafe struct PointerVector
     {
         internal void* _Myfirst;
         internal void* _Mylast;
     }
 
     // a vector of points: first, last
-    internal unsafe struct ax
+    internal unsafe struct PointVector
     {
         internal _dPoint3d* _Myfirst;
         internal _dPoint3d* _Mylast;
     }
 
     // a vector of int flags: first, last
-    internal unsafe struct ay
+    internal unsafe struct IntVector
     {
         internal int* _Myfirst;
         internal int* _Mylast;
     }
 
     // a vector that the moniker handle clears: first, last
-    internal unsafe struct bf
+    internal unsafe struct PickVector
     {
         internal void* _Myfirst;
         internal void* _Mylast;

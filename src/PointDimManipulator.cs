@@ -9,6 +9,6 @@ namespace Bentley.APModeling.Info
         [FieldOffset(0)] private BaseDimManipulator m_base;
         [FieldOffset(104)] private int m_color;
         [FieldOffset(108)] private int m_selectedColor;
-        [FieldOffset(112)] private cb m_item;
+        [FieldOffset(112)] private DataItemRoot m_item;
     }
 }

@@ -7,7 +7,7 @@ namespace Bentley.Interop
     internal struct ScopedString
     {
         [FieldOffset(4)] private byte m_isNull;
-        [FieldOffset(8)] private bv m_string;
+        [FieldOffset(8)] private StringRoot m_string;
         [FieldOffset(12)] private int m_ansi;
         [FieldOffset(16)] private int m_wide;
     }

@@ -46,19 +46,19 @@ namespace Bentley.APModeling.Info
 
         public unsafe static void ApmLock(string keyin)
         {
-            Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), true));
+            Module1.MstnTool_Install((MstnTool*)Module1.LockApmToolConstruct((LockApmTool*)Module1.@new(264u), true));
         }
         public unsafe static void ApmUnlock(string keyin)
         {
-            Module1.alr((MstnTool*)Module1.xk((LockApmTool*)Module1.@new(264u), false));
+            Module1.MstnTool_Install((MstnTool*)Module1.LockApmToolConstruct((LockApmTool*)Module1.@new(264u), false));
         }
         public unsafe static void ApmClear(string keyin)
         {
-            Module1.yf(null);
+            Module1.ClearApmToolStart(null);
         }
         public unsafe static void ApmFixMoniker(string keyin)
         {
-            Module1.ym(null);
+            Module1.FixMonikerToolStart(null);
         }
 		
 		// include all keyins here

@@ -286,7 +286,7 @@ namespace Bentley.APModeling.Info
 		private unsafe void SetInt32Delegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, Int32Ex value)
 		{
-			UseVariant (propData, variant => Module1.vz (variant, value, true), true);
+			UseVariant (propData, variant => Module1.MSVariantExSetInt32 (variant, value, true), true);
 		}
 
 		private unsafe DoubleEx GetDoubleDelegate (object instanceData, object propData, 
@@ -300,7 +300,7 @@ namespace Bentley.APModeling.Info
 		private unsafe void SetDoubleDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
 		{
-			UseVariant (propData, variant => Module1.vx (variant, value, true), true);
+			UseVariant (propData, variant => Module1.MSVariantExSetDouble (variant, value, true), true);
 		}
 
 		private unsafe string GetStringDelegate (object instanceData, object propData, 
@@ -339,7 +339,7 @@ namespace Bentley.APModeling.Info
 			bool value = false;
 			UseVariant (propData, variant => 
 			{
-				value = 0 != Module1.azh ((MSVariant*)variant);
+				value = 0 != Module1.MSVariant_GetInt ((MSVariant*)variant);
 				return true;
 			}, false);
 			return value;
@@ -351,7 +351,7 @@ namespace Bentley.APModeling.Info
 		{
 			UseVariant (propData, variant => 
 			{
-				Module1.azn ((MSVariant*)variant, value);
+				Module1.MSVariant_SetBoolean ((MSVariant*)variant, value);
 				return true;
 			}, true);
 		}
@@ -705,7 +705,7 @@ namespace Bentley.APModeling.Info
 		private unsafe void SetAngleDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
 		{
-			UseLocator (propData, variant => Module1.vx (variant, value, true), true);
+			UseLocator (propData, variant => Module1.MSVariantExSetDouble (variant, value, true), true);
 		}
 
 		private DoubleEx GetScaleDelegate (object instanceData, object propData, 
