@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using Bentley.Ustn.Element;
 using Bentley.Ustn.Relationship;
 
@@ -23,16 +21,10 @@ namespace Bentley.APModeling.Info
             }
             if (m_pVariable != null)
             {
-                VariableVector* variableVectorPointer = m_pVariable;
-                Module1.DestroyVariableVector(variableVectorPointer);
-                Module1.delete((void*)variableVectorPointer);
+                Module1.DestroyVariableVector(m_pVariable);
+                Module1.delete((void*)m_pVariable);
                 m_pVariable = null;
             }
-        }
-
-        private void ReleaseNativeData()
-        {
-            this.FreeNativeData();
         }
 
         public unsafe ApmElemNode(ElementEx element)
@@ -88,7 +80,6 @@ namespace Bentley.APModeling.Info
         }
 
         // the changed locator, variables and features go to the element
-        [return: MarshalAs(UnmanagedType.U1)]
         public override unsafe bool SynchrToElement()
         {
             bool done = true;
@@ -115,7 +106,7 @@ namespace Bentley.APModeling.Info
         }
 
         // the element locked (disabled) or unlocked, written; a BentleyStatus
-        public unsafe int EnableElement([MarshalAs(UnmanagedType.U1)] bool enable)
+        public unsafe int EnableElement(bool enable)
         {
             return EditElement((APModelingWrapper* wrapper) => APModelingWrapper.SetEnabled(wrapper, enable));
         }
@@ -175,12 +166,10 @@ namespace Bentley.APModeling.Info
 
         public bool IsEnabled
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return m_isEnabled;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_isEnabled = value;
@@ -190,63 +179,49 @@ namespace Bentley.APModeling.Info
 
         public override bool IsLocked
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 bool isLocked;
                 if (IsEditable)
                 {
-                    bool flag = false;
-                    isLocked = flag;
+                    isLocked = false;
                 }
                 else if (!m_isEnabled)
                 {
-                    bool flag1 = true;
-                    isLocked = flag1;
+                    isLocked = true;
                 }
                 else if (base.IsLocked)
                 {
-                    bool flag2 = true;
-                    isLocked = flag2;
+                    isLocked = true;
                 }
                 else
                 {
-                    checked
+                    foreach (IDataNode child in Children)
                     {
-                        FeatureNode current;
-                        List<IDataNode>.Enumerator enumerator = Children.GetEnumerator();
-                        while (enumerator.MoveNext())
+                        FeatureNode current = child as FeatureNode;
+                        if (current != null && !current.IsToolLoaded)
                         {
-                            current = enumerator.Current as FeatureNode;
-                            if (current != null && !current.IsToolLoaded)
-                            {
-                                bool flag3 = true;
-                                isLocked = flag3;
-                                return isLocked;
-                            }
+                            return true;
                         }
-                        isLocked = false;
                     }
+                    isLocked = false;
                 }
                 return isLocked;
             }
-         }
+        }
 
         public override unsafe bool IsModified
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 bool isModified;
                 if (*((byte*)Locator + 4) != 0)
                 {
-                    bool flag = true;
-                    isModified = flag;
+                    isModified = true;
                 }
                 else if (Module1.HasValueChanged(Variables))
                 {
-                    bool flag1 = true;
-                    isModified = flag1;
+                    isModified = true;
                 }
                 else
                 {
@@ -256,30 +231,15 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected override void Dispose(bool disposing)
         {
-            checked
+            try
             {
-                if (b)
-                {
-                    try
-                    {
-                        this.FreeNativeData();
-                    }
-                    finally
-                    {
-                        base.Dispose(true);
-                    }
-                    return;
-                }
-                try
-                {
-                    this.FreeNativeData();
-                }
-                finally
-                {
-                    base.Dispose(false);
-                }
+                this.FreeNativeData();
+            }
+            finally
+            {
+                base.Dispose(disposing);
             }
         }
     }

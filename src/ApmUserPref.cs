@@ -18,76 +18,68 @@ namespace Bentley.APModeling.Info
             Initialize();
         }
 
-        private unsafe void Initialize()
+        private void Initialize()
         {
-            InfoDialog infoDlgLocal = this.infoDlg;
-            infoDlgLocal.splitScale = 0.3;
-            infoDlgLocal.isDimensionOn = false;
-            infoDlgLocal.isApmEnabled = true;
-            infoDlgLocal.isReevaluate = false;
+            infoDlg.splitScale = 0.3;
+            infoDlg.isDimensionOn = false;
+            infoDlg.isApmEnabled = true;
+            infoDlg.isReevaluate = false;
 
-            Setting lSetting = this.setting;
-            lSetting.dlgWidth = 820;
-            lSetting.dlgHeight = 410;
-            lSetting.dlgPageIndx = 0;
-            lSetting.lastSelectedIndex = -1;
-            lSetting.searchMode = 0;
-            lSetting.importMode = 2;
-            lSetting.searchRecursive = false;
-            lSetting.searchAppendTools = false;
-            lSetting.displayInActive = false;
-            lSetting.lvDlgWidth = 448;
-            lSetting.lvDlgHeight = 240;
-            lSetting.relPageVSplitScale = 0.2;
-            lSetting.relPageHSplitScale = 0.5;
-            lSetting.toolPageSplitScale = 0.3;
-            lSetting.ngDlgWidth = 820;
-            lSetting.ngDlgHeight = 410;
+            setting.dlgWidth = 820;
+            setting.dlgHeight = 410;
+            setting.dlgPageIndx = 0;
+            setting.lastSelectedIndex = -1;
+            setting.searchMode = 0;
+            setting.importMode = 2;
+            setting.searchRecursive = false;
+            setting.searchAppendTools = false;
+            setting.displayInActive = false;
+            setting.lvDlgWidth = 448;
+            setting.lvDlgHeight = 240;
+            setting.relPageVSplitScale = 0.2;
+            setting.relPageHSplitScale = 0.5;
+            setting.toolPageSplitScale = 0.3;
+            setting.ngDlgWidth = 820;
+            setting.ngDlgHeight = 410;
 
-            LockApm lockApmLocal = this.lockApm;
-            lockApmLocal.isSelectedChecked = false;
-            lockApmLocal.isParentsChecked = false;
-            lockApmLocal.isChildrenChecked = true;
+            lockApm.isSelectedChecked = false;
+            lockApm.isParentsChecked = false;
+            lockApm.isChildrenChecked = true;
 
-            Expression expressionLocal = this.expression;
-            expressionLocal.hasExpandDialog = false;
+            expression.hasExpandDialog = false;
 
-            Dimension dimensionLocal = this.dimension;
-            dimensionLocal.displayAngle = Math.PI;
+            dimension.displayAngle = Math.PI;
         }
-        private unsafe void Validate()
+        private void Validate()
         {
-            InfoDialog infoDlgLocal = this.infoDlg;
-            if (infoDlgLocal.splitScale <= 0.1 || infoDlgLocal.splitScale >= 0.9)
-                infoDlgLocal.splitScale = 0.3;
+            if (infoDlg.splitScale <= 0.1 || infoDlg.splitScale >= 0.9)
+                infoDlg.splitScale = 0.3;
 
-            Setting lSetting = this.setting;
-            if (lSetting.lvDlgWidth < 0 || lSetting.lvDlgWidth > 2048)
-                lSetting.lvDlgWidth = 448;
-            if (lSetting.lvDlgHeight < 0 || lSetting.lvDlgHeight > 2048)
-                lSetting.lvDlgHeight = 240;
-            if (lSetting.dlgWidth < 0 || lSetting.dlgWidth > 2048)
-                lSetting.dlgWidth = 820;
-            if (lSetting.dlgHeight < 0 || lSetting.dlgHeight > 2048)
-                lSetting.dlgHeight = 410;
-            if (lSetting.searchMode < 0 || lSetting.searchMode > 1)
-                lSetting.searchMode = 0;
-            if (lSetting.importMode < 0 || lSetting.importMode > 2)
-                lSetting.importMode = 2;
-            if (lSetting.relPageVSplitScale <= 0.1 || lSetting.relPageVSplitScale >= 0.9)
-                lSetting.relPageVSplitScale = 0.2;
-            if (lSetting.relPageHSplitScale <= 0.1 || lSetting.relPageHSplitScale >= 0.9)
-                lSetting.relPageHSplitScale = 0.5;
-            if (lSetting.toolPageSplitScale <= 0.1 || lSetting.toolPageSplitScale >= 0.9)
-                lSetting.toolPageSplitScale = 0.3;
-            if (lSetting.ngDlgWidth <= 0 || lSetting.ngDlgWidth > 2048)
-                lSetting.ngDlgWidth = 820;
-            if (lSetting.ngDlgHeight <= 0 || lSetting.ngDlgHeight > 2048)
-                lSetting.ngDlgHeight = 410;
+            if (setting.lvDlgWidth < 0 || setting.lvDlgWidth > 2048)
+                setting.lvDlgWidth = 448;
+            if (setting.lvDlgHeight < 0 || setting.lvDlgHeight > 2048)
+                setting.lvDlgHeight = 240;
+            if (setting.dlgWidth < 0 || setting.dlgWidth > 2048)
+                setting.dlgWidth = 820;
+            if (setting.dlgHeight < 0 || setting.dlgHeight > 2048)
+                setting.dlgHeight = 410;
+            if (setting.searchMode < 0 || setting.searchMode > 1)
+                setting.searchMode = 0;
+            if (setting.importMode < 0 || setting.importMode > 2)
+                setting.importMode = 2;
+            if (setting.relPageVSplitScale <= 0.1 || setting.relPageVSplitScale >= 0.9)
+                setting.relPageVSplitScale = 0.2;
+            if (setting.relPageHSplitScale <= 0.1 || setting.relPageHSplitScale >= 0.9)
+                setting.relPageHSplitScale = 0.5;
+            if (setting.toolPageSplitScale <= 0.1 || setting.toolPageSplitScale >= 0.9)
+                setting.toolPageSplitScale = 0.3;
+            if (setting.ngDlgWidth <= 0 || setting.ngDlgWidth > 2048)
+                setting.ngDlgWidth = 820;
+            if (setting.ngDlgHeight <= 0 || setting.ngDlgHeight > 2048)
+                setting.ngDlgHeight = 410;
 
-            Dimension dimensionLocal = this.dimension;
-            if (dimensionLocal.displayAngle <= 0.0 || dimensionLocal.displayAngle >= Math.PI)
-                dimensionLocal.displayAngle = Math.PI;
+            if (dimension.displayAngle <= 0.0 || dimension.displayAngle >= Math.PI)
+                dimension.displayAngle = Math.PI;
         }
 
         private static string GetSavePath()

@@ -25,7 +25,7 @@ namespace Bentley.APModeling.Info
             m_val = val;
         }
 
-        public T op_Assign(T val)
+        public T Assign(T val)
         {
             if (null != m_val && m_val is IDisposable)
             {
@@ -37,36 +37,14 @@ namespace Bentley.APModeling.Info
             return val;
         }
 
-        public T op_MemberSelection()
-        {
-            return m_val;
-        }
-
-        public T op_Implicit()
-        {
-            return m_val;
-        }
-
         #region Dispose
-        protected virtual void Dispose(bool b)
+        protected virtual void Dispose(bool disposing)
         {
-            if (b)
+            if (null != m_val)
             {
-                if (null != m_val)
-                {
-                    IDisposable d = m_val as IDisposable;
-                    if (null != d)
-                        d.Dispose();
-                }
-            }
-            else
-            {
-                if (null != m_val)
-                {
-                    IDisposable d = m_val as IDisposable;
-                    if (null != d)
-                        d.Dispose();
-                }
+                IDisposable d = m_val as IDisposable;
+                if (null != d)
+                    d.Dispose();
             }
         }
 

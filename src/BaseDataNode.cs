@@ -2,8 +2,6 @@ using Bentley.Internal.MicroStation;
 using Bentley.Properties;
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -21,36 +19,25 @@ namespace Bentley.APModeling.Info
 
         public abstract bool IsLocked
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get;
         }
 
         private void FreeChildren()
         {
-            checked
+            if (this.m_children != null)
             {
-                if (this.m_children != null)
+                foreach (IDataNode current in this.m_children)
                 {
-                    IEnumerator<IDataNode> enumerator = this.m_children.GetEnumerator();
-                    while (enumerator.MoveNext())
+                    IDisposable disposable = current as IDisposable;
+                    if (disposable != null)
                     {
-                        IDataNode current = enumerator.Current;
-                        IDisposable disposable = current as IDisposable;
-                        if (disposable != null)
-                        {
-                            disposable.Dispose();
-                        }
+                        disposable.Dispose();
                     }
                 }
             }
         }
 
-        private void ReleaseChildren()
-        {
-            this.FreeChildren();
-        }
-
-        protected void SetPropetyAttribute(Bentley.ECObjects.Instance.ECInstanceList properties)
+        protected void SetPropertyAttribute(Bentley.ECObjects.Instance.ECInstanceList properties)
         {
             if (properties != null)
             {
@@ -63,7 +50,6 @@ namespace Bentley.APModeling.Info
         {
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool SynchrToElement()
         {
             return false;
@@ -71,29 +57,22 @@ namespace Bentley.APModeling.Info
 
         public virtual void OnLockChanged()
         {
-            checked
+            foreach (IDataNode current in Children)
             {
-                List<IDataNode>.Enumerator enumerator = Children.GetEnumerator();
-                while (enumerator.MoveNext())
+                if (current != null)
                 {
-                    IDataNode current = enumerator.Current;
-                    if (current != null)
-                    {
-                        current.OnLockChanged();
-                    }
+                    current.OnLockChanged();
                 }
-                raise_LockChanged(this, new EventArgs());
             }
+            RaiseLockChanged(this, new EventArgs());
         }
 
         public bool IsResolved
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return m_isResolved;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_isResolved = value;
@@ -120,7 +99,6 @@ namespace Bentley.APModeling.Info
 
         public virtual bool Has3DData
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return ModelRef != null && ModelRef.Is3D;
@@ -185,23 +163,16 @@ namespace Bentley.APModeling.Info
 
         public virtual bool IsModified
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                checked
+                foreach (IDataNode current in Children)
                 {
-                    List<IDataNode>.Enumerator enumerator = Children.GetEnumerator();
-                    while (enumerator.MoveNext())
+                    if (current != null && current.IsModified)
                     {
-                        IDataNode current = enumerator.Current;
-                        if (current != null && current.IsModified)
-                        {
-                            bool result = true;
-                            return result;
-                        }
+                        return true;
                     }
-                    return false;
                 }
+                return false;
             }
         }
 
@@ -210,46 +181,25 @@ namespace Bentley.APModeling.Info
             get
             {
                 Bentley.ECObjects.Instance.ECInstanceList objectProperties = PropertyManager.Instance.GetObjectProperties(this);
-                SetPropetyAttribute(objectProperties);
+                SetPropertyAttribute(objectProperties);
                 return objectProperties;
             }
         }
 
-        private EventHandler<EventArgs> lockChanged;
-        public virtual event EventHandler<EventArgs> LockChanged
-        {
-            [MethodImpl(MethodImplOptions.Synchronized)]
-            add
-            {
-                lockChanged = (EventHandler<EventArgs>)Delegate.Combine(lockChanged, value);
-            }
-            [MethodImpl(MethodImplOptions.Synchronized)]
-            remove
-            {
-                lockChanged = (EventHandler<EventArgs>)Delegate.Remove(lockChanged, value);
-            }
-        }
+        public virtual event EventHandler<EventArgs> LockChanged;
 
-        [SpecialName]
-        protected virtual void raise_LockChanged(object value0, EventArgs value1)
+        protected virtual void RaiseLockChanged(object sender, EventArgs e)
         {
-            EventHandler<EventArgs> eventHandler = lockChanged;
+            EventHandler<EventArgs> eventHandler = LockChanged;
             if (eventHandler != null)
             {
-                eventHandler(value0, value1);
+                eventHandler(sender, e);
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose(bool disposing)
         {
-            if (b)
-            {
-                this.FreeChildren();
-            }
-            else
-            {
-                this.FreeChildren();
-            }
+            this.FreeChildren();
         }
 
         public void Dispose()

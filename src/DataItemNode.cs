@@ -3,7 +3,6 @@ using Bentley.Properties;
 using Bentley.Ustn.Element;
 using Bentley.Ustn.Helpers;
 using Bentley.Ustn.Relationship;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -58,14 +57,12 @@ namespace Bentley.APModeling.Info
 
         public bool HasReplicator
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return MonikerType.Replicator == m_monikerType;
             }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool GetVariant(MSVariant* var)
         {
             DisplayDimension* dimension = Dimension;
@@ -90,7 +87,6 @@ namespace Bentley.APModeling.Info
 
         public unsafe bool IsExpression
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return Dimension != null && DisplayDimension.GetValue(Dimension)->IsExpression();
@@ -114,7 +110,6 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool GetHistoryNode(HistoryNode* history)
         {
             bool historyNode;
@@ -131,12 +126,9 @@ namespace Bentley.APModeling.Info
 
         public virtual object Clone()
         {
-            int dimensionId = m_dimensionId;
-            DataItemNode dataItemNode = new DataItemNode(FeatureNode, dimensionId);
-            return dataItemNode;
+            return new DataItemNode(FeatureNode, m_dimensionId);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public override bool SynchrToElement()
         {
             bool flag;
@@ -211,7 +203,6 @@ namespace Bentley.APModeling.Info
 
         public unsafe bool IsVisible
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return Module1.Dimensions_GetVisible(Dimension);
@@ -220,37 +211,17 @@ namespace Bentley.APModeling.Info
 
         public unsafe bool IsReadOnly
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                int result;
-                if (!Module1.Dimensions_IsReadOnly(Dimension) && !IsLocked)
-                {
-                    result = 0;
-                }
-                else
-                {
-                    result = 1;
-                }
-                return result != 0;
+                return Module1.Dimensions_IsReadOnly(Dimension) || IsLocked;
             }
         }
 
         public bool IsMoniker
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                int result;
-                if (Info.MonikerType.Unknown == m_monikerType)
-                {
-                    result = 0;
-                }
-                else
-                {
-                    result = 1;
-                }
-                return result != 0;
+                return MonikerType.Unknown != m_monikerType;
             }
         }
 
@@ -281,7 +252,6 @@ namespace Bentley.APModeling.Info
 
         public override bool IsLocked
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 bool isLocked;
@@ -299,7 +269,6 @@ namespace Bentley.APModeling.Info
 
         public override unsafe bool IsModified
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return Module1.Dimensions_IsModified(Dimension);

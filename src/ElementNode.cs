@@ -2,9 +2,6 @@ using static Bentley.ECObjects.UI.ECPropertyPane;
 using Bentley.Internal.MicroStation.Elements;
 using Bentley.Properties;
 using Bentley.Ustn.Element;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -37,24 +34,19 @@ namespace Bentley.APModeling.Info
 
         private void AddOtherProperties(Bentley.ECObjects.Instance.ECInstanceList instances)
         {
-            checked
+            if (Element != null && instances != null)
             {
-                if (Element != null && instances != null)
+                Bentley.Internal.MicroStation.Elements.Element element = Element.Element;
+                Bentley.ECObjects.Instance.ECInstanceList elementProperties = PropertyManager.Instance.GetElementProperties(element, AllPropertyCategories, false);
+                if (elementProperties != null)
                 {
-                    Bentley.Internal.MicroStation.Elements.Element element = Element.Element;
-                    Bentley.ECObjects.Instance.ECInstanceList elementProperties = PropertyManager.Instance.GetElementProperties(element, AllPropertyCategories, false);
-                    if (elementProperties != null)
+                    foreach (Bentley.ECObjects.Instance.IECInstance current in elementProperties)
                     {
-                        List<Bentley.ECObjects.Instance.IECInstance>.Enumerator enumerator = ((List<Bentley.ECObjects.Instance.IECInstance>)elementProperties).GetEnumerator();
-                        while (enumerator.MoveNext())
+                        if (current != null && current.Enabler != null)
                         {
-                            Bentley.ECObjects.Instance.IECInstance current = enumerator.Current;
-                            if (current != null && current.Enabler != null)
+                            if (current.Enabler as ApmElementEnabler == null && (current.Enabler as NavPropertyEnabler == null))
                             {
-                                if (current.Enabler as ApmElementEnabler == null && (current.Enabler as NavPropertyEnabler == null))
-                                {
-                                    ((List<Bentley.ECObjects.Instance.IECInstance>)instances).Add(current);
-                                }
+                                instances.Add(current);
                             }
                         }
                     }
@@ -76,34 +68,22 @@ namespace Bentley.APModeling.Info
 
         public override bool IsLocked
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool isLocked;
                 if (Parent != null)
                 {
-                    isLocked = Parent.IsLocked;
+                    return Parent.IsLocked;
                 }
-                else if (Element != null)
-                {
-                    isLocked = Element.IsLocked;
-                }
-                else
-                {
-                    isLocked = false;
-                }
-                return isLocked;
+                return Element != null && Element.IsLocked;
             }
         }
 
         public virtual bool IsEditable
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return m_isEditable;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_isEditable = value;
@@ -120,17 +100,8 @@ namespace Bentley.APModeling.Info
                     objectProperties = new Bentley.ECObjects.Instance.ECInstanceList();
                 }
                 AddOtherProperties(objectProperties);
-                SetPropetyAttribute(objectProperties);
-                Bentley.ECObjects.Instance.ECInstanceList result;
-                if (((List<Bentley.ECObjects.Instance.IECInstance>)objectProperties).Count > 0)
-                {
-                    result = objectProperties;
-                }
-                else
-                {
-                    result = null;
-                }
-                return result;
+                SetPropertyAttribute(objectProperties);
+                return objectProperties.Count > 0 ? objectProperties : null;
             }
         }
     }

@@ -1,7 +1,7 @@
+using Bentley.Interop.MicroStationDGN;
 using Bentley.Ustn.Element;
 using Bentley.Ustn.Relationship;
 using System;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -11,52 +11,26 @@ namespace Bentley.APModeling.Info
 		{
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsCircle(msElementUnion* elmP)
 		{
 			bool flag;
-			if (elmP == null || *(ushort*)elmP != 15)
+			if (elmP == null || *(ushort*)elmP != (ushort)MsdElementType.msdElementTypeEllipse)
 			{
 				flag = false;
 			}
 			else
 			{
-				double primary;
-				double secondary;
-				bool is3d = ((*(ushort*)((byte*)elmP + 40) & 2048) >> 11) != 0;
-				if (is3d)
-				{
-					primary = *(double*)((byte*)elmP + 104);
-				}
-				else
-				{
-					primary = *(double*)((byte*)elmP + 104);
-				}
-				if (is3d)
-				{
-					secondary = *(double*)((byte*)elmP + 112);
-				}
-				else
-				{
-					secondary = *(double*)((byte*)elmP + 112);
-				}
-				if (Math.Abs(primary) > *Module1.fc_epsilonP && Math.Abs(1 - secondary / primary) < *Module1.fc_epsilonP)
-				{
-					flag = true;
-				}
-				else
-				{
-					flag = false;
-				}
+				double primary = *(double*)((byte*)elmP + 104);
+				double secondary = *(double*)((byte*)elmP + 112);
+				flag = Math.Abs(primary) > *Module1.fc_epsilonP && Math.Abs(1 - secondary / primary) < *Module1.fc_epsilonP;
 			}
 			return flag;
 		}
 
 		// a line whose end points coincide
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsPoint(msElementUnion* elmP)
 		{
-			if (elmP == null || *(ushort*)elmP != 3)
+			if (elmP == null || *(ushort*)elmP != (ushort)MsdElementType.msdElementTypeLine)
 			{
 				return false;
 			}
@@ -75,10 +49,9 @@ namespace Bentley.APModeling.Info
 		}
 
 		// an arc whose axes are equal
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsCircularArc(msElementUnion* elmP)
 		{
-			if (elmP == null || *(ushort*)elmP != 16)
+			if (elmP == null || *(ushort*)elmP != (ushort)MsdElementType.msdElementTypeArc)
 			{
 				return false;
 			}
@@ -87,7 +60,6 @@ namespace Bentley.APModeling.Info
 			return Math.Abs(primary) > *Module1.fc_epsilonP && Math.Abs(1 - secondary / primary) < *Module1.fc_epsilonP;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsSameElement(ElemHandle* eh1, ElemHandle* eh2)
 		{
 			bool flag;
@@ -117,7 +89,6 @@ namespace Bentley.APModeling.Info
 			return flag;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static unsafe bool IsSubElement(IElementRef* host, IElementRef* sub)
 		{
 			bool flag;
@@ -129,37 +100,22 @@ namespace Bentley.APModeling.Info
 			{
 				if (sub != null)
 				{
-					while (host != sub)
+					while (host != sub && sub != null)
 					{
 						sub = Module1.elementRef_getParent(sub);
-						if (sub != null)
-						{
-							continue;
-						}
-						break;
 					}
-					if (host != sub)
-					{
-						flag = false;
-						return flag;
-					}
-					else
-					{
-						flag = true;
-						return flag;
-					}
+					return host == sub;
 				}
 				flag = false;
 			}
 			return flag;
 		}
 
-		public static unsafe void HideElement(ElemHandle* eh, [MarshalAs(UnmanagedType.U1)] bool hide)
+		public static unsafe void HideElement(ElemHandle* eh, bool hide)
 		{
 			if (Module1.ElemHandle_GetElementRef(eh) != null && Module1.ElemHandle_GetModelRef(eh) != null)
 			{
-				int num = (hide ? 0 : 1);
-				Module1.mdlLocate_hideElement(Module1.ElemHandle_GetElementRef(eh), Module1.ElemHandle_GetModelRef(eh), 0, num);
+				Module1.mdlLocate_hideElement(Module1.ElemHandle_GetElementRef(eh), Module1.ElemHandle_GetModelRef(eh), 0, hide ? 0 : 1);
 			}
 		}
 

@@ -2,7 +2,6 @@ using Bentley.Ustn.Element;
 using Bentley.Ustn.Relationship;
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -23,25 +22,20 @@ namespace Bentley.APModeling.Info
             ApmImageList imageList = APModelingInfoApp.Instance.ImageList;
             if (imageList != null && !imageList.Images.ContainsKey(Name))
             {
-                checked
+                HICON__* icon = Module1.GetFeatureBitmap(Module1.HistoryNode_GetFeature(history));
+                if (icon != null)
                 {
-                    HICON__* icon = Module1.GetFeatureBitmap(Module1.HistoryNode_GetFeature(history));
-                    int index;
-                    if (icon != null)
+                    if (0 <= imageList.Add(Icon.FromHandle((IntPtr)icon), Name))
                     {
-                        System.Drawing.Icon icon1 = System.Drawing.Icon.FromHandle((IntPtr)icon);
-                        if (0 <= imageList.Add(icon1, Name))
-                        {
-                            return;
-                        }
+                        return;
                     }
-                    if (0 > imageList.AddFromUstation(Name, Name))
+                }
+                if (0 > imageList.AddFromUstation(Name, Name))
+                {
+                    int index = imageList.Images.IndexOfKey("History");
+                    if (index >= 0)
                     {
-                        index = imageList.Images.IndexOfKey("History");
-                        if (index >= 0)
-                        {
-                            imageList.Images.Add(Name, imageList.Images[index]);
-                        }
+                        imageList.Images.Add(Name, imageList.Images[index]);
                     }
                 }
             }
@@ -59,11 +53,6 @@ namespace Bentley.APModeling.Info
                 Module1.DeleteEditElemHandle(m_pElEvaluate, 1u);
                 m_pElEvaluate = null;
             }
-        }
-
-        private void ReleaseNativeData()
-        {
-            this.FreeNativeData();
         }
 
         public unsafe FeatureNode(ApmElemNode parent, int currentId)
@@ -84,7 +73,6 @@ namespace Bentley.APModeling.Info
         }
 
         // the feature in the element's history
-        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool GetHistoryNode(HistoryNode* history)
         {
             ElemHandle eh;
@@ -102,7 +90,6 @@ namespace Bentley.APModeling.Info
         // the feature makes a new solid, rather than changing one
         public unsafe bool IsPrimitive
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 HistoryNode history;
@@ -133,7 +120,6 @@ namespace Bentley.APModeling.Info
         }
 
         // the dimension values go to the inputs of the feature, through an edit of the element
-        [return: MarshalAs(UnmanagedType.U1)]
         public override unsafe bool SynchrToElement()
         {
             ElemHandle eh;
@@ -197,7 +183,6 @@ namespace Bentley.APModeling.Info
 
         public bool IsToolLoaded
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return m_toolLoaded;
@@ -223,7 +208,6 @@ namespace Bentley.APModeling.Info
 
         public override bool IsLocked
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 bool isLocked;
@@ -239,30 +223,15 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected override void Dispose(bool disposing)
         {
-            checked
+            try
             {
-                if (b)
-                {
-                    try
-                    {
-                        this.FreeNativeData();
-                    }
-                    finally
-                    {
-                        base.Dispose(true);
-                    }
-                    return;
-                }
-                try
-                {
-                    this.FreeNativeData();
-                }
-                finally
-                {
-                    base.Dispose(false);
-                }
+                this.FreeNativeData();
+            }
+            finally
+            {
+                base.Dispose(disposing);
             }
         }
     }

@@ -146,7 +146,7 @@ namespace Bentley.APModeling.Info
             get
             {
                 Locator* loc = (Locator*)Locator;
-                return (0 == loc->isDirty) ? false : true;
+                return 0 != loc->isDirty;
             }        
         }
 

@@ -215,11 +215,11 @@ namespace Bentley.APModeling.Info
             get {return m_var;}
             set 
                 {
-                MSVariant*      currnet = m_var;
-                if (currnet != value)
+                MSVariant*      current = m_var;
+                if (current != value)
                     {
-                    if (IntPtr.Zero != (IntPtr)currnet)
-                        MSVariant.Free (currnet);
+                    if (IntPtr.Zero != (IntPtr)current)
+                        MSVariant.Free (current);
 
                     m_var= MSVariant.Duplicate (value);
                     }

@@ -69,8 +69,6 @@ namespace Bentley.APModeling.Info
 
         public virtual List<Bentley.DesignExplorer.NavigatorNode> GetChildren (Bentley.DesignExplorer.NavigatorNode nodeIn, Bentley.DesignExplorer.ChildrenType typeIn)
         {
-            List<Bentley.DesignExplorer.NavigatorNode> children = new List<Bentley.DesignExplorer.NavigatorNode>();
-
             return null;
         }
 
@@ -97,11 +95,10 @@ namespace Bentley.APModeling.Info
                 FeatureNode      data = m_data;
                 if (null != data)
                     {
-                    FeatureNode      node = data;
                     string           category;
 
-                    if (node.IsToolLoaded && node.IsResolved)
-                        category = node.Name;
+                    if (data.IsToolLoaded && data.IsResolved)
+                        category = data.Name;
                     else
                         category = "Question";
 
@@ -188,16 +185,9 @@ namespace Bentley.APModeling.Info
             get {return m_data;}
             }
 
-        protected virtual void Dispose(bool b)
+        protected virtual void Dispose(bool disposing)
         {
-            if (b)
-                {
-                ReleaseData ();
-                }
-            else
-                {
-                ReleaseData ();
-                }
+            ReleaseData ();
         }
 
         public void Dispose()

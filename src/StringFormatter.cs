@@ -162,7 +162,7 @@ namespace Bentley.APModeling.Info
         }
         #endregion
 
-        #region bool 
+        #region Double
         public static bool IsDoubleString(String value, MSVariant.VARTYPE type, ModelReference modelRef)
         {
             if (null == value)

@@ -196,7 +196,7 @@ namespace Bentley.APModeling.Info
                 }
 
                 // otherwise try the bitmap of the icon
-                cIcon.op_Assign(new BWF.Icon(icon, default(IconStyle)));
+                cIcon.Assign(new BWF.Icon(icon, default(IconStyle)));
                 if (cIcon.IsNull || null == cIcon.Value.GetBitmap())
                 {
                     return -1;
@@ -268,7 +268,7 @@ namespace Bentley.APModeling.Info
 			{
 				if (m_imageList.IsNull)
 				{
-					m_imageList.op_Assign(new ImageList());
+					m_imageList.Assign(new ImageList());
 					m_imageList.Value.ColorDepth = ColorDepth.Depth32Bit;
 					Color transParent = Color.Transparent;
 					m_imageList.Value.TransparentColor = transParent;

@@ -91,7 +91,7 @@ namespace Bentley.APModeling.Info
 			get
 			{
 				if (m_imageList.IsNull)
-					m_imageList.op_Assign(new ApmImageList());
+					m_imageList.Assign(new ApmImageList());
 				return m_imageList.Value;
 			}
 		}

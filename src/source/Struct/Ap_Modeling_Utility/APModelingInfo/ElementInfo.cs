@@ -160,7 +160,7 @@ namespace Bentley.APModeling.Info
         {
             if (!this.m_refreshTimer.IsNull)
             {
-                this.m_refreshTimer.op_MemberSelection().Stop();
+                this.m_refreshTimer.Value.Stop();
             }
         }
 
@@ -222,7 +222,7 @@ namespace Bentley.APModeling.Info
         unsafe private void ClearTransientGraphics()
         {
             if (!this.m_refreshTimer.IsNull)
-                this.m_refreshTimer.op_MemberSelection().Stop();
+                this.m_refreshTimer.Value.Stop();
             // clear hilite of node mapped element
             PropertyPane.HiliteNodeElement(ref this.m_pPaneDescr, null);
             // Registry
@@ -239,13 +239,13 @@ namespace Bentley.APModeling.Info
         {
             if (this.m_refreshTimer.IsNull)
             {
-                this.m_refreshTimer.op_Assign(new Timer());
-                this.m_refreshTimer.op_MemberSelection().Interval = 10;
-                this.m_refreshTimer.op_MemberSelection().Tick += new EventHandler(this.OnRefreshTimeout);
+                this.m_refreshTimer.Assign(new Timer());
+                this.m_refreshTimer.Value.Interval = 10;
+                this.m_refreshTimer.Value.Tick += new EventHandler(this.OnRefreshTimeout);
             }
-            if (!this.m_refreshTimer.op_MemberSelection().Enabled)
+            if (!this.m_refreshTimer.Value.Enabled)
             {
-                this.m_refreshTimer.op_MemberSelection().Start();
+                this.m_refreshTimer.Value.Start();
             }
             var providers = (null != this.m_dialog) ? this.m_dialog.CurrentProviders : null;
             if (null != providers)
