@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 using Bentley.ECObjects.Schema;
 using Bentley.ECObjects.Instance;
@@ -185,7 +184,6 @@ namespace Bentley.APModeling.Info
 		#region methods which extend data for commands which don't specifically
 		// store them.
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AddProperty (LightweightClass lwClass, DataItemNode node)
 		{
 			if (null != lwClass && null != node)
@@ -202,7 +200,6 @@ namespace Bentley.APModeling.Info
 			return false;
 		}
 		
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AddMonikerProperty (LightweightClass lwClass, DataItemNode node)
 		{
 			if (null != lwClass && null != node && node.IsVisible 
@@ -254,9 +251,8 @@ namespace Bentley.APModeling.Info
 		private unsafe delegate bool VariantEdit (MSVariantEx* variant);
 
 		// the item's value in a variant, read or changed; a change goes to the element
-		[return: MarshalAs(UnmanagedType.U1)]
 		private static unsafe bool UseVariant (object propData, VariantEdit edit, 
-						  [MarshalAs(UnmanagedType.U1)] bool write)
+						  bool write)
 		{
 			DataItemNode node = propData as DataItemNode;
 			if (null == node)
@@ -332,7 +328,6 @@ namespace Bentley.APModeling.Info
 			}, true);
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool GetBooleanDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue)
 		{
@@ -347,7 +342,7 @@ namespace Bentley.APModeling.Info
 
 		private unsafe void SetBooleanDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, 
-							   [MarshalAs(UnmanagedType.U1)] bool value)
+							   bool value)
 		{
 			UseVariant (propData, variant => 
 			{
@@ -435,7 +430,6 @@ namespace Bentley.APModeling.Info
 		}
 
 		// the row of a data item that is not a moniker, by the type of its value
-		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe bool AddDatumProperty (LightweightClass lwClass, DataItemNode node)
 		{
 			if (null == lwClass || null == node || !node.IsVisible)
@@ -607,7 +601,7 @@ namespace Bentley.APModeling.Info
 
 					bool locked = node.IsLocked || 
 								(Bentley.Ustn.APM.LocatorOption.
-								AlwaysLocked == GetOptionF());
+								AlwaysLocked == GetLocatorOption());
 					
 					if (null == elemNode)
 					{
@@ -619,7 +613,7 @@ namespace Bentley.APModeling.Info
 							// when locked to manager, want modelID so then
 							// not necessary to access node with (0,0)
 							if (Bentley.Ustn.APM.LocatorOption.OnlyLocked
-								 == GetOptionF())
+								 == GetLocatorOption())
 							{
 								locked = locked || (featureNode.CurrentId > 0 
 								|| !featureNode.IsPrimitive);
@@ -651,9 +645,8 @@ namespace Bentley.APModeling.Info
 		private unsafe delegate bool LocatorEdit (MSVariantEx* variant);
 
 		// the locator component's value in a variant, read or changed; a change goes to the element
-		[return: MarshalAs(UnmanagedType.U1)]
 		private static unsafe bool UseLocator (object propData, LocatorEdit edit,
-						  [MarshalAs(UnmanagedType.U1)] bool write)
+						  bool write)
 		{
 			LocatorComponent loc = propData as LocatorComponent;
 			if (null == loc)
@@ -747,15 +740,14 @@ namespace Bentley.APModeling.Info
 			loc.ElementNode.SynchrToElement ();
 		}
 
-		private LocatorOption GetOptionF ()
+		private LocatorOption GetLocatorOption ()
 		{
 			return MainModule.GetLocatorOption ();
 		}
 
 		// the base CS, origin, angle and scale rows
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AddProperty (LightweightClass lwClass, ApmElemNode elemNode, 
-								 [MarshalAs(UnmanagedType.U1)] bool locked)
+								 bool locked)
 		{
 			if (null == lwClass || null == elemNode)
 			{
@@ -787,7 +779,7 @@ namespace Bentley.APModeling.Info
 		#region CreateTypes - set up conversions between lw properties and data
 		private BaseCS GetBaseCSDelegate (object instanceData, 
 									object propData, int arrayIndex, 
-									IECPropertyValue __unnamed003)
+									IECPropertyValue propValue)
 		{
 			LocatorComponent loc = propData as LocatorComponent;
 			if (null == loc)
@@ -857,7 +849,7 @@ namespace Bentley.APModeling.Info
 		/// </summary>
 		public override PropertyStatus GetProperties
 				(ECInstanceList instances, Bentley.Internal.MicroStation.Elements.Element element, 
-				ECPropertyPane.PropertyCategory __unnamed002)
+				ECPropertyPane.PropertyCategory category)
 		{
 			if (null != instances && null != element)
 			{
@@ -876,7 +868,7 @@ namespace Bentley.APModeling.Info
 				// all of the elements before we add anything to this
 				// collection.
 				ECInstanceList list = new ECInstanceList();
-				if (AddProperty(list, node, __unnamed002) && list.Count > 0)
+				if (AddProperty(list, node, category) && list.Count > 0)
 				{
 					foreach (IECInstance instance in list)
 					{
@@ -935,7 +927,6 @@ namespace Bentley.APModeling.Info
 
 		#region methods which extend data for commands which don't specifically
 		// store them.
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AddProperty(ECInstanceList instances, ElementNode node, 
 								ECPropertyPane.PropertyCategory category)
 		{
@@ -957,7 +948,6 @@ namespace Bentley.APModeling.Info
 			return false;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AddProperty(ECInstanceList instances, ApmElemNode node, 
 								ECPropertyPane.PropertyCategory category)
 		{

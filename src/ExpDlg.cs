@@ -159,7 +159,7 @@ internal partial class ExpDlg : Adapter
 
 
 
-    private unsafe void bic()
+    private unsafe void DisposeVariant()
     {
         MSVariant* var = this.m_var;
         if (null != var)
@@ -176,28 +176,12 @@ internal partial class ExpDlg : Adapter
 
 
 
-    private unsafe void bid()
-    {
-        
-
-        MSVariant* var = this.m_var;
-        if (null != var)
-        {
-            MSVariant.Free(var);
-            this.m_var = null;
-        }
-
-        APModelingInfoApp.Instance.UserPref.expression.hasExpandDialog = this.HasExpanded;
-
-
-    }
-
     
 
 
     private void OnbuttonExpandClick(object sender, EventArgs e)
     {
-        this.HasExpanded = this.HasExpanded ? false : true;                
+        this.HasExpanded = !this.HasExpanded;                
     }
 
     private void OnbuttonCancelClick(object sender, EventArgs e)
@@ -1066,29 +1050,15 @@ internal partial class ExpDlg : Adapter
 		}
 	}
 
-	protected override void Dispose(bool b)
+	protected override void Dispose(bool disposing)
     {
-        if (b)
-        {
-			try
-			{
-				this.bic();
-			}
-			finally
-			{
-                base.Dispose(true);
-			}
-        }
-		else
+		try
 		{
-			try
-			{
-				this.bid();
-			}
-			finally
-			{
-                base.Dispose(false);
-			}
+			this.DisposeVariant();
+		}
+		finally
+		{
+            base.Dispose(disposing);
 		}
     }
 }

@@ -142,8 +142,7 @@ namespace Bentley.APModeling.Info
                 list.EscapePressed -= new EventHandler(OnEditorEscapePressed);
                 m_edSvc = null;
 
-                object v = m_value;
-                return (v != value) ? v : value;
+                return m_value;
             }
 
             return value;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Globalization;
-using System.Runtime.InteropServices;
 
 using Bentley.ECObjects.Schema;
 using Bentley.ECObjects.Instance;
@@ -21,7 +20,6 @@ namespace Bentley.APModeling.Info
 	{
 		#region  overrides
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public override bool GetStandardValuesExclusive (ITypeDescriptorContext context)
 		{
 			IECInstance standardValues = StandardUITypeEditor.GetStandardValuesInstance(context);
@@ -39,13 +37,8 @@ namespace Bentley.APModeling.Info
 			return (bool) mustBeFromListPropertyValue.NativeValue;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public override bool CanConvertFrom(ITypeDescriptorContext context, System.Type sourceType)
 		{
-			if (null != context)
-			{
-				return base.CanConvertFrom(context, sourceType);
-			}
 			return base.CanConvertFrom (context, sourceType);
 		}
 		
