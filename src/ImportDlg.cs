@@ -223,16 +223,9 @@ namespace Bentley.APModeling.Info
 
 		#region IDispose
 		
-		protected override void Dispose(bool b)
+		protected override void Dispose(bool disposing)
 		{
-			try
-			{
-			
-			}
-			finally
-			{
-				base.Dispose ( b );
-			}
+			base.Dispose ( disposing );
 		}
 		#endregion
     }

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
 
-using System.Runtime.InteropServices;
 
 using MCDebug = System.Diagnostics.Debug;
 
@@ -67,7 +66,7 @@ namespace Bentley.APModeling.Info
 		//  because p/invoke can have some critical issue when passing boolean between
 		//  C++ and C#
 		public static void BuildAndShowDlg(
-			[MarshalAs(UnmanagedType.U1)] bool closeIfOpenIn)
+			bool closeIfOpenIn)
 		{
 			if(null == s_instance) // construct and show
 			{
@@ -248,9 +247,9 @@ namespace Bentley.APModeling.Info
 		#endregion // show dialog
 		#region override
 		protected sealed override void Dispose(
-			[MarshalAs(UnmanagedType.U1)] bool b)
+			bool disposing)
 		{
-			if(true == b)
+			if(disposing)
 			{
 				try
 				{
@@ -260,7 +259,7 @@ namespace Bentley.APModeling.Info
 				finally
 				{
 					// release unmanaged resource
-					base.Dispose(b);
+					base.Dispose(disposing);
 				}
 			}
 			else // if it's not called by Dispose(), there isn't any handle need releasing
@@ -337,9 +336,9 @@ namespace Bentley.APModeling.Info
 			get { return m_btnDelSelected; }
 		}
 		protected override void Dispose(
-			[MarshalAs(UnmanagedType.U1)] bool b)
+			bool disposing)
 		{
-			if(true == b) // if it is called by Dispose(), the managed resource can be released
+			if(disposing) // if it is called by Dispose(), the managed resource can be released
 			{
 				try
 				{
@@ -349,7 +348,7 @@ namespace Bentley.APModeling.Info
 				finally
 				{
 					// release unmanaged resource
-					base.Dispose(b);
+					base.Dispose(disposing);
 				}
 			}
 			else // if it's not called by Dispose(), there isn't any handle need releasing

@@ -48,13 +48,9 @@ namespace Bentley.APModeling.Info
         m_modified = value;
         if(!value)
         {
-          IEnumerator<SettingNodeTag> child = this.Children.GetEnumerator();
-          if(child.MoveNext())
+          foreach(SettingNodeTag child in this.Children)
           {
-            do
-            {
-              child.Current.IsModified = m_modified;
-            } while(child.MoveNext());
+            child.IsModified = m_modified;
           }
         }
       }
@@ -62,14 +58,10 @@ namespace Bentley.APModeling.Info
       {
         if(m_modified)
           return true;
-        IEnumerator<SettingNodeTag> child = this.Children.GetEnumerator();
-        if(child.MoveNext())
+        foreach(SettingNodeTag child in this.Children)
         {
-          do
-          {
-            if(child.Current.IsModified)
-              return true;
-          } while(child.MoveNext());
+          if(child.IsModified)
+            return true;
         }
         return false;
       }

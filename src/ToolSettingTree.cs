@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Collections;
-using System.Runtime.InteropServices;
 
 // User defined namespaces
 using Bentley.ECObjects.Schema;
@@ -159,26 +157,23 @@ namespace Bentley.APModeling.Info
             m_lastSelected=APModelingInfoApp.Instance.UserPref.setting.lastSelectedIndex;
         }
 
-        public  void    SetNodeModified(TreeNode node, [MarshalAs(UnmanagedType.U1)] bool   m)
+        public  void    SetNodeModified(TreeNode node, bool   modified)
         {
             Font previous = node.NodeFont;
             node.NodeFont = new Font(Font, FontStyle.Bold);
             if(null != previous)
                 previous.Dispose();
-            if(m)
+            if(modified)
             {
                 node.Text = node.Name + this.m_modifiedFlag;
             }
             else node.Text = node.Name;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
 		public bool QueryNodesChecked()
         {
-            IEnumerator  enumerator=Nodes.GetEnumerator();
-            while(enumerator.MoveNext())
+            foreach(TreeNode node in Nodes)
             {
-                TreeNode  node=(TreeNode)enumerator.Current;
                 if(node.Checked)
                 {
                     return true;
@@ -187,13 +182,10 @@ namespace Bentley.APModeling.Info
             return false;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
 		public bool QueryNodesUnChecked()
         {
-            IEnumerator  enumerator=Nodes.GetEnumerator();
-            while(enumerator.MoveNext())
+            foreach(TreeNode node in Nodes)
             {
-                TreeNode  node=(TreeNode)enumerator.Current;
                 if(!node.Checked)
                 {
                     return true;
@@ -250,9 +242,9 @@ namespace Bentley.APModeling.Info
 
         #endregion
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected override void Dispose(bool disposing)
         {
-            if(b)
+            if(disposing)
             {
                 try
                 {
@@ -270,13 +262,12 @@ namespace Bentley.APModeling.Info
 
         private void ReleaseResources()
         {
-            ToolSettingDoc  settingDoc=ToolSettingDoc.Instance;
             ImageList=null;
         }
 
-        private void SetNodeFontBold(TreeNode node, [MarshalAs(UnmanagedType.U1)] bool b)
+        private void SetNodeFontBold(TreeNode node, bool bold)
         {
-            if(b)
+            if(bold)
             {
                 node.NodeFont = new Font(Font, FontStyle.Bold);
             }
@@ -286,15 +277,14 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        private void SetNodeEnabled(TreeNode node, [MarshalAs(UnmanagedType.U1)] bool e)
+        private void SetNodeEnabled(TreeNode node, bool enabled)
         {
-            if(e)
+            if(enabled)
             {
                 node.ForeColor = SystemColors.WindowText;
                 return ;
             }
-            Color	color1 = SystemColors.WindowText;
-            if (Color.Gray != color1)
+            if (Color.Gray != SystemColors.WindowText)
             {
                 node.ForeColor = Color.Gray;
                 return ;

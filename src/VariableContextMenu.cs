@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -98,7 +97,7 @@ namespace Bentley.APModeling.Info
             this.m_xmlImport.Click -= new EventHandler(OnImportFromXmlFile);
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
                 try

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using System.Runtime.InteropServices;
 
 using Bentley.UI.Controls.WinForms;
 using Bentley.ECObjects.Schema;
@@ -165,7 +164,7 @@ namespace Bentley.APModeling.Info
         #endregion
 
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
                 try
@@ -189,7 +188,7 @@ namespace Bentley.APModeling.Info
         public string TypeDesc;
         public bool Supported;
 
-        public ValidVarTypeDesc(string desc, [MarshalAs(UnmanagedType.U1)] bool supported)
+        public ValidVarTypeDesc(string desc, bool supported)
         {
             TypeDesc = desc;
             Supported = supported;
