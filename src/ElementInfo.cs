@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 using Bentley.Windowing;
 using DSE = Bentley.Interop.DesignExplorerNet;
@@ -55,7 +54,6 @@ namespace Bentley.APModeling.Info
         /// <summary>
         /// The node or one below it holds an APM element
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool HaveApmElement(DE.NavigatorNode node)
         {
             if (null == node)
@@ -79,7 +77,6 @@ namespace Bentley.APModeling.Info
             PropertyPane.HiliteNodeElement(ref m_pPaneDescr, null);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool HaveApmElement(DE.IProvider provider)
         {
             var tree = provider as DE.AbstractTreeProvider;
@@ -91,7 +88,7 @@ namespace Bentley.APModeling.Info
         /// Registry Element events
         /// </summary>
         /// <param name="registry"></param>
-        private void RegistryAppHandler([MarshalAs(UnmanagedType.U1)] bool registry)
+        private void RegistryAppHandler(bool registry)
         {
             if (registry)
             {
@@ -115,7 +112,7 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        private void RegistryPaneHandler([MarshalAs(UnmanagedType.U1)] bool registry)
+        private void RegistryPaneHandler(bool registry)
         {
             if (null != this.PropPane)
             {
@@ -132,7 +129,7 @@ namespace Bentley.APModeling.Info
             }
         }
 
-        private void RegistryTreeHandler([MarshalAs(UnmanagedType.U1)] bool registry)
+        private void RegistryTreeHandler(bool registry)
         {
             DE.ProviderManager providerManager = (null != m_dialog) ? m_dialog.ProviderManager : null;
             if (null != providerManager)
@@ -240,7 +237,7 @@ namespace Bentley.APModeling.Info
             if (this.m_refreshTimer.IsNull)
             {
                 this.m_refreshTimer.Assign(new Timer());
-                this.m_refreshTimer.Value.Interval = 10;
+                this.m_refreshTimer.Value.Interval = TimerInterval;
                 this.m_refreshTimer.Value.Tick += new EventHandler(this.OnRefreshTimeout);
             }
             if (!this.m_refreshTimer.Value.Enabled)
@@ -311,9 +308,9 @@ namespace Bentley.APModeling.Info
         #region IDisposable Members
 
         private static int TimerInterval = 10;
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose(bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 try
                 {
@@ -418,7 +415,6 @@ namespace Bentley.APModeling.Info
         }
         #region NavElement Override
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public override bool CanHaveChildren(DE.NavigatorNode nodeIn)
         {
             return true;
@@ -455,7 +451,6 @@ namespace Bentley.APModeling.Info
             return null != data ? data.Properties : null;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public override bool PassesThruChildrenProperties(DE.NavigatorNode nodeIn)
         {
             return base.PassesThruChildrenProperties(nodeIn);
@@ -543,10 +538,9 @@ namespace Bentley.APModeling.Info
         #region IProvider NavElement override
         #region ISetNameHandler override
         //SetName
-        [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool CanBeRenamed(DE.NavigatorNode nodeIn)
         {
-            return this.m_data != null && !this.m_data.IsLocked ? true : false;
+            return this.m_data != null && !this.m_data.IsLocked;
         }
         #endregion ISetNameHandler override
         #endregion IProvider NavElement override
@@ -562,29 +556,15 @@ namespace Bentley.APModeling.Info
 
         #endregion IDataNodeHandler
         #region IDisposable Members
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected override void Dispose(bool disposing)
         {
-            if (b)
+            try
             {
-                try
-                {
-                    this.ClearData();
-                }
-                finally
-                {
-                    base.Dispose(true);
-                }
+                this.ClearData();
             }
-            else
+            finally
             {
-                try
-                {
-                    this.ClearData();
-                }
-                finally
-                {
-                    base.Dispose(false);
-                }
+                base.Dispose(disposing);
             }
         }
         #endregion

@@ -244,7 +244,7 @@ namespace Bentley.APModeling.Info
         #endregion Initialize
 
         #region Dispose
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {

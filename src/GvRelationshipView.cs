@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace Bentley.APModeling.Info
 {
@@ -383,7 +382,7 @@ namespace Bentley.APModeling.Info
         #endregion
 
         #region Dispose
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {

@@ -39,7 +39,7 @@ namespace Bentley.APModeling.Info
     public InfoContainer()
       : base()
     {
-      bool b = false;
+      bool succeeded = false;
       try
       {
         InitComponent();
@@ -49,11 +49,11 @@ namespace Bentley.APModeling.Info
         PropertyPane pp = this.PropPane;
         tv.SelectionChanged += pp.OnSelectionChanged;
         pp.RowDoubleClick += tv.OnPropertyDoubleClick;
-        b = true;
+        succeeded = true;
       }
       finally
       {
-        if(!b)
+        if(!succeeded)
           base.Dispose(true);
       }
     }
@@ -105,9 +105,9 @@ namespace Bentley.APModeling.Info
       }
     }
 
-    protected override void Dispose(bool b)
+    protected override void Dispose(bool disposing)
     {
-      if(b)
+      if(disposing)
       {
         // dispose all managed resources
         try

@@ -293,9 +293,9 @@ namespace Bentley.APModeling.Info
       this.Dispose(false);
     }
 
-    protected void Dispose(bool b)
+    protected void Dispose(bool disposing)
     {
-      if (b)
+      if (disposing)
       {
         // dispose all managed resources
         this.DoDispose();

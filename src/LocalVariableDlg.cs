@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Bentley.Internal.MicroStation.Interop;
 using Bentley.MicroStation.WinForms;
@@ -230,7 +229,7 @@ namespace Bentley.APModeling.Info
         /// </summary>
         /// <param name="node">Seclected node</param>
         
-        public static void BuildAndShowDlg([MarshalAs(UnmanagedType.U1)] bool closeIfOpenIn, ApmElemNode node)
+        public static void BuildAndShowDlg(bool closeIfOpenIn, ApmElemNode node)
         {
             if (null == s_instance)
                 s_instance = new LocalVariableDlg(node);
@@ -272,22 +271,9 @@ namespace Bentley.APModeling.Info
 
         #endregion Properties
 
-        protected override sealed void Dispose(bool b)
+        protected override sealed void Dispose(bool disposing)
         {
-            if (b)
-            {
-                try
-                {
-                }
-                finally
-                {
-                    base.Dispose(true);
-                }
-            }
-            else
-            {
-                base.Dispose(false);
-            }
+            base.Dispose(disposing);
         }
     }
     
