@@ -352,7 +352,7 @@ namespace Bentley.APModeling.Info
 		}
 
 		// one component (IndexOf3d) of a point, vector or rotation
-		private static unsafe DoubleEx GetComponent (object propData)
+		private static unsafe DoubleEx GetComponentDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
 		{
 			DoubleEx value = null;
 			UseVariant (propData, variant => 
@@ -363,7 +363,7 @@ namespace Bentley.APModeling.Info
 			return value;
 		}
 
-		private static unsafe void SetComponent (object propData, DoubleEx component)
+		private static unsafe void SetComponentDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx component)
 		{
 			UseVariant (propData, variant => Module1.MSVariantExSetComponent (variant, IndexOf3d (propData), component, true), true);
 		}
@@ -372,61 +372,6 @@ namespace Bentley.APModeling.Info
 		{
 			IPropertyData data = propData as IPropertyData;
 			return null == data ? 0 : Math.Max (0, data.IndexOf3d);
-		}
-
-		private DoubleEx GetVectorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetComponent (propData);
-		}
-
-		private void SetVectorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
-		{
-			SetComponent (propData, value);
-		}
-
-		private DoubleEx GetAngle3dDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetComponent (propData);
-		}
-
-		private void SetAngle3dDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
-		{
-			SetComponent (propData, value);
-		}
-
-		private DoubleEx GetPoint3dDDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetComponent (propData);
-		}
-
-		private void SetPoint3dDDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
-		{
-			SetComponent (propData, value);
-		}
-
-		private DoubleEx GetPoint3dMDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetComponent (propData);
-		}
-
-		private void SetPoint3dMDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, DoubleEx value)
-		{
-			SetComponent (propData, value);
-		}
-
-		private Int32Ex GetReplicatorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetInt32Delegate (instanceData, propData, arrayIndex, propValue);
-		}
-
-		private void SetReplicatorDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue, Int32Ex value)
-		{
-			SetInt32Delegate (instanceData, propData, arrayIndex, propValue, value);
-		}
-
-		private string GetDefaultDelegate (object instanceData, object propData, int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetStringDelegate (instanceData, propData, arrayIndex, propValue);
 		}
 
 		// the row of a data item that is not a moniker, by the type of its value
@@ -507,17 +452,17 @@ namespace Bentley.APModeling.Info
 							SetStringDelegate);
 			m_booleanType = new LightweightBooleanType (GetBooleanDelegate, 
 							SetBooleanDelegate);
-			m_vectorType = new LightweightDoubleExType (GetVectorDelegate, 
-							SetVectorDelegate);
-			m_angle3dType = new LightweightDoubleExType (GetAngle3dDelegate, 
-							SetAngle3dDelegate);
-			m_point3dDType = new LightweightDoubleExType (GetPoint3dDDelegate, 
-							SetPoint3dDDelegate);
-			m_point3dMType = new LightweightDoubleExType (GetPoint3dMDelegate, 
-							SetPoint3dMDelegate);
-			m_replicatorType = new LightweightInt32ExType (GetReplicatorDelegate, 
-							SetReplicatorDelegate);
-			m_defaultType = new LightweightStringType (GetDefaultDelegate, 
+			m_vectorType = new LightweightDoubleExType (GetComponentDelegate, 
+							SetComponentDelegate);
+			m_angle3dType = new LightweightDoubleExType (GetComponentDelegate, 
+							SetComponentDelegate);
+			m_point3dDType = new LightweightDoubleExType (GetComponentDelegate, 
+							SetComponentDelegate);
+			m_point3dMType = new LightweightDoubleExType (GetComponentDelegate, 
+							SetComponentDelegate);
+			m_replicatorType = new LightweightInt32ExType (GetInt32Delegate, 
+							SetInt32Delegate);
+			m_defaultType = new LightweightStringType (GetStringDelegate, 
 							null);
 		}
 		#endregion
@@ -687,7 +632,8 @@ namespace Bentley.APModeling.Info
 			UseLocator (propData, variant => Module1.MSVariantExSetComponent (variant, DataItemEnabler.IndexOf3d (propData), component, true), true);
 		}
 
-		private unsafe DoubleEx GetAngleDelegate (object instanceData, object propData, 
+		// the angle or the scale
+		private unsafe DoubleEx GetDoubleDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue)
 		{
 			DoubleEx value = new DoubleEx (0.0, null);
@@ -695,22 +641,10 @@ namespace Bentley.APModeling.Info
 			return value;
 		}
 
-		private unsafe void SetAngleDelegate (object instanceData, object propData, 
+		private unsafe void SetDoubleDelegate (object instanceData, object propData, 
 							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
 		{
 			UseLocator (propData, variant => Module1.MSVariantExSetDouble (variant, value, true), true);
-		}
-
-		private DoubleEx GetScaleDelegate (object instanceData, object propData, 
-							   int arrayIndex, IECPropertyValue propValue)
-		{
-			return GetAngleDelegate (instanceData, propData, arrayIndex, propValue);
-		}
-
-		private void SetScaleDelegate (object instanceData, object propData, 
-							   int arrayIndex, IECPropertyValue propValue, DoubleEx value)
-		{
-			SetAngleDelegate (instanceData, propData, arrayIndex, propValue, value);
 		}
 
 		// the world, a named ACS, or an APM element
@@ -793,10 +727,10 @@ namespace Bentley.APModeling.Info
 		{
 			m_originType = new LightweightDoubleExType (GetOriginDelegate, 
 							SetOriginDelegate);
-			m_angleType = new LightweightDoubleExType (GetAngleDelegate, 
-							SetAngleDelegate);
-			m_scaleType = new LightweightDoubleExType (GetScaleDelegate, 
-							SetScaleDelegate);
+			m_angleType = new LightweightDoubleExType (GetDoubleDelegate, 
+							SetDoubleDelegate);
+			m_scaleType = new LightweightDoubleExType (GetDoubleDelegate, 
+							SetDoubleDelegate);
 			m_baseCSType = new LightweightBaseCSType (GetBaseCSDelegate, 
 							SetBaseCSDelegate);
 		}
